@@ -1,0 +1,83 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Shows the listed objects only while this object is in front of the camera, and starts or stops
+/// the video to match.
+/// </summary>
+public class ControlModelActive : MonoBehaviour
+{
+    public List<GameObject> gameObjects;
+    /// <summary>
+    /// Holds each object's active flag as last set here. It is seeded from activeSelf in Start, so
+    /// changes made elsewhere are not seen.
+    /// </summary>
+    private Dictionary<GameObject, bool> gameobjectState;
+    private bool status;
+    // Start is called before the first frame update
+    void Start()
+    {
+        gameobjectState = new Dictionary<GameObject, bool>();
+        // Entries must be distinct, because Dictionary.Add throws on a duplicate object.
+        if(gameObjects.Count > 0)
+        {
+            foreach(GameObject gameObject in gameObjects)
+            {
+                gameobjectState.Add(gameObject, gameObject.activeSelf);
+            }
+        }
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        Vector3 _objToCameraVec = transform.position - Camera.main.transform.position;
+        // The dot is positive when the camera-to-object vector points along this object's forward
+        // axis.
+        var dot = Vector3.Dot(_objToCameraVec, transform.forward);
+        SetModelActive(dot);
+    }
+
+    public void SetModelActive(float dotResult)
+    {
+        if(dotResult > 0)
+        {
+            foreach (var gameobject in gameObjects)
+            {
+                if (gameobjectState.TryGetValue(gameobject,out status))
+                {
+                    if (status)
+                    {
+                        // Returning at the first already-active object means LoadVideo runs only
+                        // on the frame of the change, not on every frame.
+                        return;
+                    }
+                    gameobject.SetActive(true);
+                    gameobjectState[gameobject] = true;
+                }
+            }
+            ControPlay.Instance.LoadVideo();
+        }
+        else
+        {
+            foreach (var gameobject in gameObjects)
+            {
+                if (gameobjectState.TryGetValue(gameobject, out status))
+                {
+                    if (status)
+                    {
+                        gameobject.SetActive(false);
+                        gameobjectState[gameobject] = false;
+                    }
+                    else
+                    {
+                        // Mirrors the early return above, so StopPlay runs only when objects were
+                        // just hidden.
+                        return;
+                    }
+                }
+            }
+            ControPlay.Instance.StopPlay();
+        }
+    }
+}
