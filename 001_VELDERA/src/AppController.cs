@@ -148,7 +148,7 @@ public class AppController : MonoBehaviour
             {
 
                 var result = www.downloadHandler.text;
-                var js = new JsonReader(result);
+                var js = new LitJson.JsonReader(result);
                 Root r = JsonMapper.ToObject<Root>(js);
                 // points holds the start followed by every route node, so points[1] needs at least
                 // one route node; an empty route throws here.

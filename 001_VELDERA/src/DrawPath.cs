@@ -177,7 +177,7 @@ public class DrawPath : MonoBehaviour
 
                 var result = www.downloadHandler.text;
                 Debug.Log(result);
-                var js = new JsonReader(result);
+                var js = new LitJson.JsonReader(result);
                 Root r = JsonMapper.ToObject<Root>(js);
                 Debug.Log("DRAWPATH" + r.start[0] + " " + r.start[1]);
                 start = new Vector3();

@@ -122,7 +122,7 @@ public class InitialPosition : MonoBehaviour
                     Debug.Log(result);
                     if (!String.IsNullOrEmpty(result))
                     {
-                        var js = new JsonReader(result);
+                        var js = new LitJson.JsonReader(result);
                         Root r = JsonMapper.ToObject<Root>(js);
                         if (r != null)
                         {

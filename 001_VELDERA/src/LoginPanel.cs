@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using Newtonsoft.Json;
 using common;
 using Model.UI;
+using VELDERA;
 
 public class LoginPanel :BasePanel
 {

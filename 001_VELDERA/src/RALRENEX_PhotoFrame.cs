@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 using UnityEngine;
 using UnityEngine.UI;
 using VELDERA;
+using common;
 using ZXing;
 using ZXing.QrCode;
 

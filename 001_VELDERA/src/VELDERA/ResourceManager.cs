@@ -16,7 +16,7 @@ namespace VELDERA
     /// 1.一次启动下载同一个模型只允许下载一次，
     /// 2.若文件已经存在，通过缓存判断是否需要读取本地模型给上层，超时继续下载重新读取
     /// </summary>
-    public class ResourceManager : common.Singleton<ResourceManager>
+    public class ResourceManager : VELDERA.Singleton<ResourceManager>
     {
         //本地路径
         //模型列表的缓存文件名

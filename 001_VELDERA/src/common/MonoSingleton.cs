@@ -6,14 +6,26 @@ namespace common {
     /// </summary>
     public class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T>
     {
-        public static T Instance { get; private set; }
+        private static T instance;
+        private bool initialized;
+        public static T Instance
+        {
+            get
+            {
+                if (instance == null) instance = FindObjectOfType<T>() ?? new GameObject(typeof(T).Name).AddComponent<T>();
+                if (!instance.initialized) { instance.initialized = true; instance.Init(); }
+                return instance;
+            }
+            private set { instance = value; }
+        }
+        public virtual void Init() { }
         /// <summary>
-        /// The first instance to wake becomes Instance and survives scene loads. Instance stays
-        /// null until then. A subclass declaring its own Awake hides this one.
+        /// The first instance to wake becomes Instance and survives scene loads. Before that, Instance
+        /// finds the object in the scene or makes one, and Init runs once per instance.
         /// </summary>
         protected void Awake()
         {
-            if (Instance == null)
+            if (instance == null || instance == this)
             {
                 Instance = (T)this;
                 DontDestroyOnLoad(gameObject);

@@ -1,0 +1,99 @@
+// Stand-in for Unity's Input: the Player's pointer, touches and keys, and the device's GPS.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public TouchPhase phase { get; set; }
+        public int tapCount { get; set; }
+    }
+
+    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, A = 97, D = 100, S = 115, W = 119, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Mouse0 = 323, Mouse1 = 324 }
+
+    public static class Input
+    {
+        static readonly List<Touch> touchList = new List<Touch>();
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
+        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+        static bool mouseHeld, mouseDown, mouseUp;
+
+        public static Vector3 mousePosition { get; set; }
+        public static bool multiTouchEnabled { get; set; } = true;
+        public static LocationService location { get; } = new LocationService();
+        public static Compass compass { get; } = new Compass();
+        public static Gyroscope gyro { get; } = new Gyroscope();
+
+        public static int touchCount { get { return touchList.Count; } }
+        public static Touch[] touches { get { return touchList.ToArray(); } }
+        public static Touch GetTouch(int index) { return touchList[index]; }
+
+        public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
+        public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
+        public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
+        public static bool GetKey(KeyCode key) { return held.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
+        public static float GetAxis(string axis) { return axes.TryGetValue(axis, out float v) ? v : 0f; }
+        public static float GetAxisRaw(string axis) { return GetAxis(axis); }
+
+        /// <summary>The Player's hand: a pointer with one finger at a screen point, in a phase.</summary>
+        public static void SetPointer(Vector2 position, TouchPhase phase)
+        {
+            Vector2 last = touchList.Count > 0 ? touchList[0].position : (Vector2)mousePosition;
+            touchList.Clear();
+            touchList.Add(new Touch { fingerId = 0, position = position, deltaPosition = position - last, phase = phase, tapCount = 1 });
+            mousePosition = position;
+            if (phase == TouchPhase.Began) { mouseDown = true; mouseHeld = true; }
+            if (phase == TouchPhase.Ended) { mouseUp = true; mouseHeld = false; }
+        }
+        public static void PressKey(KeyCode key) { down.Add(key); up.Add(key); }
+        public static void SetAxis(string axis, float value) { axes[axis] = value; }
+
+        internal static void EndFrame()
+        {
+            for (int i = touchList.Count - 1; i >= 0; i--)
+            {
+                Touch t = touchList[i];
+                if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) { touchList.RemoveAt(i); continue; }
+                if (t.phase == TouchPhase.Began || t.phase == TouchPhase.Moved) { t.phase = TouchPhase.Stationary; t.deltaPosition = Vector2.zero; touchList[i] = t; }
+            }
+            mouseDown = mouseUp = false;
+            down.Clear();
+            up.Clear();
+        }
+    }
+
+    public enum LocationServiceStatus { Stopped, Initializing, Running, Failed }
+
+    public struct LocationInfo
+    {
+        public float latitude { get; set; }
+        public float longitude { get; set; }
+        public float altitude { get; set; }
+        public float horizontalAccuracy { get; set; }
+        public double timestamp { get; set; }
+    }
+
+    /// <summary>The device's GPS: the Player sets whether it is enabled and where it is.</summary>
+    public class LocationService
+    {
+        public bool isEnabledByUser { get; set; } = true;
+        public LocationServiceStatus status { get; set; } = LocationServiceStatus.Stopped;
+        public LocationInfo lastData { get; set; } = new LocationInfo { latitude = 39.9042f, longitude = 116.4074f };
+        public void Start() { status = isEnabledByUser ? LocationServiceStatus.Running : LocationServiceStatus.Failed; }
+        public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters) { Start(); }
+        public void Stop() { status = LocationServiceStatus.Stopped; }
+    }
+
+    public class Compass { public bool enabled { get; set; } public float trueHeading { get; set; } public float magneticHeading { get; set; } }
+    public class Gyroscope { public bool enabled { get; set; } public Quaternion attitude { get; set; } = Quaternion.identity; }
+}

@@ -1,0 +1,269 @@
+// Stand-in for Unity's animation components: Animator and legacy Animation keep their current state and advance its time each frame; ParticleSystem keeps its play state.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
+
+    public class AnimationClip : Object
+    {
+        public AnimationClip() { name = ""; }
+        public float length { get; set; } = 1f;
+        public WrapMode wrapMode { get; set; }
+    }
+
+    public class RuntimeAnimatorController : Object { }
+
+    public struct Keyframe
+    {
+        public Keyframe(float time, float value)
+        {
+            this.time = time;
+            this.value = value;
+        }
+        public float time { get; set; }
+        public float value { get; set; }
+    }
+
+    [Serializable]
+    public class AnimationCurve
+    {
+        [SerializeField] Keyframe[] m_Curve;
+
+        public AnimationCurve(params Keyframe[] keys) { m_Curve = keys.OrderBy(k => k.time).ToArray(); }
+
+        public Keyframe[] keys { get { return (Keyframe[])m_Curve.Clone(); } set { m_Curve = value.OrderBy(k => k.time).ToArray(); } }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        internal string stateName;
+        internal int layer;
+
+        /// <summary>True for the state's name, or its name under the layer ("Base Layer.Name").</summary>
+        public bool IsName(string name)
+        {
+            if (name == null || stateName == null) return false;
+            return name == stateName || name == Animator.LayerName(layer) + "." + stateName;
+        }
+        public float normalizedTime { get; internal set; }
+        public float length { get; internal set; }
+        public float speed { get; internal set; }
+        public bool loop { get; internal set; }
+    }
+
+    public struct AnimatorClipInfo
+    {
+        public AnimationClip clip { get; internal set; }
+        public float weight { get; internal set; }
+    }
+
+    /// <summary>
+    /// An animator without a state machine: Play and CrossFade set the current state, whose normalized time grows by
+    /// deltaTime * speed over a state length of one second; parameters are kept as set.
+    /// </summary>
+    public class Animator : Behaviour
+    {
+        /// <summary>The state the controller enters first; Rebind goes back to it.</summary>
+        [SerializeField] string m_DefaultState = "";
+        [SerializeField] string m_CurrentState;
+        [SerializeField] float m_Speed = 1f;
+        [SerializeField] RuntimeAnimatorController m_Controller;
+        float normalizedTime;
+        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        readonly Dictionary<int, string> layerStates = new Dictionary<int, string>();
+        readonly Dictionary<int, float> layerTimes = new Dictionary<int, float>();
+
+        const float StateLength = 1f;
+
+        internal static string LayerName(int layer) { return layer <= 0 ? "Base Layer" : "Layer " + layer; }
+
+        /// <summary>The current state's name on the base layer, for the Player and tests.</summary>
+        public string CurrentState { get { return m_CurrentState ?? m_DefaultState; } }
+
+        public float speed { get { return m_Speed; } set { m_Speed = value; } }
+        public RuntimeAnimatorController runtimeAnimatorController { get { return m_Controller; } set { m_Controller = value; } }
+
+        public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
+        public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            int l = Math.Max(0, layer);
+            string previous = StateOf(l);
+            SetState(l, stateName, float.IsNegativeInfinity(normalizedTime) ? (previous == stateName ? TimeOf(l) : 0f) : normalizedTime);
+        }
+        public void CrossFade(string stateName, float normalizedTransitionDuration) { CrossFade(stateName, normalizedTransitionDuration, -1, float.NegativeInfinity); }
+        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) { CrossFade(stateName, normalizedTransitionDuration, layer, float.NegativeInfinity); }
+        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset)
+        {
+            SetState(Math.Max(0, layer), stateName, float.IsNegativeInfinity(normalizedTimeOffset) ? 0f : normalizedTimeOffset);
+        }
+
+        string StateOf(int layer) { return layer == 0 ? CurrentState : layerStates.TryGetValue(layer, out string s) ? s : ""; }
+        float TimeOf(int layer) { return layer == 0 ? normalizedTime : layerTimes.TryGetValue(layer, out float t) ? t : 0f; }
+        void SetState(int layer, string state, float time)
+        {
+            if (layer == 0) { m_CurrentState = state; normalizedTime = time; }
+            else { layerStates[layer] = state; layerTimes[layer] = time; }
+        }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo { stateName = StateOf(layerIndex), layer = layerIndex, normalizedTime = TimeOf(layerIndex), length = StateLength, speed = m_Speed, loop = false };
+        }
+
+        T Get<T>(string name) { return parameters.TryGetValue(name, out object v) && v is T t ? t : default(T); }
+        public void SetBool(string name, bool value) { parameters[name] = value; }
+        public bool GetBool(string name) { return Get<bool>(name); }
+        public void SetFloat(string name, float value) { parameters[name] = value; }
+        public float GetFloat(string name) { return Get<float>(name); }
+        public void SetInteger(string name, int value) { parameters[name] = value; }
+        public int GetInteger(string name) { return Get<int>(name); }
+        /// <summary>A trigger stays set until it is reset: there is no state machine to consume it.</summary>
+        public void SetTrigger(string name) { parameters[name] = true; }
+        public void ResetTrigger(string name) { parameters[name] = false; }
+
+        /// <summary>Goes back to the default state at time zero, with the parameters cleared.</summary>
+        public void Rebind()
+        {
+            m_CurrentState = null;
+            normalizedTime = 0f;
+            layerStates.Clear();
+            layerTimes.Clear();
+            parameters.Clear();
+        }
+
+        /// <summary>Advances the states by deltaTime seconds.</summary>
+        public void Update(float deltaTime)
+        {
+            float step = deltaTime * m_Speed / StateLength;
+            normalizedTime += step;
+            foreach (int l in layerTimes.Keys.ToList()) layerTimes[l] += step;
+        }
+
+        internal override void OnUpdate() { Update(Time.deltaTime); }
+    }
+
+    public class AnimationState
+    {
+        public string name { get; internal set; }
+        public AnimationClip clip { get; internal set; }
+        public float speed { get; set; } = 1f;
+        public float time { get; set; }
+        public float length { get { return clip == null ? 1f : clip.length; } }
+        public float normalizedTime { get { return time / length; } set { time = value * length; } }
+        public bool enabled { get; set; }
+        public WrapMode wrapMode { get; set; }
+    }
+
+    /// <summary>The legacy animation component: named clips whose states play, advance and stop at their end.</summary>
+    public class Animation : Behaviour, IEnumerable
+    {
+        [SerializeField] AnimationClip m_Animation;
+        [SerializeField] List<AnimationClip> m_Animations = new List<AnimationClip>();
+        [SerializeField] WrapMode m_WrapMode;
+        [SerializeField] bool m_PlayAutomatically = true;
+        readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+
+        public AnimationClip clip { get { return m_Animation; } set { m_Animation = value; } }
+        public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
+        public bool playAutomatically { get { return m_PlayAutomatically; } set { m_PlayAutomatically = value; } }
+        public bool isPlaying { get { return States().Any(s => s.enabled); } }
+
+        IEnumerable<AnimationState> States()
+        {
+            foreach (AnimationClip c in m_Animations.Concat(new[] { m_Animation }))
+            {
+                if (c != null && !states.ContainsKey(c.name)) states[c.name] = new AnimationState { name = c.name, clip = c, wrapMode = c.wrapMode };
+            }
+            return states.Values.ToList();
+        }
+        public IEnumerator GetEnumerator() { return States().GetEnumerator(); }
+
+        public AnimationState this[string name] { get { return States().FirstOrDefault(s => s.name == name); } }
+
+        public bool Play() { return m_Animation != null && Play(m_Animation.name); }
+        public bool Play(string animation)
+        {
+            AnimationState s = this[animation];
+            if (s == null) { Debug.LogWarning("The animation state " + animation + " could not be played because it couldn't be found!"); return false; }
+            foreach (AnimationState other in States()) if (other != s) { other.enabled = false; other.time = 0f; }
+            if (!s.enabled) s.time = 0f;
+            s.enabled = true;
+            return true;
+        }
+        public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
+        public void Stop() { foreach (AnimationState s in States()) { s.enabled = false; s.time = 0f; } }
+        public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; } }
+        public void Rewind() { foreach (AnimationState s in States()) s.time = 0f; }
+        public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0f; }
+
+        internal override void OnEnabled() { if (m_PlayAutomatically && !isPlaying) Play(); }
+
+        internal override void OnUpdate()
+        {
+            foreach (AnimationState s in States().Where(s => s.enabled))
+            {
+                s.time += Time.deltaTime * s.speed;
+                WrapMode mode = s.wrapMode == WrapMode.Default ? m_WrapMode : s.wrapMode;
+                if (s.time < s.length) continue;
+                if (mode == WrapMode.Loop || mode == WrapMode.PingPong) s.time %= s.length;
+                else if (mode != WrapMode.ClampForever) { s.enabled = false; s.time = 0f; }
+            }
+        }
+    }
+
+    /// <summary>A particle system that keeps whether it plays; nothing is emitted.</summary>
+    public class ParticleSystem : Component
+    {
+        [SerializeField] bool m_PlayOnAwake = true;
+        [SerializeField] bool m_Looping = true;
+        [SerializeField] float m_Duration = 5f;
+        bool? playing;
+        bool paused;
+
+        public struct MainModule
+        {
+            readonly ParticleSystem system;
+            internal MainModule(ParticleSystem system) { this.system = system; }
+            public float duration { get { return system.m_Duration; } set { system.m_Duration = value; } }
+            public bool loop { get { return system.m_Looping; } set { system.m_Looping = value; } }
+            public bool playOnAwake { get { return system.m_PlayOnAwake; } set { system.m_PlayOnAwake = value; } }
+        }
+
+        public MainModule main { get { return new MainModule(this); } }
+        /// <summary>Plays while its object is active: from the start if it plays on awake, else once Play is called.</summary>
+        public bool isPlaying { get { return (playing ?? m_PlayOnAwake) && !paused && gameObject.activeInHierarchy; } }
+        public bool isPaused { get { return paused; } }
+        public float time { get; set; }
+
+        IEnumerable<ParticleSystem> Systems(bool withChildren)
+        {
+            return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
+        }
+
+        public void Play() { Play(true); }
+        public void Play(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) { p.playing = true; p.paused = false; } }
+        public void Stop() { Stop(true); }
+        public void Stop(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) { p.playing = false; p.paused = false; p.time = 0f; } }
+        public void Pause() { Pause(true); }
+        public void Pause(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) if (p.playing ?? p.m_PlayOnAwake) p.paused = true; }
+        public void Clear() { Clear(true); }
+        public void Clear(bool withChildren) { }
+        /// <summary>Moves to time t and leaves the system paused there, as Unity's Simulate does.</summary>
+        public void Simulate(float t) { Simulate(t, true, true); }
+        public void Simulate(float t, bool withChildren) { Simulate(t, withChildren, true); }
+        public void Simulate(float t, bool withChildren, bool restart) { Simulate(t, withChildren, restart, true); }
+        public void Simulate(float t, bool withChildren, bool restart, bool fixedTimeStep)
+        {
+            foreach (ParticleSystem p in Systems(withChildren))
+            {
+                p.time = restart ? t : p.time + t;
+                p.playing = true;
+                p.paused = true;
+            }
+        }    }
+}

@@ -1,0 +1,30 @@
+// Stand-in for Unity's platform namespaces: Android runtime permissions (granted on request), and the iOS and social-platform namespaces.
+using System.Collections.Generic;
+
+namespace UnityEngine.Android
+{
+    public struct Permission
+    {
+        public const string Camera = "android.permission.CAMERA";
+        public const string FineLocation = "android.permission.ACCESS_FINE_LOCATION";
+        public const string ExternalStorageWrite = "android.permission.WRITE_EXTERNAL_STORAGE";
+
+        /// <summary>The permissions the user has granted; the device grants each one asked for, and the Player may change the set.</summary>
+        public static readonly HashSet<string> Granted = new HashSet<string>();
+
+        public static bool HasUserAuthorizedPermission(string permission) { lock (Granted) return Granted.Contains(permission); }
+        public static void RequestUserPermission(string permission) { lock (Granted) Granted.Add(permission); }
+    }
+}
+
+namespace UnityEngine.iOS
+{
+    /// <summary>Holds the namespace, which the scripts import without using it.</summary>
+    internal static class Placeholder { }
+}
+
+namespace UnityEngine.SocialPlatforms
+{
+    /// <summary>Holds the namespace, which the scripts import without using it.</summary>
+    internal static class Placeholder { }
+}

@@ -1,0 +1,52 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace VELDERA.Tests
+{
+    public class PanelAppStartTests : TestPlayer
+    {
+        [Fact]
+        public void StartShowsLoginWithDefaultsAndChecksInput()
+        {
+            runner.Open("PanelApp");
+
+            Assert.True(Shown("Canvas/LoginPanel"));
+            Assert.Equal("demo", Get<InputField>("Canvas/LoginPanel/Input_UserName").text);
+            Assert.Equal("203.0.113.10", Get<InputField>("Input_IP").text);
+            Assert.Equal("21854", Get<InputField>("Input_Port").text);
+            Assert.False(Shown("Canvas/LoginPanel/SetPanel"));
+
+            runner.Execute("type Canvas/LoginPanel/Input_UserName \"\"");
+            runner.Execute("click Canvas/LoginPanel/Btn_Login");
+            Assert.True(Shown("Canvas/TipPanel_OneBtn1"));
+            Assert.Equal("账号未输入", Get<Text>("Canvas/TipPanel_OneBtn1/Text_Content").text);
+            runner.Execute("click Canvas/TipPanel_OneBtn1/Btn_Confirm");
+            Assert.False(Shown("Canvas/TipPanel_OneBtn1"));
+
+            runner.Execute("click Canvas/LoginPanel/Btn_Set");
+            Assert.True(Shown("Canvas/LoginPanel/SetPanel"));
+            runner.Execute("type Input_IP \"\"");
+            runner.Execute("click Button_SetConfirm");
+            Assert.True(Shown("Canvas/Tip_Text_Auto1"));
+            Assert.Equal("请输入IP地址", Get<Text>("Canvas/Tip_Text_Auto1/Text").text);
+            Assert.True(Shown("Canvas/LoginPanel/SetPanel"));
+
+            InputField password = Get<InputField>("Input_PassWord");
+            Assert.Equal(InputField.ContentType.Password, password.contentType);
+            runner.Execute("toggle Btn_Show on");
+            Assert.Equal(InputField.ContentType.Standard, password.contentType);
+        }
+
+        [Fact]
+        public void RememberedLoginValuesFillTheForm()
+        {
+            PlayerPrefs.SetString("userName", "admin");
+            PlayerPrefs.SetString("ip", "127.0.0.1");
+            runner.Open("PanelApp");
+            Assert.Equal("admin", Get<InputField>("Input_UserName").text);
+            Assert.Equal("127.0.0.1", Get<InputField>("Input_IP").text);
+            Assert.Equal("21854", Get<InputField>("Input_Port").text);
+        }
+    }
+}
