@@ -27,6 +27,7 @@ public class MainController : common.MonoSingleton<MainController>
         main.originObject = originObject;
         main.showGameObject = showGameObject;
         veldeRaInterface.setCallback(main);
+        if (layoutInterface != null) layoutInterface.OnGetDistinguishConfig += OnGetDistinguishConfig;
     }
 
     private float distance = 0;

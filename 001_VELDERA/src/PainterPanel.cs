@@ -32,8 +32,7 @@ public class PainterPanel : BasePanel
 
     public override void OnExit(bool isActive = false)
     {
-        // Calls base.OnInit on exit, not a base exit method.
-        base.OnInit();
+        base.OnExit(isActive);
 
         GameManagerRebuild.Instance.reporter.enabled = true;
     }

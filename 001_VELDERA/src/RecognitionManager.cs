@@ -83,12 +83,16 @@ public class RecognitionManager : common.MonoSingleton<RecognitionManager>
                 //开启检测
                 arSessionReady = false;
                 common.MonoSingleton<TipPanel_Text>.Instance.TipCreate_Text_auto("正在开启识别", TipType_text.Tip_Text_Auto1);
+                RspServerMapConfig config = common.MonoSingleton<CacheManager>.Instance.serverMapConfig;
+                init(config.algorithmAddress, common.MonoSingleton<CacheManager>.Instance.mapId, config.algorithmToken, 3);
+                startRecognition();
                 Debug.Log("ar识别进入");
             }
             else
             {
                 //关闭检测
                 arSessionReady = false;
+                stopRecognition();
                 Debug.Log("ar识别登出");
                 // Leaving recognition clears all arranged objects and dismisses the "wz" and
                 // "Tracking" tips.

@@ -7,8 +7,7 @@ using UnityEngine;
 
 namespace VELDERA{
     /// <summary>
-    /// Instance is set only in Awake, so a GameObject carrying this component must exist before any
-    /// call.
+    /// Instance finds the component in the scene, or makes one on first use.
     /// </summary>
     public class Utils : common.MonoSingleton<Utils>
     {

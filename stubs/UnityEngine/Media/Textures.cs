@@ -32,10 +32,14 @@ namespace UnityEngine
         /// <summary>The image on the device's screen (what the camera sees); the device stand-ins may set it. Null gives a blank grey frame.</summary>
         public static Texture2D ScreenImage { get; set; }
 
+        static Texture2D blankScreen;
+
         internal static Texture2D CurrentScreen()
         {
             if (ScreenImage != null) return ScreenImage;
-            return new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
+            if (blankScreen == null || blankScreen.m_Width != Screen.width || blankScreen.m_Height != Screen.height)
+                blankScreen = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
+            return blankScreen;
         }
 
         Texture2D() : this(2, 2) { }

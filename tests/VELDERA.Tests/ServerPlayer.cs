@@ -1,0 +1,39 @@
+using Microsoft.AspNetCore.Builder;
+using UnityEngine;
+
+namespace VELDERA.Tests
+{
+    /// <summary>A test player with the local server running in-process on free ports.</summary>
+    public abstract class ServerPlayer : TestPlayer
+    {
+        protected readonly WebApplication server;
+        protected readonly int httpsPort, httpPort;
+
+        protected ServerPlayer()
+        {
+            server = Server.Program.Start(0, 0, null, null);
+            httpsPort = Server.Program.StateOf(server).HttpsPort;
+            httpPort = Server.Program.StateOf(server).HttpPort;
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            Server.Program.Stop(server);
+        }
+
+        /// <summary>Fills the login screen as the user does and presses login.</summary>
+        protected void Login(string user, string password, int port = 0)
+        {
+            runner.Execute("click Btn_Set");
+            runner.Execute("type Input_IP 127.0.0.1");
+            runner.Execute("type Input_Port " + (port == 0 ? httpsPort : port));
+            runner.Execute("click Button_SetConfirm");
+            runner.Execute("type Input_UserName " + user);
+            runner.Execute("type Input_PassWord " + password);
+            runner.Execute("click Btn_Login");
+        }
+
+        protected bool WaitShown(string path, float seconds = 10f) { return runner.WaitUntil(() => Shown(path), seconds); }
+    }
+}
