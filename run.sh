@@ -6,7 +6,6 @@ cd "$(dirname "$0")"
 dotnet build VELDERA.sln -v q -nologo >/dev/null
 HTTPS_PORT=${HTTPS_PORT:-21854}
 HTTP_PORT=${HTTP_PORT:-21855}
-cp -f 002_HotFixProject/bin/Debug/net10.0/HotFix_Project.* stubs/Server/bin/Debug/net10.0/ 2>/dev/null || true
 dotnet stubs/Server/bin/Debug/net10.0/Server.dll --https-port "$HTTPS_PORT" --http-port "$HTTP_PORT" > "${SERVER_LOG:-/tmp/veldera-server.log}" 2>&1 &
 SERVER=$!
 trap 'kill $SERVER 2>/dev/null || true' EXIT

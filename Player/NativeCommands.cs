@@ -19,8 +19,8 @@ namespace Player
             switch (args[0])
             {
                 case "recognize":
-                    // Without a pose, the map's frame is the identity: the recognised map sits at the world origin.
-                    float[] pose = args.Count > 1 ? Floats(args.Skip(1)) : new float[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 };
+                    // Without a pose, the map sits where the camera is: Root takes the camera's pose.
+                    float[] pose = args.Count > 1 ? Floats(args.Skip(1)) : new float[] { 1, 0, 0, 0, 0, -1, 0, 0, 0, 0, -1, 0, 0, 0, 0, 1 };
                     NativeDevice.DeliverRecognition(pose);
                     return "recognition result";
                 case "image": NativeDevice.DeliverImagePath(args[1]); return "image path";

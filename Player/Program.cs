@@ -1,6 +1,7 @@
 // Player <view> [--screen WxH] [--dir DIR] [--resources DIR]: opens the view and reads commands from stdin.
 using System;
 using System.Collections.Concurrent;
+using System.IO;
 using System.Threading;
 using UnityEngine;
 
@@ -26,6 +27,13 @@ namespace Player
                     case "--dir": Application.RootDirectory = args[i + 1]; break;
                     case "--resources": Resources.Roots.Insert(0, args[i + 1]); break;
                 }
+            }
+
+            // StreamingAssets ship beside the Player (the build puts the hot-fix bundle there); --dir gets a copy.
+            string shipped = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+            if (Directory.Exists(shipped) && Path.GetFullPath(shipped) != Path.GetFullPath(Application.streamingAssetsPath))
+            {
+                foreach (string file in Directory.GetFiles(shipped)) File.Copy(file, Path.Combine(Application.streamingAssetsPath, Path.GetFileName(file)), true);
             }
 
             Runner runner = new Runner();

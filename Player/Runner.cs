@@ -153,7 +153,10 @@ namespace Player
                     UIInputSimulator.Pointer(p, TouchPhase.Ended);
                     break;
                 case "drag":
-                    Drag(new Vector2(F(args[1]), F(args[2])), new Vector2(F(args[3]), F(args[4])), args.Count > 5 ? int.Parse(args[5]) : 10);
+                    Drag(new Vector2(F(args[1]), F(args[2])), new Vector2(F(args[3]), F(args[4])), args.Count > 5 ? int.Parse(args[5]) : 10, args.Count > 6 ? Array.IndexOf(MouseButtons, args[6]) : 0);
+                    break;
+                case "inspect":
+                    Inspect(Target(args), args.Count > 2 ? args[2] : null);
                     break;
                 case "key":
                     Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), args[1], true));
@@ -167,6 +170,10 @@ namespace Player
                 case "plane":
                     PlaneCommand(args);
                     break;
+                case "tracking":
+                    UnityEngine.XR.ARFoundation.ARSession.notTrackingReason = (UnityEngine.XR.ARSubsystems.NotTrackingReason)Enum.Parse(typeof(UnityEngine.XR.ARSubsystems.NotTrackingReason), args[1], true);
+                    Output("> not tracking: " + UnityEngine.XR.ARFoundation.ARSession.notTrackingReason);
+                    break;
                 case "wait":
                     Wait(F(args[1]));
                     break;
@@ -175,7 +182,11 @@ namespace Player
                     break;
                 case "dump":
                     if (args.Count > 1) Output(UIInputSimulator.Dump(Target(args).transform));
-                    else foreach (GameObject root in UnityEngine.Scene.Roots()) Output(UIInputSimulator.Dump(root.transform));
+                    else
+                    {
+                        foreach (GameObject root in UnityEngine.Scene.Roots()) Output(UIInputSimulator.Dump(root.transform));
+                        foreach (string label in GUI.LastLabels) Output("GUI " + label);
+                    }
                     break;
                 case "quit":
                     Quit = true;
@@ -186,16 +197,38 @@ namespace Player
             }
         }
 
-        void Drag(Vector2 from, Vector2 to, int steps)
+        static readonly string[] MouseButtons = { "left", "right", "middle" };
+
+        /// <summary>A drag by a finger, or with the right or middle mouse button (which the UI does not see).</summary>
+        void Drag(Vector2 from, Vector2 to, int steps, int button)
         {
-            UIInputSimulator.Pointer(from, TouchPhase.Began);
+            if (button < 0) throw new ArgumentException("drag X1 Y1 X2 Y2 [STEPS] [left|right|middle]");
+            Action<Vector2, TouchPhase> pointer = button == 0 ? UIInputSimulator.Pointer : (p, phase) => Input.SetPointer(p, phase, button);
+            pointer(from, TouchPhase.Began);
             Frames(1);
             for (int i = 1; i <= steps; i++)
             {
-                UIInputSimulator.Pointer(Vector2.Lerp(from, to, (float)i / steps), TouchPhase.Moved);
+                pointer(Vector2.Lerp(from, to, (float)i / steps), TouchPhase.Moved);
                 Frames(1);
             }
-            UIInputSimulator.Pointer(to, TouchPhase.Ended);
+            pointer(to, TouchPhase.Ended);
+        }
+
+        /// <summary>inspect PATH [BUTTON]: opens the custom inspectors (UnityEditor) of the object's components, presses a button in them and prints what they draw.</summary>
+        void Inspect(GameObject go, string button)
+        {
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                Type type = c.GetType().Assembly.GetTypes().FirstOrDefault(t => typeof(UnityEditor.Editor).IsAssignableFrom(t)
+                    && (t.GetCustomAttributes(typeof(UnityEditor.CustomEditor), true).FirstOrDefault() as UnityEditor.CustomEditor)?.inspectedType == c.GetType());
+                if (type == null) continue;
+                UnityEditor.Editor editor = (UnityEditor.Editor)ScriptableObject.CreateInstance(type);
+                editor.target = c;
+                if (button != null) GUILayout.PressButton(button);
+                GUI.LastLabels.Clear();
+                editor.OnInspectorGUI();
+                Output("> inspector " + type.Name + ": " + string.Join("; ", GUI.LastLabels));
+            }
         }
 
         static Transform CameraTransform()

@@ -14,6 +14,7 @@ public class AppController : MonoBehaviour
     public GameObject spawnPrefab;
     public Camera arcamera;
     public GameObject minimap;
+    public string locUrl = "http://203.0.113.10:20815/api/loc";
     public static bool getmap;
     public static bool DrawPlanePath;//傳destination到UPload
     private bool hasShowMinimapPath;
@@ -135,7 +136,7 @@ public class AppController : MonoBehaviour
         form.AddField("pic", getpic());
         form.AddField("Des", DrawPath.DesUPload);
 
-        using (UnityWebRequest www = UnityWebRequest.Post("http://203.0.113.10:20815/api/loc", form))
+        using (UnityWebRequest www = UnityWebRequest.Post(locUrl, form))
         {
             www.downloadHandler = new DownloadHandlerBuffer();
             yield return www.SendWebRequest();

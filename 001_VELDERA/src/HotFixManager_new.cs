@@ -47,7 +47,7 @@ public class HotFixManager_new : MonoSingleton<HotFixManager_new>
         AppDomain appdomain = new ILRuntime.Runtime.Enviorment.AppDomain(0);
 
         MemoryStream fs = new MemoryStream(dll);
-        MemoryStream p = pdb.Length == 0 ? null : new MemoryStream(pdb); 
+        MemoryStream p = pdb == null || pdb.Length == 0 ? null : new MemoryStream(pdb); 
 
         try
         {

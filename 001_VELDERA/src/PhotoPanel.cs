@@ -201,6 +201,7 @@ public class PhotoPanel : BasePanel
             {
                 recording = true;
                 recordTimer = 0f;
+                NativeInterface.startRecord();
 
                 OptionPanel.gameObject.SetActive(false);
                 Btn_Return.gameObject.SetActive(false);
@@ -211,6 +212,7 @@ public class PhotoPanel : BasePanel
             else
             {
                 recording = false;
+                NativeInterface.stopRecord();
                 OptionPanel.gameObject.SetActive(true);
                 record_timer.text = string.Format("{0:D2}:{1:D2}:{2:D2}", "00", "00", "00");
                 Btn_Return.gameObject.SetActive(true);

@@ -110,6 +110,7 @@ public class RALRENEX_PhotoFrame : MonoSingleton<RALRENEX_PhotoFrame>
         Addlistener_photo();
         Addlistener_share();
         Addlistener_photoframe();
+        GameManagerRebuild.Instance.delegate_TakePhotoComplete = takePhotoComplete;
     }
 
     void Update()

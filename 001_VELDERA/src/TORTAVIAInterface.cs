@@ -26,12 +26,13 @@ public class TORTAVIAInterface : IZTEARCallback
     public static bool wz = false;
     public static bool openIdentify = true;
     /// <summary>
-    /// Ignored unless the AR recognition panel is current, so late results cannot move the root
-    /// after leaving it.
+    /// In the layout editor (layoutInterface set) every result goes to the layout. Otherwise ignored
+    /// unless the AR recognition panel is current, so late results cannot move the root after leaving it.
     /// </summary>
     public void onRecognitionCallback(ResponseRecognitionBean recResult)
     {
-        if (GameManagerRebuild.Instance.currentPanel != PanelSceneType.ArRecognition)
+        if (layoutInterface != null) layoutInterface.UpdateCameraTransform(getMatrix(recResult.rtMatrix), getMatrixByString(recResult.cameraPose.Split()));
+        if (layoutInterface != null || GameManagerRebuild.Instance.currentPanel != PanelSceneType.ArRecognition)
             return;
         Matrix4x4 pose = getMatrix(recResult.rtMatrix);
         Debug.Log("onRecognitionCallback  算法矩陣解析成功");

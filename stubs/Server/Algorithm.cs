@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;
@@ -14,7 +15,7 @@ namespace Server
     /// pixels) and "StartPos" ("x y"). The reply is {"start":[x,y],"rotation":r,"route":[[x,y],...]}:
     /// start is StartPos when given, else where the last answer left the user (at first the data file's
     /// algorithm.start); the route is a straight line toward Des in algorithm.steps equal steps, ending at
-    /// Des (empty without Des).
+    /// Des (or at the data file's algorithm.destination without Des).
     /// </summary>
     public static class Algorithm
     {
@@ -28,7 +29,7 @@ namespace Server
                 await context.Response.WriteAsync("missing pic");
                 return;
             }
-            double[] des = ParsePoint(form["Des"].ToString());
+            double[] des = ParsePoint(form["Des"].ToString()) ?? state.Data.algorithm.destination.Take(2).ToArray();
             double[] startPos = ParsePoint(form["StartPos"].ToString());
 
             LocationReply reply = new LocationReply { rotation = state.Data.algorithm.rotation, route = new List<List<double>>() };
@@ -36,14 +37,11 @@ namespace Server
             {
                 double[] start = startPos ?? state.LastPosition;
                 reply.start = new List<double> { start[0], start[1] };
-                if (des != null)
+                int steps = Math.Max(1, state.Data.algorithm.steps);
+                for (int i = 1; i <= steps; i++)
                 {
-                    int steps = Math.Max(1, state.Data.algorithm.steps);
-                    for (int i = 1; i <= steps; i++)
-                    {
-                        double t = (double)i / steps;
-                        reply.route.Add(new List<double> { Math.Round(start[0] + (des[0] - start[0]) * t, 2), Math.Round(start[1] + (des[1] - start[1]) * t, 2) });
-                    }
+                    double t = (double)i / steps;
+                    reply.route.Add(new List<double> { Math.Round(start[0] + (des[0] - start[0]) * t, 2), Math.Round(start[1] + (des[1] - start[1]) * t, 2) });
                 }
                 state.LastPosition = start;
             }

@@ -89,6 +89,8 @@ namespace Server
         public List<double> start = new List<double> { 256, 448 };
         public int rotation;
         public int steps = 5;
+        /// <summary>Where the route heads when a request names no destination (the older flow sends none).</summary>
+        public List<double> destination = new List<double> { 256, 64 };
     }
 
     public class AreaData

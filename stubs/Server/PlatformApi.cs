@@ -16,7 +16,8 @@ namespace Server
     /// <summary>
     /// Every endpoint answers HTTP 200 with {"code": string, "message": string, "data": ...}; the success
     /// code is "0", or "0000" for register and photo/upload/v2. Both prefixes serve every endpoint; under
-    /// /jaltafenar/api all but publicKey, login, register, logout and findAllExperiencePointsOfArea need
+    /// /jaltafenar/api all but publicKey, login, register, logout, findAllExperiencePointsOfArea and
+    /// photo/upload/v2 (the mobile editor shares photos without that login) need
     /// the session cookie that login sets (code "401" without it). NetWorkManager's UnityWebRequest sends
     /// no cookie, so /esurfingar/api needs none. "{base}" in any answer becomes this server's HTTP origin.
     /// </summary>
@@ -98,7 +99,7 @@ namespace Server
             new Endpoint { method = "GET", path = "api/getDistinguishConfig", handler = GetDistinguishConfig },
             new Endpoint { method = "GET", path = "api/getResourceModelList", handler = GetResourceModelList },
             new Endpoint { method = "POST", path = "api/uploadStudioModel", handler = UploadStudioModel },
-            new Endpoint { method = "POST", path = "api/photo/upload/v2", handler = UploadPhoto },
+            new Endpoint { method = "POST", path = "api/photo/upload/v2", sessionFree = true, handler = UploadPhoto },
             new Endpoint { method = "POST", path = "api/addArea", handler = AddArea },
             new Endpoint { method = "POST", path = "api/editArea", handler = EditArea },
             new Endpoint { method = "POST", path = "api/removeArea", handler = RemoveArea },

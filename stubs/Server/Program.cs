@@ -1,16 +1,19 @@
 // Stand-in for the app's servers: starts the local server on loopback (platform API over HTTPS and HTTP, files and algorithm over HTTP).
 using System;
 using System.IO;
+using System.IO.Pipelines;
 using System.Linq;
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Connections;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.Features;
+using Microsoft.AspNetCore.Server.Kestrel.Core;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
@@ -21,7 +24,7 @@ namespace Server
     /// Usage: Server [--https-port N] [--http-port M] [--data DIR] [--store DIR] [--hotfix DIR]
     /// Both ports listen on 127.0.0.1 and serve both API prefixes: the app calls /jaltafenar/api over
     /// HTTPS (a self-signed certificate made at start) and /esurfingar/api, /files/... and /algorithm
-    /// over plain HTTP. A port of 0 picks a free one (read it back with StateOf(app)).
+    /// over plain HTTP (the HTTP port takes TLS too). A port of 0 picks a free one (read it back with StateOf(app)).
     /// </summary>
     public static class Program
     {
@@ -89,11 +92,12 @@ namespace Server
                 options.ValueLengthLimit = int.MaxValue;
                 options.MultipartBodyLengthLimit = long.MaxValue;
             });
+            ListenOptions httpListen = null;
             builder.WebHost.ConfigureKestrel(kestrel =>
             {
                 kestrel.Limits.MaxRequestBodySize = null;
                 kestrel.Listen(IPAddress.Loopback, httpsPort, listen => listen.UseHttps(certificate));
-                kestrel.Listen(IPAddress.Loopback, httpPort);
+                kestrel.Listen(IPAddress.Loopback, httpPort, listen => TlsToo(httpListen = listen, certificate));
             });
 
             WebApplication app = builder.Build();
@@ -104,12 +108,31 @@ namespace Server
             app.StartAsync().GetAwaiter().GetResult();
 
             IServerAddressesFeature addresses = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>();
+            state.HttpPort = httpListen.IPEndPoint.Port;
             foreach (Uri uri in addresses.Addresses.Select(a => new Uri(a)))
             {
-                if (uri.Scheme == "https") state.HttpsPort = uri.Port;
-                else state.HttpPort = uri.Port;
+                if (uri.Port != state.HttpPort) state.HttpsPort = uri.Port;
             }
             return app;
+        }
+
+        /// <summary>
+        /// The HTTP port takes TLS too: the mobile editor logs in over plain HTTP, then shares photos
+        /// with "https://" on the same address. A connection that opens with a TLS handshake (0x16)
+        /// goes through the HTTPS middleware, any other straight to HTTP.
+        /// </summary>
+        static void TlsToo(ListenOptions listen, X509Certificate2 certificate)
+        {
+            ConnectionDelegate plain = null;
+            listen.Use(next => async connection =>
+            {
+                ReadResult read = await connection.Transport.Input.ReadAsync();
+                bool tls = !read.Buffer.IsEmpty && read.Buffer.FirstSpan[0] == 0x16;
+                connection.Transport.Input.AdvanceTo(read.Buffer.Start);
+                await (tls ? next : plain)(connection);
+            });
+            listen.UseHttps(certificate);
+            listen.Use(next => plain = next);
         }
 
         public static ServerState StateOf(WebApplication app)

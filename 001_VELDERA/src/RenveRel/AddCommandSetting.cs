@@ -14,10 +14,10 @@ namespace RenveRel {
         public void Excute()
         {
             // Recognition stays paused while the model loads and resumes only in the add callback.
-            UIInput.Instance.GetVELDERAInterface().stopRecognition();      
+            UIInput.Instance?.GetVELDERAInterface().stopRecognition();      
             layoutInterface.AddVirtualObject(config, (go) =>
             {
-                UIInput.Instance.GetVELDERAInterface().startRecognition();
+                UIInput.Instance?.GetVELDERAInterface().startRecognition();
             });
         }
 

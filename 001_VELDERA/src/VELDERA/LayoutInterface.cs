@@ -268,7 +268,7 @@ namespace VELDERA
 
                     Singleton<VirtualObjectManger>.Instance.LoadAllVirtualObject(layoutConfig);
                 }, (List<Settings> settingConfig) => {
-
+                    OnGetMapConfig?.Invoke(serverMapConfig.plyUrl, settingConfig);
                 });
 
                 // Only administrators receive the model list.

@@ -30,7 +30,7 @@ namespace VELDERA
         private Transform _root;
 
         /// <summary>
-        /// 所有虚拟对象的父节点,首次使用时创建并隐藏,收到第一次定位后显示
+        /// 所有虚拟对象的父节点,首次使用时创建;退出布局时隐藏,收到定位后显示
         /// </summary>
         public Transform Root
         {
@@ -44,7 +44,6 @@ namespace VELDERA
                     _root.position = Vector3.zero;
                     _root.rotation = Quaternion.identity;
                     _root.localScale = Vector3.one;
-                    _root.gameObject.SetActive(false);
                 }
                 return _root;
             }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Input: the Player's pointer, touches and keys, and the device's GPS.
+// Stand-in for Unity's Input: the Player's pointer (a finger or a mouse button), keys and the axes they move, and the device's GPS.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -25,6 +25,8 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static bool mouseHeld, mouseDown, mouseUp;
+        static int mouseButton;
+        static Vector2 mouseDelta;
 
         public static Vector3 mousePosition { get; set; }
         public static bool multiTouchEnabled { get; set; } = true;
@@ -36,21 +38,35 @@ namespace UnityEngine
         public static Touch[] touches { get { return touchList.ToArray(); } }
         public static Touch GetTouch(int index) { return touchList[index]; }
 
-        public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
-        public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
+        public static bool GetMouseButton(int button) { return button == mouseButton && mouseHeld; }
+        public static bool GetMouseButtonDown(int button) { return button == mouseButton && mouseDown; }
+        public static bool GetMouseButtonUp(int button) { return button == mouseButton && mouseUp; }
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-        public static float GetAxis(string axis) { return axes.TryGetValue(axis, out float v) ? v : 0f; }
+        /// <summary>The keys give the whole axis at once (Unity eases it in); the mouse axes are the pointer's move this frame times 0.1, Unity's sensitivity.</summary>
+        public static float GetAxis(string axis)
+        {
+            switch (axis)
+            {
+                case "Horizontal": return KeyAxis(KeyCode.D, KeyCode.RightArrow) - KeyAxis(KeyCode.A, KeyCode.LeftArrow);
+                case "Vertical": return KeyAxis(KeyCode.W, KeyCode.UpArrow) - KeyAxis(KeyCode.S, KeyCode.DownArrow);
+                case "Mouse X": return mouseDelta.x * 0.1f;
+                case "Mouse Y": return mouseDelta.y * 0.1f;
+            }
+            return axes.TryGetValue(axis, out float v) ? v : 0f;
+        }
+        static float KeyAxis(KeyCode a, KeyCode b) { return GetKey(a) || GetKeyDown(a) || GetKey(b) || GetKeyDown(b) ? 1f : 0f; }
         public static float GetAxisRaw(string axis) { return GetAxis(axis); }
 
-        /// <summary>The Player's hand: a pointer with one finger at a screen point, in a phase.</summary>
-        public static void SetPointer(Vector2 position, TouchPhase phase)
+        /// <summary>The Player's hand: a pointer at a screen point, in a phase: one finger, or a mouse button other than the left (no touch).</summary>
+        public static void SetPointer(Vector2 position, TouchPhase phase, int button = 0)
         {
             Vector2 last = touchList.Count > 0 ? touchList[0].position : (Vector2)mousePosition;
             touchList.Clear();
-            touchList.Add(new Touch { fingerId = 0, position = position, deltaPosition = position - last, phase = phase, tapCount = 1 });
+            if (button == 0) touchList.Add(new Touch { fingerId = 0, position = position, deltaPosition = position - last, phase = phase, tapCount = 1 });
+            mouseDelta = phase == TouchPhase.Began ? Vector2.zero : position - last;
+            mouseButton = button;
             mousePosition = position;
             if (phase == TouchPhase.Began) { mouseDown = true; mouseHeld = true; }
             if (phase == TouchPhase.Ended) { mouseUp = true; mouseHeld = false; }
@@ -67,6 +83,7 @@ namespace UnityEngine
                 if (t.phase == TouchPhase.Began || t.phase == TouchPhase.Moved) { t.phase = TouchPhase.Stationary; t.deltaPosition = Vector2.zero; touchList[i] = t; }
             }
             mouseDown = mouseUp = false;
+            mouseDelta = Vector2.zero;
             down.Clear();
             up.Clear();
         }

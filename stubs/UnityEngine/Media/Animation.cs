@@ -1,4 +1,4 @@
-// Stand-in for Unity's animation components: Animator and legacy Animation keep their current state and advance its time each frame; ParticleSystem keeps its play state.
+// Stand-in for Unity's animation components: Animator and legacy Animation keep their current state and advance its time each frame, the Animator sending its Animation Events; ParticleSystem keeps its play state.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,6 +16,17 @@ namespace UnityEngine
     }
 
     public class RuntimeAnimatorController : Object { }
+
+    /// <summary>An Animation Event: the clip sends functionName to its object when its time reaches time (seconds).</summary>
+    [Serializable]
+    public sealed class AnimationEvent
+    {
+        [SerializeField] float m_Time;
+        [SerializeField] string m_FunctionName;
+
+        public float time { get { return m_Time; } set { m_Time = value; } }
+        public string functionName { get { return m_FunctionName; } set { m_FunctionName = value; } }
+    }
 
     public struct Keyframe
     {
@@ -72,6 +83,8 @@ namespace UnityEngine
         [SerializeField] string m_CurrentState;
         [SerializeField] float m_Speed = 1f;
         [SerializeField] RuntimeAnimatorController m_Controller;
+        /// <summary>The Animation Events of the playing clip, which loops: each is sent every time the state's time passes its own.</summary>
+        [SerializeField] AnimationEvent[] m_Events = new AnimationEvent[0];
         float normalizedTime;
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         readonly Dictionary<int, string> layerStates = new Dictionary<int, string>();
@@ -83,6 +96,8 @@ namespace UnityEngine
 
         /// <summary>The current state's name on the base layer, for the Player and tests.</summary>
         public string CurrentState { get { return m_CurrentState ?? m_DefaultState; } }
+        /// <summary>The bool parameters (and triggers) that are set, for the Player's dump.</summary>
+        internal IEnumerable<string> TrueBools { get { return parameters.Where(p => p.Value is bool b && b).Select(p => p.Key); } }
 
         public float speed { get { return m_Speed; } set { m_Speed = value; } }
         public RuntimeAnimatorController runtimeAnimatorController { get { return m_Controller; } set { m_Controller = value; } }
@@ -140,7 +155,12 @@ namespace UnityEngine
         public void Update(float deltaTime)
         {
             float step = deltaTime * m_Speed / StateLength;
+            float before = normalizedTime;
             normalizedTime += step;
+            foreach (AnimationEvent e in m_Events)
+            {
+                if (Mathf.Floor(before - e.time) != Mathf.Floor(normalizedTime - e.time)) SendMessage(e.functionName);
+            }
             foreach (int l in layerTimes.Keys.ToList()) layerTimes[l] += step;
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for the user's hands on the UI: taps, typing, toggles, dropdowns, sliders and touches for the Player, and a dump of a UI tree.
+// Stand-in for the user's hands on the UI: taps, typing, toggles, dropdowns, sliders and touches for the Player, and a dump of a tree (UI values, positions, animator, audio and video states).
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -365,6 +365,7 @@ namespace UnityEngine.EventSystems
         {
             sb.Append(' ', level * 2).Append(t.name);
             if (!t.gameObject.activeSelf) sb.Append(" [inactive]");
+            if (!(t is RectTransform) && t.position != Vector3.zero) sb.Append(" at ").Append(t.position);
             List<string> parts = new List<string>();
             foreach (Component c in t.gameObject.GetComponents<Component>())
             {
@@ -381,7 +382,7 @@ namespace UnityEngine.EventSystems
 
         static string Quote(string s) { return "\"" + (s ?? "").Replace("\r", "\\r").Replace("\n", "\\n") + "\""; }
         static string Num(float f) { return f.ToString("0.###", CultureInfo.InvariantCulture); }
-        static string AssetName(Object o) { return o == null ? "(none)" : o.name; }
+        static string AssetName(Object o) { return o == null ? "(none)" : o.name == "" ? o.GetType().Name : o.name; }
 
         static string Describe(Component c)
         {
@@ -397,6 +398,12 @@ namespace UnityEngine.EventSystems
                 case Image image: return "Image " + AssetName(image.overrideSprite);
                 case RawImage raw: return "RawImage " + AssetName(raw.texture);
                 case CanvasGroup group: return "CanvasGroup alpha=" + Num(group.alpha);
+                case Animator animator:
+                    return "Animator " + Quote(animator.CurrentState) + (animator.speed != 1f ? " speed=" + Num(animator.speed) : "") + string.Concat(animator.TrueBools.Select(b => " " + b));
+                case AudioSource audio: return "AudioSource " + AssetName(audio.clip) + (audio.isPlaying ? " playing" : "");
+                case Video.VideoPlayer video: return "VideoPlayer " + (video.source == Video.VideoSource.Url ? video.url : AssetName(video.clip)) + (video.isPlaying ? " playing" : "");
+                case MeshRenderer mesh: return "MeshRenderer " + AssetName(mesh.sharedMaterial == null ? null : mesh.sharedMaterial.mainTexture);
+                case LineRenderer line: return "LineRenderer" + string.Concat(Enumerable.Range(0, line.positionCount).Select(i => " " + line.GetPosition(i)));
                 default: return c.GetType().Name;
             }
         }

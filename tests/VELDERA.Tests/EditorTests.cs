@@ -1,0 +1,142 @@
+using System.Collections.Generic;
+using System.Linq;
+using RuntimeGizmos;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace VELDERA.Tests
+{
+    public class EditorTests : ServerPlayer
+    {
+        // The map's frame as the camera's own: the SDK's axes flipped to Unity's.
+        const string Recognize = "native recognize 1 0 0 0 0 -1 0 0 0 0 -1 0 0 0 0 1";
+        const string Icon = "EditorCanvas/Arrange/CommercialTenant/ControlPanelBtn/Icon";
+        const string Models = "EditorCanvas/Arrange/Administrator/DropdownArrange/ButtonParent/Panel/";
+
+        static Transform Root { get { return VirtualObjectManger.Instance.Root; } }
+
+        void Enter(string user, string password)
+        {
+            runner.Open("Editor");
+            Login(user, password, httpPort);
+            Assert.True(WaitShown("EditorCanvas/SelectInterface"));
+            runner.Execute("click Btn_Choreography");
+            Assert.True(WaitShown("EditorCanvas/Arrange"));
+        }
+
+        void Tap(string path) { runner.Execute("click " + path); }
+
+        [Fact]
+        public void AdministratorAddsDeletesWithUndoAndRedoAndSavesALayoutThatEnteringRestores()
+        {
+            Enter("admin", "admin123");
+            Assert.Equal(new[] { "Hall A", "Hall B" }, Get<Dropdown>("Dropdown_Map").options.Select(o => o.text));
+            runner.Execute(Recognize);
+            Assert.True(runner.WaitUntil(() => Root.childCount == 1 && Find(Models + "ModelButton(Clone)") != null, 10));
+
+            Tap(Models + "ModelButton(Clone)");
+            Assert.True(runner.WaitUntil(() => Root.childCount == 2, 10));
+            Tap("Btn_Revocation");
+            Assert.Equal(1, Root.childCount);
+            Tap("Btn_Reform");
+            Assert.Equal(2, Root.childCount);
+
+            runner.Execute("touch 540 960");
+            Assert.True(TransformGizmo.hitObj.transform.position == new Vector3(0, 0, 1));
+            Tap("Btn_Delete");
+            Tap("Btn_DeleteConfirm");
+            Assert.Equal(1, Root.childCount);
+            Tap("Btn_Revocation");
+            Assert.True(Root.GetChild(1).position == new Vector3(0, 0, 1));
+
+            foreach (TransformType type in new[] { TransformType.Rotate, TransformType.Scale, TransformType.Move })
+            {
+                Tap("Btn_" + type);
+                Assert.Equal(type, Get<TransformGizmo>("EditorManager").transformType);
+            }
+
+            Tap("Btn_Save");
+            runner.Execute("type Input_SaveName mine");
+            Tap("Btn_SaveConfirm");
+            Assert.True(runner.WaitUntil(() => Get<Text>("MistakeTip").text == "保存成功", 10));
+            Tap("Btn_ChoreographyReturn");
+            Tap("Btn_ArrangeReturnConfirm");
+            Assert.True(Root.childCount == 0 && !Root.gameObject.activeSelf);
+
+            Tap("Btn_Choreography");
+            runner.Execute(Recognize);
+            Assert.True(runner.WaitUntil(() => Root.childCount == 2, 10));
+            Assert.True(Root.GetChild(1).position == new Vector3(0, 0, 1));
+        }
+
+        [Fact]
+        public void UserSwipesTheBarragePanelsAndSharesAFramedPhotoByQrCode()
+        {
+            Enter("user", "user123");
+            runner.Execute("drag 800 1000 300 1000");
+            Assert.True(Shown("BarrageSettingPanel"));
+            runner.Execute("drag 300 1000 800 1000");
+            Assert.False(Shown("BarrageSettingPanel"));
+            runner.Execute("drag 540 900 560 1300");
+            Assert.True(Shown("BarragePanel"));
+            Assert.Equal("icon_弹幕框_开启", Get<Image>(Icon).sprite.name);
+            runner.Execute("drag 540 1300 560 900");
+            Assert.False(Shown("BarragePanel"));
+            Assert.Equal("icon_弹幕框_关闭", Get<Image>(Icon).sprite.name);
+
+            runner.Execute("toggle Frame1 on");
+            Tap("Btn_FrameSubmit");
+            Assert.Equal("img_poster_model_sel", Find("PhotoFrameGO").GetComponent<MeshRenderer>().material.mainTexture.name);
+            Tap("Btn_Photograph");
+            Assert.True(WaitShown("SharePanel"));
+            Assert.NotNull(Get<RawImage>("SharePreview").texture);
+            Tap("Btn_Share");
+            Assert.True(WaitShown("RQCodePanel"));
+            Assert.NotNull(Get<RawImage>("QRCode").texture);
+            Tap("Btn_QRCancel");
+            Tap("Btn_ShareCancel");
+
+            Tap("Option_Record");
+            runner.Execute("toggle RecordToggle on");
+            Assert.True(NativeDevice.Recording);
+            runner.Execute("toggle RecordToggle off");
+            Assert.False(NativeDevice.Recording);
+            Tap("BackBtn");
+            Tap("Btn_BackSubmit");
+            Assert.True(Shown("EditorCanvas/SelectInterface") && !NativeDevice.Recognising);
+        }
+
+        [Fact]
+        public void PhoneCheckRefusesABadNumberVersionComesFromTheServerAndExitLogsOut()
+        {
+            List<string> log = new List<string>();
+            Application.LogCallback keep = (text, stack, type) => log.Add(text);
+            Application.logMessageReceived += keep;
+            try
+            {
+                Enter("admin", "admin123");
+                Tap("Btn_ScreenCapture");
+                runner.Execute("type Input_Phone 12345");
+                Tap("Btn_Uploading");
+                Assert.Equal("手机号输入有误", Get<Text>("Text_Tip").text);
+                runner.Execute("type Input_Phone 13912345678");
+                Tap("Btn_Uploading");
+                Assert.Contains("[NativeSDK] sendImageToServer url=https://127.0.0.1:" + httpPort + " phone=13912345678", log);
+
+                UIInput.Instance.Versuon("127.0.0.1", httpPort);
+                Assert.True(runner.WaitUntil(() => log.Contains("uiinput:V4.00.02P1"), 10));
+
+                Tap("Btn_ArrangeAbout");
+                Tap("Exit");
+                Tap("Btn_ExitConfirm");
+                Assert.True(WaitShown("EditorCanvas/LoginInterface"));
+                Assert.Equal(0, Root.childCount);
+            }
+            finally
+            {
+                Application.logMessageReceived -= keep;
+            }
+        }
+    }
+}
