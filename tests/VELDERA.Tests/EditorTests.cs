@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using RenveRel;
 using RuntimeGizmos;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,20 +12,29 @@ namespace VELDERA.Tests
 {
     public class EditorTests : ServerPlayer
     {
-        // The map's frame as the camera's own: the SDK's axes flipped to Unity's.
-        const string Recognize = "native recognize 1 0 0 0 0 -1 0 0 0 0 -1 0 0 0 0 1";
-        const string Icon = "EditorCanvas/Arrange/CommercialTenant/ControlPanelBtn/Icon";
-        const string Models = "EditorCanvas/Arrange/Administrator/DropdownArrange/ButtonParent/Panel/";
+        const string Icon = "UI/Arrange/Tenant/ControlPanelBtn/Icon";
+        const string Models = "UI/Arrange/Admin/DropdownArrange/ButtonParent/Panel/";
 
         static Transform Root { get { return VirtualObjectManger.Instance.Root; } }
+
+        public EditorTests() { FreshSingletons(); }
+
+        /// <summary>The app's plain singletons live as long as the process: each test starts them afresh, as an app start does.</summary>
+        internal static void FreshSingletons()
+        {
+            foreach (Type t in new[] { typeof(ResourceManager), typeof(VirtualObjectManger), typeof(CommandManager), typeof(BarragesController) })
+            {
+                typeof(Singleton<>).MakeGenericType(t).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            }
+        }
 
         void Enter(string user, string password)
         {
             runner.Open("Editor");
             Login(user, password, httpPort);
-            Assert.True(WaitShown("EditorCanvas/SelectInterface"));
+            Assert.True(WaitShown("UI/SelectInterface"));
             runner.Execute("click Btn_Choreography");
-            Assert.True(WaitShown("EditorCanvas/Arrange"));
+            Assert.True(WaitShown("UI/Arrange"));
         }
 
         void Tap(string path) { runner.Execute("click " + path); }
@@ -32,7 +44,7 @@ namespace VELDERA.Tests
         {
             Enter("admin", "admin123");
             Assert.Equal(new[] { "Hall A", "Hall B" }, Get<Dropdown>("Dropdown_Map").options.Select(o => o.text));
-            runner.Execute(Recognize);
+            runner.Execute("native recognize");
             Assert.True(runner.WaitUntil(() => Root.childCount == 1 && Find(Models + "ModelButton(Clone)") != null, 10));
 
             Tap(Models + "ModelButton(Clone)");
@@ -65,7 +77,7 @@ namespace VELDERA.Tests
             Assert.True(Root.childCount == 0 && !Root.gameObject.activeSelf);
 
             Tap("Btn_Choreography");
-            runner.Execute(Recognize);
+            runner.Execute("native recognize");
             Assert.True(runner.WaitUntil(() => Root.childCount == 2, 10));
             Assert.True(Root.GetChild(1).position == new Vector3(0, 0, 1));
         }
@@ -92,7 +104,7 @@ namespace VELDERA.Tests
             Assert.True(WaitShown("SharePanel"));
             Assert.NotNull(Get<RawImage>("SharePreview").texture);
             Tap("Btn_Share");
-            Assert.True(WaitShown("RQCodePanel"));
+            Assert.True(WaitShown("QRCodePanel"));
             Assert.NotNull(Get<RawImage>("QRCode").texture);
             Tap("Btn_QRCancel");
             Tap("Btn_ShareCancel");
@@ -104,7 +116,7 @@ namespace VELDERA.Tests
             Assert.False(NativeDevice.Recording);
             Tap("BackBtn");
             Tap("Btn_BackSubmit");
-            Assert.True(Shown("EditorCanvas/SelectInterface") && !NativeDevice.Recognising);
+            Assert.True(Shown("UI/SelectInterface") && !NativeDevice.Recognising);
         }
 
         [Fact]
@@ -130,7 +142,7 @@ namespace VELDERA.Tests
                 Tap("Btn_ArrangeAbout");
                 Tap("Exit");
                 Tap("Btn_ExitConfirm");
-                Assert.True(WaitShown("EditorCanvas/LoginInterface"));
+                Assert.True(WaitShown("UI/Login"));
                 Assert.Equal(0, Root.childCount);
             }
             finally
