@@ -25,9 +25,7 @@ namespace VELDERA.Tests
         /// <summary>Logs in and enters Hall B, whose map has no saved layout: the arrangement screen.</summary>
         void EnterArrangement(string user = "admin", string password = "admin123")
         {
-            runner.Open("PanelApp");
-            Login(user, password);
-            Assert.True(WaitShown("Canvas/SelectPanel"));
+            EnterSelect(user, password);
             runner.Execute("select Dropdown_Map 1");
             runner.Execute("click Canvas/SelectPanel/Btn_Login");
         }

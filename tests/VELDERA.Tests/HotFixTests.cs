@@ -44,9 +44,7 @@ namespace VELDERA.Tests
         [Fact]
         public void CheckHotFixDownloadsAndLoadsTheOfferedDll()
         {
-            runner.Open("PanelApp");
-            Login("admin", "admin123");
-            Assert.True(WaitShown("Canvas/SelectPanel"));
+            EnterSelect("admin", "admin123");
             MonoSingleton<HotFixManager>.Instance.CheckHotFix();
             Assert.True(WaitShown("Canvas/TipPanel_TwoBtn1"));
             runner.Execute("click Canvas/TipPanel_TwoBtn1/Btn_Confirm");

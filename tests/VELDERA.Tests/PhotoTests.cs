@@ -12,19 +12,10 @@ namespace VELDERA.Tests
     {
         const string Panel = "Canvas/PhotoPanel/";
 
-        void Enter()
-        {
-            runner.Open("PanelApp");
-            Login("user", "user123");
-            Assert.True(WaitShown("Canvas/SelectPanel"));
-            runner.Execute("click Canvas/SelectPanel/Btn_Login");
-            Assert.True(WaitShown("Canvas/PhotoPanel"));
-        }
-
         [Fact]
         public void ChosenFrameFillsTheView()
         {
-            Enter();
+            EnterPhotoPanel();
             Toggle[] toggles = Get<Transform>(Panel + "PhotoFrameSelectPanel/PhotoFramePreviewContent").GetComponentsInChildren<Toggle>();
             Assert.Equal(new[] { "PhotoFrame_H1", "PhotoFrame_V1", "PhotoFrame_H2", "PhotoFrame_V2" },
                 toggles.Skip(1).Select(t => t.transform.Find("Icon").GetComponent<Image>().overrideSprite.texture.name));
@@ -42,7 +33,7 @@ namespace VELDERA.Tests
         [Fact]
         public void PhotoSharesAsQrCodeOfTheStoredPhoto()
         {
-            Enter();
+            EnterPhotoPanel();
             runner.Execute("click photoFrame_Cancel");
             runner.Execute("click Btn_TakePhoto");
             Assert.True(WaitShown(Panel + "PhotoSharePanel"));
@@ -66,7 +57,7 @@ namespace VELDERA.Tests
         [Fact]
         public void RecordingRunsUntilOffOrTheLimitThenReturnPops()
         {
-            Enter();
+            EnterPhotoPanel();
             runner.Execute("click photoFrame_submit");
             runner.Execute("click Btn_RecordSelect");
             runner.Execute("toggle Toggle_Record on");

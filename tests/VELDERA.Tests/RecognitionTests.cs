@@ -7,15 +7,6 @@ namespace VELDERA.Tests
 {
     public class RecognitionTests : ServerPlayer
     {
-        void EnterPhotoPanel()
-        {
-            runner.Open("PanelApp");
-            Login("user", "user123");
-            Assert.True(WaitShown("Canvas/SelectPanel"));
-            runner.Execute("click Canvas/SelectPanel/Btn_Login");
-            Assert.True(WaitShown("Canvas/PhotoPanel"));
-        }
-
         [Fact]
         public void EnteringStartsRecognitionAndAPosePlacesRootOnce()
         {

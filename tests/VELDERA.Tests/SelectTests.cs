@@ -7,13 +7,6 @@ namespace VELDERA.Tests
 {
     public class SelectTests : ServerPlayer
     {
-        void Enter(string user, string password)
-        {
-            runner.Open("PanelApp");
-            Login(user, password);
-            Assert.True(WaitShown("Canvas/SelectPanel"));
-        }
-
         string TipAfterEnter()
         {
             runner.Execute("click Canvas/SelectPanel/Btn_Login");
@@ -26,7 +19,7 @@ namespace VELDERA.Tests
         [Fact]
         public void DropdownsFillAndFollowTheMarket()
         {
-            Enter("user", "user123");
+            EnterSelect("user", "user123");
             Assert.Equal(2, Get<Dropdown>("Dropdown_Market").options.Count);
             Assert.Equal("Hall A", Get<Dropdown>("Dropdown_Map").captionText.text);
             runner.Execute("select Dropdown_Market 1");
@@ -38,7 +31,7 @@ namespace VELDERA.Tests
         [Fact]
         public void UserEntersTheActivityWithItsSavedLayout()
         {
-            Enter("user", "user123");
+            EnterSelect("user", "user123");
             runner.Execute("click Canvas/SelectPanel/Btn_Login");
             Assert.True(WaitShown("Canvas/PhotoPanel"));
             Assert.Equal("20213620000201", CacheManager.Instance.mapId);
@@ -49,7 +42,7 @@ namespace VELDERA.Tests
         [Fact]
         public void UserSeesEachFailureCode()
         {
-            Enter("user", "user123");
+            EnterSelect("user", "user123");
             runner.Execute("select Dropdown_Map 1");
             Assert.Equal("编排文件下载地址为空,检查是否开启或保存!", TipAfterEnter());
             runner.Execute("select Dropdown_Market 1");
@@ -65,7 +58,7 @@ namespace VELDERA.Tests
         [Fact]
         public void AdministratorGoesToArrangementOrToTheSavedLayout()
         {
-            Enter("admin", "admin123");
+            EnterSelect("admin", "admin123");
             runner.Execute("select Dropdown_Map 1");
             runner.Execute("click Canvas/SelectPanel/Btn_Login");
             Assert.True(WaitShown("Canvas/ArrangePanel"));
@@ -85,7 +78,7 @@ namespace VELDERA.Tests
         [Fact]
         public void UserPanelShowsAboutAndExitsToLogin()
         {
-            Enter("user", "user123");
+            EnterSelect("user", "user123");
             runner.Execute("click Btn_User");
             Assert.True(Shown("Canvas/UserPanel"));
             runner.Execute("click Btn_About");
@@ -101,7 +94,7 @@ namespace VELDERA.Tests
         [Fact]
         public void ReturnAsksThenGoesBackToLogin()
         {
-            Enter("user", "user123");
+            EnterSelect("user", "user123");
             runner.Execute("click Canvas/SelectPanel/Btn_Return");
             runner.Execute("click Canvas/TipPanel_TwoBtn1/Btn_Cancle");
             Assert.True(Shown("Canvas/SelectPanel"));

@@ -35,5 +35,22 @@ namespace VELDERA.Tests
         }
 
         protected bool WaitShown(string path, float seconds = 10f) { return runner.WaitUntil(() => Shown(path), seconds); }
+
+        /// <summary>Opens the panel app and logs in up to the select screen.</summary>
+        protected void EnterSelect(string user, string password)
+        {
+            runner.Open("PanelApp");
+            Login(user, password);
+            Xunit.Assert.True(WaitShown("Canvas/SelectPanel"));
+            Xunit.Assert.True(runner.WaitUntil(() => Get<UnityEngine.UI.Dropdown>("Dropdown_Market").options.Count > 0, 10));
+        }
+
+        /// <summary>A user enters the activity whose layout is saved: the photo screen opens.</summary>
+        protected void EnterPhotoPanel()
+        {
+            EnterSelect("user", "user123");
+            runner.Execute("click Canvas/SelectPanel/Btn_Login");
+            Xunit.Assert.True(WaitShown("Canvas/PhotoPanel"));
+        }
     }
 }

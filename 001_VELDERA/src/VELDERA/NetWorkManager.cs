@@ -134,7 +134,7 @@ namespace VELDERA
                 else
                 {
                     callBack?.Invoke(false, RoleType.Administrators);
-                    UIInput.Instance.TipButton("登录失败");
+                    NoticeErrorCode?.Invoke("登录失败");
                 }
             });
         }
@@ -156,13 +156,13 @@ namespace VELDERA
                 {
                     Debug.LogErrorFormat("Login code = {0},message = {1}", message.code, message.message);
                     callBack2?.Invoke(false, RoleType.Administrators);
-                    UIInput.Instance.TipButton("登录失败");
+                    NoticeErrorCode?.Invoke("登录失败");
                 }
             }
             else
             {
                 callBack2?.Invoke(false, RoleType.Administrators);
-                UIInput.Instance.TipButton("登录失败");
+                NoticeErrorCode?.Invoke("登录失败");
             }
         }
 
@@ -193,13 +193,13 @@ namespace VELDERA
                         {
                             callBack?.Invoke(false);
                             Debug.LogErrorFormat("Logout code = {0},message = {1}", message.code, message.message);
-                            UIInput.Instance.TipButton("终端登出异常");
+                            NoticeErrorCode?.Invoke("终端登出异常");
                         }
                     }
                     return;
                 }
                 callBack?.Invoke(false);
-                UIInput.Instance.TipButton("终端登出异常");
+                NoticeErrorCode?.Invoke("终端登出异常");
             });
         }
 
@@ -236,13 +236,13 @@ namespace VELDERA
                         else
                         {
                             Debug.LogErrorFormat("GetBizAndActList code = {0},message = {1}", message.code, message.message);
-                            UIInput.Instance.TipButton("无法获取商户、活动、地图信息");
+                            NoticeErrorCode?.Invoke("无法获取商户、活动、地图信息");
                         }
                     }
                 }
                 else
                 {
-                    UIInput.Instance.TipButton("无法获取商户、活动、地图信息");
+                    NoticeErrorCode?.Invoke("无法获取商户、活动、地图信息");
                 }
             });
         }
@@ -371,13 +371,13 @@ namespace VELDERA
                         else
                         {
                             Debug.LogErrorFormat("GetDistinguishConfig code = {0},message = {1}", message.code, message.message);
-                            UIInput.Instance.TipButton("无法获取识别配置信息");
+                            NoticeErrorCode?.Invoke("无法获取识别配置信息");
                         }
                     }
                 }
                 else
                 {
-                    UIInput.Instance.TipButton("无法获取识别配置信息");
+                    NoticeErrorCode?.Invoke("无法获取识别配置信息");
                 }
             });
         }
@@ -419,13 +419,13 @@ namespace VELDERA
                         else
                         {
                             Debug.LogErrorFormat("GetResourceModelList code = {0},message = {1}", message.code, message.message);
-                            UIInput.Instance.TipButton("无法获取模型资源信息");
+                            NoticeErrorCode?.Invoke("无法获取模型资源信息");
                         }
                     }
                 }
                 else
                 {
-                    UIInput.Instance.TipButton("无法获取模型资源信息");
+                    NoticeErrorCode?.Invoke("无法获取模型资源信息");
                 }
             });
         }
@@ -467,13 +467,13 @@ namespace VELDERA
                         else
                         {
                             Debug.LogFormat("UploadStudioModel code = {0},message = {1}", message.code, message.message);
-                            UIInput.Instance.TipButton("无法上传编排模型文件");
+                            NoticeErrorCode?.Invoke("无法上传编排模型文件");
                         }
                     }
                 }
                 else
                 {
-                    UIInput.Instance.TipButton("无法上传编排模型文件");
+                    NoticeErrorCode?.Invoke("无法上传编排模型文件");
                 }
             });
         }
@@ -502,7 +502,7 @@ namespace VELDERA
                     }
                     else
                     {
-                        UIInput.Instance.TipButton("无法下载编排模型文件");
+                        NoticeErrorCode?.Invoke("无法下载编排模型文件");
                     }
                 });
             }
@@ -532,7 +532,7 @@ namespace VELDERA
                     }
                     else
                     {
-                        UIInput.Instance.TipButton("无法获取地图配置信息");
+                        NoticeErrorCode?.Invoke("无法获取地图配置信息");
                     }
                 });
             }
@@ -660,13 +660,13 @@ namespace VELDERA
                         else
                         {
                             Debug.LogErrorFormat("getTextBarragesList code = {0},message = {1}", message.code, message.message);
-                            UIInput.Instance.TipButton("无法从服务器获取弹幕信息");
+                            NoticeErrorCode?.Invoke("无法从服务器获取弹幕信息");
                         }
                     }
                 }
                 else
                 {
-                    UIInput.Instance.TipButton("无法从服务器获取弹幕信息");
+                    NoticeErrorCode?.Invoke("无法从服务器获取弹幕信息");
                 }
             });
         }

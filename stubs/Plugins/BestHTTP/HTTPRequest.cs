@@ -24,7 +24,7 @@ namespace BestHTTP
     /// One HTTP request. Send() returns at once; the reply is read on a worker thread and every callback
     /// (streamed fragments, download progress, the finished callback) is handed to the main thread with
     /// EngineLoop.Post, in that order. A null response means no reply: see State and Exception.
-    /// Any server certificate is accepted. Cookies are not managed: send them with AddHeader("Cookie", ...)
+    /// Any server certificate is accepted. Cookies are not managed: send them with SetHeader("Cookie", ...)
     /// and read "set-cookie" from the response's Headers.
     /// </summary>
     public class HTTPRequest
@@ -47,8 +47,6 @@ namespace BestHTTP
             public string FileName;
             public string MimeType;
         }
-
-        public HTTPRequest(Uri uri) : this(uri, HTTPMethods.Get, null) { }
         public HTTPRequest(Uri uri, OnRequestFinishedDelegate callback) : this(uri, HTTPMethods.Get, callback) { }
         public HTTPRequest(Uri uri, HTTPMethods methodType, OnRequestFinishedDelegate callback)
         {
@@ -78,12 +76,6 @@ namespace BestHTTP
         /// </summary>
         public Func<HTTPRequest, HTTPResponse, byte[], int, bool> OnStreamingData;
         public OnDownloadProgressDelegate OnDownloadProgress;
-
-        public void AddHeader(string name, string value)
-        {
-            if (!headers.TryGetValue(name, out List<string> values)) headers[name] = values = new List<string>();
-            values.Add(value);
-        }
 
         public void SetHeader(string name, string value) { headers[name] = new List<string> { value }; }
 

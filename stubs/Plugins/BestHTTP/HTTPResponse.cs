@@ -1,5 +1,4 @@
 // Stand-in for BestHTTP/2's HTTPResponse: status, headers (lower-case keys) and body of one reply.
-using System;
 using System.Collections.Generic;
 using System.Text;
 
@@ -32,11 +31,6 @@ namespace BestHTTP
                 if (Data == null) return null;
                 return dataAsText ?? (dataAsText = Encoding.UTF8.GetString(Data));
             }
-        }
-
-        public string GetFirstHeaderValue(string name)
-        {
-            return Headers.TryGetValue(name.ToLowerInvariant(), out List<string> values) && values.Count > 0 ? values[0] : null;
         }
     }
 }

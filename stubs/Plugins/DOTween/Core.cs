@@ -105,27 +105,6 @@ namespace DG.Tweening.Core
             if (t is Sequence s) s.KillChildren();
             tweens.Remove(t);
         }
-
-        /// <summary>Completes a tween: jumps to its end, firing its callbacks. Infinite loops cannot complete.</summary>
-        internal static void Complete(Tween t)
-        {
-            if (!t.active || t.sequenceParent != null || t.loops < 0 || t.isComplete) return;
-            t.delayComplete = true;
-            t.Goto(t.FullDuration, true);
-        }
-
-        internal static int KillByTarget(object target, bool complete)
-        {
-            int count = 0;
-            foreach (Tween t in tweens.ToArray())
-            {
-                if (!t.active || !ReferenceEquals(t.target, target)) continue;
-                if (complete) Complete(t);
-                Kill(t);
-                count++;
-            }
-            return count;
-        }
     }
 }
 

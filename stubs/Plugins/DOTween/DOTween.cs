@@ -1,4 +1,4 @@
-// Stand-in for DOTween's entry points and enums: DOTween.To, DOTween.Sequence, DOTween.Kill, Ease and LoopType.
+// Stand-in for DOTween's entry points and enums: DOTween.To, DOTween.Sequence, Ease and LoopType.
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Core;
 using DG.Tweening.Plugins.Options;
@@ -61,12 +61,6 @@ namespace DG.Tweening
             Sequence s = new Sequence();
             TweenManager.Add(s);
             return s;
-        }
-
-        /// <summary>Kills every playing tween whose target is targetOrId, completing it first if asked; returns how many.</summary>
-        public static int Kill(object targetOrId, bool complete = false)
-        {
-            return TweenManager.KillByTarget(targetOrId, complete);
         }
     }
 }

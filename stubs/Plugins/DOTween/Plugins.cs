@@ -1,4 +1,4 @@
-// Stand-in for DOTween's plugins: how a float, a vector, a rotation, a string or a spiral is computed at a time of the tween.
+// Stand-in for DOTween's plugins: how a float, a vector, a string or a spiral is computed at a time of the tween.
 using System;
 using System.Text;
 using DG.Tweening.Core;
@@ -49,7 +49,6 @@ namespace DG.Tweening.Plugins.Core
         internal static readonly FloatPlugin Float = new FloatPlugin();
         internal static readonly Vector2Plugin Vector2 = new Vector2Plugin();
         internal static readonly Vector3Plugin Vector3 = new Vector3Plugin();
-        internal static readonly QuaternionPlugin Quaternion = new QuaternionPlugin();
         internal static readonly StringPlugin String = new StringPlugin();
     }
 }
@@ -92,32 +91,6 @@ namespace DG.Tweening.Plugins
         {
             float eased = EaseManager.Evaluate(t, elapsed, duration);
             setter(startValue + changeValue * (t.IncrementalLoops + eased));
-        }
-    }
-
-    /// <summary>Rotates to end Euler angles by the shortest way round on each axis.</summary>
-    public class QuaternionPlugin : ABSTweenPlugin<Quaternion, Vector3, NoOptions>
-    {
-        public override Vector3 ConvertToStartValue(TweenerCore<Quaternion, Vector3, NoOptions> t, Quaternion value) { return value.eulerAngles; }
-
-        public override void SetChangeValue(TweenerCore<Quaternion, Vector3, NoOptions> t)
-        {
-            Vector3 change = t.endValue - t.startValue;
-            t.changeValue = new Vector3(Shortest(change.x), Shortest(change.y), Shortest(change.z));
-        }
-
-        static float Shortest(float angle)
-        {
-            angle %= 360f;
-            if (angle > 180f) angle -= 360f;
-            else if (angle < -180f) angle += 360f;
-            return angle;
-        }
-
-        public override void EvaluateAndApply(NoOptions options, Tween t, DOGetter<Quaternion> getter, DOSetter<Quaternion> setter, float elapsed, Vector3 startValue, Vector3 changeValue, float duration)
-        {
-            float eased = EaseManager.Evaluate(t, elapsed, duration);
-            setter(Quaternion.Euler(startValue + changeValue * (t.IncrementalLoops + eased)));
         }
     }
 

@@ -8,7 +8,7 @@ namespace DG.Tweening
 {
     public abstract class Tween
     {
-        /// <summary>What the tween animates (a Transform, a Text...), used by Kill(target) and to stop when it is destroyed.</summary>
+        /// <summary>What the tween animates (a Transform, a Text...), used to stop when it is destroyed.</summary>
         public object target;
         public TweenCallback onUpdate;
         public TweenCallback onComplete;
@@ -145,20 +145,6 @@ namespace DG.Tweening
                 UnityEngine.Debug.LogException(ex);
             }
         }
-
-        /// <summary>Back to the start, with or without the delay, values applied at time 0.</summary>
-        internal void Rewind(bool includeDelay)
-        {
-            if (startupDone && duration > 0f) Goto(0f, false);
-            isComplete = false;
-            completedLoops = 0;
-            fullPosition = 0f;
-            if (includeDelay)
-            {
-                elapsedDelay = 0f;
-                delayComplete = delay <= 0f;
-            }
-        }
     }
 
     public abstract class Tweener : Tween
@@ -205,7 +191,6 @@ namespace DG.Tweening
         }
 
         internal void Append(Tween t) { Insert(duration, t); }
-        internal void Join(Tween t) { Insert(lastInsertTime, t); }
         internal void AppendInterval(float interval) { duration += interval; }
 
         internal void KillChildren()

@@ -14,13 +14,9 @@ namespace ILRuntime.CLR.TypeSystem
 {
     public interface IType
     {
-        string FullName { get; }
-        string Name { get; }
         Type ReflectionType { get; }
         /// <summary>The method declared on this type with that name and parameter count, private ones included, else on its bases.</summary>
         IMethod GetMethod(string name, int paramCount, bool declaredOnly = false);
-        /// <summary>The override of the method that this type (or a hot-fix base) declares, else the method itself.</summary>
-        IMethod GetVirtualMethod(IMethod method);
     }
 
     static class MethodLookup
@@ -52,7 +48,6 @@ namespace ILRuntime.CLR.TypeSystem
 
         internal Type TypeForCLR { get; private set; }
         public string FullName { get { return TypeForCLR.FullName.Replace('+', '/'); } }
-        public string Name { get { return TypeForCLR.Name; } }
 
         /// <summary>
         /// A view of the type whose fields accept the ILTypeInstance in place of the object, as ILRuntime's does:
@@ -103,7 +98,6 @@ namespace ILRuntime.CLR.TypeSystem
 
         internal Type TypeForCLR { get; private set; }
         public string FullName { get { return TypeForCLR.FullName; } }
-        public string Name { get { return TypeForCLR.Name; } }
         public Type ReflectionType { get { return TypeForCLR; } }
 
         public IMethod GetMethod(string name, int paramCount, bool declaredOnly = false)
@@ -111,8 +105,6 @@ namespace ILRuntime.CLR.TypeSystem
             MethodInfo m = MethodLookup.Find(TypeForCLR, name, paramCount, declaredOnly);
             return m == null ? null : new CLRMethod(m);
         }
-
-        public IMethod GetVirtualMethod(IMethod method) { return method; }
 
         public override string ToString() { return FullName; }
     }
@@ -123,7 +115,6 @@ namespace ILRuntime.CLR.Method
     public interface IMethod
     {
         string Name { get; }
-        int ParameterCount { get; }
         MethodInfo ReflectionMethodInfo { get; }
     }
 
@@ -134,7 +125,6 @@ namespace ILRuntime.CLR.Method
 
         public MethodInfo ReflectionMethodInfo { get; private set; }
         public string Name { get { return ReflectionMethodInfo.Name; } }
-        public int ParameterCount { get { return ReflectionMethodInfo.GetParameters().Length; } }
         public override string ToString() { return ReflectionMethodInfo.DeclaringType.FullName + "." + Name; }
     }
 
@@ -145,7 +135,6 @@ namespace ILRuntime.CLR.Method
 
         public MethodInfo ReflectionMethodInfo { get; private set; }
         public string Name { get { return ReflectionMethodInfo.Name; } }
-        public int ParameterCount { get { return ReflectionMethodInfo.GetParameters().Length; } }
         public override string ToString() { return ReflectionMethodInfo.DeclaringType.FullName + "." + Name; }
     }
 }

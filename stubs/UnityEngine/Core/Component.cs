@@ -18,20 +18,13 @@ namespace UnityEngine
 
         public bool CompareTag(string t) { return owner.CompareTag(t); }
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return owner.GetComponent(type); }
-        public Component GetComponent(string type) { return owner.GetComponent(type); }
         public bool TryGetComponent<T>(out T component) { return owner.TryGetComponent(out component); }
         public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return owner.GetComponentInChildren<T>(includeInactive); }
-        public Component GetComponentInChildren(Type type) { return owner.GetComponentInChildren(type); }
         public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
         public void SendMessage(string methodName) { owner.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
-        public void BroadcastMessage(string methodName, object value = null) { owner.BroadcastMessage(methodName, value); }
 
         internal override void DestroyNow()
         {
@@ -100,13 +93,11 @@ namespace UnityEngine
         internal virtual void OnUpdate() { }
         internal virtual void OnLateUpdate() { }
         internal virtual void OnGUICall() { }
-        internal virtual void OnFocus(bool focus) { }
     }
 
     public class MonoBehaviour : Behaviour
     {
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
-        public bool useGUILayout { get; set; } = true;
 
         internal override void OnAwake() { Messages.Call(this, "Awake"); }
         internal override void OnEnabled() { Messages.Call(this, "OnEnable"); }
@@ -120,8 +111,6 @@ namespace UnityEngine
         internal override void OnUpdate() { Messages.Call(this, "Update"); }
         internal override void OnLateUpdate() { Messages.Call(this, "LateUpdate"); }
         internal override void OnGUICall() { Messages.Call(this, "OnGUI"); }
-        internal override void OnFocus(bool focus) { Messages.Call(this, "OnApplicationFocus", focus); }
-        internal bool HasMessage(string name) { return Messages.Find(GetType(), name) != null; }
 
         public static void print(object message) { Debug.Log(message); }
 
@@ -138,21 +127,10 @@ namespace UnityEngine
             c.Step();
             return c;
         }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            var m = Messages.Find(GetType(), methodName);
-            object[] args = m.GetParameters().Length == 0 ? null : new[] { value };
-            return StartCoroutine((IEnumerator)m.Invoke(this, args));
-        }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
         public void StopCoroutine(IEnumerator routine)
         {
             foreach (Coroutine c in coroutines.ToArray()) if (c.root == routine) c.Stop();
-        }
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine c in coroutines.ToArray()) if (c.root != null && c.root.GetType().Name.Contains("<" + methodName + ">")) c.Stop();
         }
         public void StopAllCoroutines()
         {
@@ -178,13 +156,10 @@ namespace UnityEngine
             invokes.Add(entry);
         }
         public void CancelInvoke() { CancelWhere(i => true); }
-        public void CancelInvoke(string methodName) { CancelWhere(i => i.name == methodName); }
         void CancelWhere(Predicate<Invocation> match)
         {
             foreach (Invocation i in invokes) if (match(i)) i.timer.cancelled = true;
             invokes.RemoveAll(match);
         }
-        public bool IsInvoking(string methodName) { return invokes.Exists(i => i.name == methodName); }
-        public bool IsInvoking() { return invokes.Count > 0; }
     }
 }

@@ -16,14 +16,7 @@ namespace UnityEngine
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly DateTime until;
-        public WaitForSecondsRealtime(float time) { until = DateTime.UtcNow.AddSeconds(time); }
-        public override bool keepWaiting { get { return DateTime.UtcNow < until; } }
-    }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -32,25 +25,10 @@ namespace UnityEngine
         public bool MoveNext() { return keepWaiting; }
         public virtual void Reset() { }
     }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
 
     public class AsyncOperation : YieldInstruction
     {
         public virtual bool isDone { get; internal set; }
-        public virtual float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         internal void Complete()
         {
@@ -234,14 +212,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        /// <summary>Tells the scripts that the application gained or lost focus.</summary>
-        public static void Focus(bool focus)
-        {
-            foreach (Behaviour b in behaviours.ToList()) if (b.isActiveAndEnabled) b.OnFocus(focus);
-        }
-
-        public static float RealTimeSinceStartup { get { return (float)(DateTime.UtcNow - startTime).TotalSeconds; } }
     }
 
     public static class Time
@@ -250,10 +220,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get { return deltaTime; } }
         public static float time { get; private set; }
         public static float unscaledTime { get { return time; } }
-        public static float realtimeSinceStartup { get { return EngineLoop.RealTimeSinceStartup; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeScale { get; set; } = 1f;
-        public static float timeSinceLevelLoad { get { return time; } }
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)

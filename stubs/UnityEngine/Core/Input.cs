@@ -1,6 +1,5 @@
 // Stand-in for Unity's Input: the Player's pointer (a finger or a mouse button), keys and the axes they move, and the device's GPS.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -29,10 +28,7 @@ namespace UnityEngine
         static Vector2 mouseDelta;
 
         public static Vector3 mousePosition { get; set; }
-        public static bool multiTouchEnabled { get; set; } = true;
         public static LocationService location { get; } = new LocationService();
-        public static Compass compass { get; } = new Compass();
-        public static Gyroscope gyro { get; } = new Gyroscope();
 
         public static int touchCount { get { return touchList.Count; } }
         public static Touch[] touches { get { return touchList.ToArray(); } }
@@ -72,7 +68,6 @@ namespace UnityEngine
             if (phase == TouchPhase.Ended) { mouseUp = true; mouseHeld = false; }
         }
         public static void PressKey(KeyCode key) { down.Add(key); up.Add(key); }
-        public static void SetAxis(string axis, float value) { axes[axis] = value; }
 
         internal static void EndFrame()
         {
@@ -95,9 +90,6 @@ namespace UnityEngine
     {
         public float latitude { get; set; }
         public float longitude { get; set; }
-        public float altitude { get; set; }
-        public float horizontalAccuracy { get; set; }
-        public double timestamp { get; set; }
     }
 
     /// <summary>The device's GPS: the Player sets whether it is enabled and where it is.</summary>
@@ -110,7 +102,4 @@ namespace UnityEngine
         public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters) { Start(); }
         public void Stop() { status = LocationServiceStatus.Stopped; }
     }
-
-    public class Compass { public bool enabled { get; set; } public float trueHeading { get; set; } public float magneticHeading { get; set; } }
-    public class Gyroscope { public bool enabled { get; set; } public Quaternion attitude { get; set; } = Quaternion.identity; }
 }

@@ -38,7 +38,6 @@ namespace UnityEngine
         }
 
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
 
         public static Object Load(string path, Type type)
         {
@@ -88,8 +87,6 @@ namespace UnityEngine
             placeholder.name = Path.GetFileName(path);
             return placeholder;
         }
-
-        public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
         public static Object[] LoadAll(string path, Type type)
         {
             List<Object> list = new List<Object>();
@@ -106,17 +103,6 @@ namespace UnityEngine
             }
             return list.ToArray();
         }
-
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            ResourceRequest r = new ResourceRequest { asset = Load(path, type) };
-            r.Complete();
-            return r;
-        }
-
-        public static void UnloadUnusedAssets() { }
-        public static void UnloadAsset(Object asset) { }
     }
 
     /// <summary>

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace UnityEngine
 {
     [Serializable]
-    public struct Matrix4x4 : IEquatable<Matrix4x4>, IFormattable
+    public struct Matrix4x4
     {
         // Field order is Unity's: column by column, mRC = row R, column C.
         public float m00;
@@ -125,13 +125,7 @@ namespace UnityEngine
         [JsonIgnore]
         public Matrix4x4 inverse => Inverse(this);
 
-        [JsonIgnore]
-        public Matrix4x4 transpose => Transpose(this);
-
-        [JsonIgnore]
-        public float determinant => Determinant(this);
-
-        // The rotation part with scale divided out; a mirrored matrix gets its X axis flipped, matching lossyScale.
+        // The rotation part with scale divided out; a mirrored matrix gets its X axis flipped.
         [JsonIgnore]
         public Quaternion rotation
         {
@@ -164,23 +158,6 @@ namespace UnityEngine
             }
         }
 
-        // Lengths of the X, Y and Z axis columns; X is negative when the matrix mirrors.
-        [JsonIgnore]
-        public Vector3 lossyScale
-        {
-            get
-            {
-                float sx = new Vector3(m00, m10, m20).magnitude;
-                float sy = new Vector3(m01, m11, m21).magnitude;
-                float sz = new Vector3(m02, m12, m22).magnitude;
-                if (Determinant3x3() < 0.0)
-                {
-                    sx = -sx;
-                }
-                return new Vector3(sx, sy, sz);
-            }
-        }
-
         private double Determinant3x3()
         {
             return (double)m00 * ((double)m11 * m22 - (double)m12 * m21)
@@ -201,49 +178,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector4 GetRow(int index)
-        {
-            switch (index)
-            {
-                case 0: return new Vector4(m00, m01, m02, m03);
-                case 1: return new Vector4(m10, m11, m12, m13);
-                case 2: return new Vector4(m20, m21, m22, m23);
-                case 3: return new Vector4(m30, m31, m32, m33);
-                default:
-                    throw new IndexOutOfRangeException("Invalid row index!");
-            }
-        }
-
-        public void SetColumn(int index, Vector4 column)
-        {
-            this[0, index] = column.x;
-            this[1, index] = column.y;
-            this[2, index] = column.z;
-            this[3, index] = column.w;
-        }
-
-        public void SetRow(int index, Vector4 row)
-        {
-            this[index, 0] = row.x;
-            this[index, 1] = row.y;
-            this[index, 2] = row.z;
-            this[index, 3] = row.w;
-        }
-
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            Vector3 res;
-            res.x = m00 * point.x + m01 * point.y + m02 * point.z + m03;
-            res.y = m10 * point.x + m11 * point.y + m12 * point.z + m13;
-            res.z = m20 * point.x + m21 * point.y + m22 * point.z + m23;
-            float w = m30 * point.x + m31 * point.y + m32 * point.z + m33;
-            w = 1f / w;
-            res.x *= w;
-            res.y *= w;
-            res.z *= w;
-            return res;
-        }
-
         public Vector3 MultiplyPoint3x4(Vector3 point)
         {
             Vector3 res;
@@ -251,36 +185,6 @@ namespace UnityEngine
             res.y = m10 * point.x + m11 * point.y + m12 * point.z + m13;
             res.z = m20 * point.x + m21 * point.y + m22 * point.z + m23;
             return res;
-        }
-
-        public Vector3 MultiplyVector(Vector3 vector)
-        {
-            Vector3 res;
-            res.x = m00 * vector.x + m01 * vector.y + m02 * vector.z;
-            res.y = m10 * vector.x + m11 * vector.y + m12 * vector.z;
-            res.z = m20 * vector.x + m21 * vector.y + m22 * vector.z;
-            return res;
-        }
-
-        public bool ValidTRS()
-        {
-            for (int i = 0; i < 16; i++)
-            {
-                if (float.IsNaN(this[i]) || float.IsInfinity(this[i]))
-                {
-                    return false;
-                }
-            }
-            if (m30 != 0f || m31 != 0f || m32 != 0f || m33 != 1f)
-            {
-                return false;
-            }
-            return Math.Abs(Determinant3x3()) > 1e-15;
-        }
-
-        public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
-        {
-            this = TRS(pos, q, s);
         }
 
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
@@ -314,15 +218,6 @@ namespace UnityEngine
             m.m13 = pos.y;
             m.m23 = pos.z;
             m.m33 = 1f;
-            return m;
-        }
-
-        public static Matrix4x4 Translate(Vector3 vector)
-        {
-            Matrix4x4 m = identity;
-            m.m03 = vector.x;
-            m.m13 = vector.y;
-            m.m23 = vector.z;
             return m;
         }
 
@@ -368,18 +263,6 @@ namespace UnityEngine
             m.m13 = (float)(-((double)top + bottom) / dy);
             m.m23 = (float)(-((double)zFar + zNear) / dz);
             return m;
-        }
-
-        public static Matrix4x4 Transpose(Matrix4x4 m)
-        {
-            return new Matrix4x4(m.GetRow(0), m.GetRow(1), m.GetRow(2), m.GetRow(3));
-        }
-
-        public static float Determinant(Matrix4x4 m)
-        {
-            double[] a = m.ToDoubles();
-            double[] inv = new double[16];
-            return (float)Cofactors(a, inv);
         }
 
         // A singular matrix gives Matrix4x4.zero.
@@ -468,30 +351,12 @@ namespace UnityEngine
             return res;
         }
 
-        public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs)
-        {
-            return lhs.GetColumn(0) == rhs.GetColumn(0)
-                && lhs.GetColumn(1) == rhs.GetColumn(1)
-                && lhs.GetColumn(2) == rhs.GetColumn(2)
-                && lhs.GetColumn(3) == rhs.GetColumn(3);
-        }
-
-        public static bool operator !=(Matrix4x4 lhs, Matrix4x4 rhs)
-        {
-            return !(lhs == rhs);
-        }
-
         public override bool Equals(object other)
         {
-            return other is Matrix4x4 m && Equals(m);
-        }
-
-        public bool Equals(Matrix4x4 other)
-        {
-            return GetColumn(0).Equals(other.GetColumn(0))
-                && GetColumn(1).Equals(other.GetColumn(1))
-                && GetColumn(2).Equals(other.GetColumn(2))
-                && GetColumn(3).Equals(other.GetColumn(3));
+            return other is Matrix4x4 m && GetColumn(0).Equals(m.GetColumn(0))
+                && GetColumn(1).Equals(m.GetColumn(1))
+                && GetColumn(2).Equals(m.GetColumn(2))
+                && GetColumn(3).Equals(m.GetColumn(3));
         }
 
         public override int GetHashCode()
@@ -499,23 +364,9 @@ namespace UnityEngine
             return GetColumn(0).GetHashCode() ^ (GetColumn(1).GetHashCode() << 2) ^ (GetColumn(2).GetHashCode() >> 2) ^ (GetColumn(3).GetHashCode() >> 1);
         }
 
+        // Unity's layout: one row per line, values separated by tabs.
         public override string ToString()
         {
-            return ToString(null, null);
-        }
-
-        public string ToString(string format)
-        {
-            return ToString(format, null);
-        }
-
-        // Unity's layout: one row per line, values separated by tabs.
-        public string ToString(string format, IFormatProvider formatProvider)
-        {
-            if (string.IsNullOrEmpty(format))
-            {
-                format = "F5";
-            }
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             for (int row = 0; row < 4; row++)
             {
@@ -525,7 +376,7 @@ namespace UnityEngine
                     {
                         sb.Append('\t');
                     }
-                    sb.Append(MathFormat.Float(this[row, col], format, formatProvider));
+                    sb.Append(MathFormat.Float(this[row, col], "F5"));
                 }
                 sb.Append('\n');
             }

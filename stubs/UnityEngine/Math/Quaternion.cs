@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace UnityEngine
 {
     [Serializable]
-    public struct Quaternion : IEquatable<Quaternion>, IFormattable
+    public struct Quaternion
     {
         public const float kEpsilon = 0.000001f;
 
@@ -26,46 +26,6 @@ namespace UnityEngine
 
         public static Quaternion identity => identityQuaternion;
 
-        public float this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
-                    case 0:
-                        return x;
-                    case 1:
-                        return y;
-                    case 2:
-                        return z;
-                    case 3:
-                        return w;
-                    default:
-                        throw new IndexOutOfRangeException("Invalid Quaternion index!");
-                }
-            }
-            set
-            {
-                switch (index)
-                {
-                    case 0:
-                        x = value;
-                        break;
-                    case 1:
-                        y = value;
-                        break;
-                    case 2:
-                        z = value;
-                        break;
-                    case 3:
-                        w = value;
-                        break;
-                    default:
-                        throw new IndexOutOfRangeException("Invalid Quaternion index!");
-                }
-            }
-        }
-
         // Degrees, each in [0, 360) (Unity leaves tiny negatives, above -0.0057, as they are).
         [JsonIgnore]
         public Vector3 eulerAngles
@@ -78,32 +38,6 @@ namespace UnityEngine
             {
                 this = Euler(value);
             }
-        }
-
-        [JsonIgnore]
-        public Quaternion normalized => Normalize(this);
-
-        public void Set(float newX, float newY, float newZ, float newW)
-        {
-            x = newX;
-            y = newY;
-            z = newZ;
-            w = newW;
-        }
-
-        public void Normalize()
-        {
-            this = Normalize(this);
-        }
-
-        public static Quaternion Normalize(Quaternion q)
-        {
-            float mag = (float)Math.Sqrt(Dot(q, q));
-            if (mag < Mathf.Epsilon)
-            {
-                return identity;
-            }
-            return new Quaternion(q.x / mag, q.y / mag, q.z / mag, q.w / mag);
         }
 
         public static float Dot(Quaternion a, Quaternion b)
@@ -264,62 +198,6 @@ namespace UnityEngine
             double yy = zz * xx - zx * xz;
             double yz = zx * xy - zy * xx;
             return FromRotationMatrix(xx, yx, zx, xy, yy, zy, xz, yz, zz);
-        }
-
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            return SlerpUnclamped(a, b, Mathf.Clamp01(t));
-        }
-
-        public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            double ax = a.x;
-            double ay = a.y;
-            double az = a.z;
-            double aw = a.w;
-            double bx = b.x;
-            double by = b.y;
-            double bz = b.z;
-            double bw = b.w;
-            double dot = ax * bx + ay * by + az * bz + aw * bw;
-            if (dot < 0.0)
-            {
-                dot = -dot;
-                bx = -bx;
-                by = -by;
-                bz = -bz;
-                bw = -bw;
-            }
-            double wa;
-            double wb;
-            if (dot > 0.9999)
-            {
-                wa = 1.0 - t;
-                wb = t;
-            }
-            else
-            {
-                double theta = Math.Acos(dot);
-                double sinTheta = Math.Sin(theta);
-                wa = Math.Sin((1.0 - t) * theta) / sinTheta;
-                wb = Math.Sin(t * theta) / sinTheta;
-            }
-            return NormalizeDouble(wa * ax + wb * bx, wa * ay + wb * by, wa * az + wb * bz, wa * aw + wb * bw);
-        }
-
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-        {
-            return LerpUnclamped(a, b, Mathf.Clamp01(t));
-        }
-
-        public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            double s = Dot(a, b) < 0f ? -1.0 : 1.0;
-            return NormalizeDouble(
-                a.x + (s * b.x - a.x) * t,
-                a.y + (s * b.y - a.y) * t,
-                a.z + (s * b.z - a.z) * t,
-                a.w + (s * b.w - a.w) * t);
         }
 
         public static Quaternion operator *(Quaternion lhs, Quaternion rhs)
@@ -485,12 +363,7 @@ namespace UnityEngine
 
         public override bool Equals(object other)
         {
-            return other is Quaternion q && Equals(q);
-        }
-
-        public bool Equals(Quaternion other)
-        {
-            return x == other.x && y == other.y && z == other.z && w == other.w;
+            return other is Quaternion q && x == q.x && y == q.y && z == q.z && w == q.w;
         }
 
         public override int GetHashCode()
@@ -500,22 +373,7 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            return ToString(null, null);
-        }
-
-        public string ToString(string format)
-        {
-            return ToString(format, null);
-        }
-
-        public string ToString(string format, IFormatProvider formatProvider)
-        {
-            if (string.IsNullOrEmpty(format))
-            {
-                format = "F5";
-            }
-            return "(" + MathFormat.Float(x, format, formatProvider) + ", " + MathFormat.Float(y, format, formatProvider)
-                + ", " + MathFormat.Float(z, format, formatProvider) + ", " + MathFormat.Float(w, format, formatProvider) + ")";
+            return MathFormat.Tuple("F5", x, y, z, w);
         }
     }
 }

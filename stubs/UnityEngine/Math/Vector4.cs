@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace UnityEngine
 {
     [Serializable]
-    public struct Vector4 : IEquatable<Vector4>, IFormattable
+    public struct Vector4
     {
         public const float kEpsilon = 0.00001f;
 
@@ -13,9 +13,6 @@ namespace UnityEngine
         public float y;
         public float z;
         public float w;
-
-        private static readonly Vector4 zeroVector = new Vector4(0f, 0f, 0f, 0f);
-        private static readonly Vector4 oneVector = new Vector4(1f, 1f, 1f, 1f);
 
         public Vector4(float x, float y, float z, float w)
         {
@@ -25,96 +22,8 @@ namespace UnityEngine
             this.w = w;
         }
 
-        public Vector4(float x, float y, float z)
-        {
-            this.x = x;
-            this.y = y;
-            this.z = z;
-            w = 0f;
-        }
-
-        public Vector4(float x, float y)
-        {
-            this.x = x;
-            this.y = y;
-            z = 0f;
-            w = 0f;
-        }
-
-        public static Vector4 zero => zeroVector;
-        public static Vector4 one => oneVector;
-
-        public float this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
-                    case 0:
-                        return x;
-                    case 1:
-                        return y;
-                    case 2:
-                        return z;
-                    case 3:
-                        return w;
-                    default:
-                        throw new IndexOutOfRangeException("Invalid Vector4 index!");
-                }
-            }
-            set
-            {
-                switch (index)
-                {
-                    case 0:
-                        x = value;
-                        break;
-                    case 1:
-                        y = value;
-                        break;
-                    case 2:
-                        z = value;
-                        break;
-                    case 3:
-                        w = value;
-                        break;
-                    default:
-                        throw new IndexOutOfRangeException("Invalid Vector4 index!");
-                }
-            }
-        }
-
-        [JsonIgnore]
-        public Vector4 normalized => Normalize(this);
-
         [JsonIgnore]
         public float magnitude => (float)Math.Sqrt(Dot(this, this));
-
-        [JsonIgnore]
-        public float sqrMagnitude => Dot(this, this);
-
-        public void Set(float newX, float newY, float newZ, float newW)
-        {
-            x = newX;
-            y = newY;
-            z = newZ;
-            w = newW;
-        }
-
-        public void Normalize()
-        {
-            this = Normalize(this);
-        }
-
-        public static Vector4 Normalize(Vector4 a)
-        {
-            float mag = Magnitude(a);
-            if (mag > kEpsilon)
-            {
-                return a / mag;
-            }
-            return zero;
-        }
 
         public void Scale(Vector4 scale)
         {
@@ -127,16 +36,6 @@ namespace UnityEngine
         public static Vector4 Scale(Vector4 a, Vector4 b)
         {
             return new Vector4(a.x * b.x, a.y * b.y, a.z * b.z, a.w * b.w);
-        }
-
-        public static Vector4 Lerp(Vector4 a, Vector4 b, float t)
-        {
-            return LerpUnclamped(a, b, Mathf.Clamp01(t));
-        }
-
-        public static Vector4 LerpUnclamped(Vector4 a, Vector4 b, float t)
-        {
-            return new Vector4(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t);
         }
 
         public static float Dot(Vector4 a, Vector4 b)
@@ -154,49 +53,9 @@ namespace UnityEngine
             return (float)Math.Sqrt(Dot(a, a));
         }
 
-        public static float SqrMagnitude(Vector4 a)
-        {
-            return Dot(a, a);
-        }
-
-        public static Vector4 Min(Vector4 lhs, Vector4 rhs)
-        {
-            return new Vector4(Mathf.Min(lhs.x, rhs.x), Mathf.Min(lhs.y, rhs.y), Mathf.Min(lhs.z, rhs.z), Mathf.Min(lhs.w, rhs.w));
-        }
-
-        public static Vector4 Max(Vector4 lhs, Vector4 rhs)
-        {
-            return new Vector4(Mathf.Max(lhs.x, rhs.x), Mathf.Max(lhs.y, rhs.y), Mathf.Max(lhs.z, rhs.z), Mathf.Max(lhs.w, rhs.w));
-        }
-
-        public static Vector4 operator +(Vector4 a, Vector4 b)
-        {
-            return new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w);
-        }
-
         public static Vector4 operator -(Vector4 a, Vector4 b)
         {
             return new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
-        }
-
-        public static Vector4 operator -(Vector4 a)
-        {
-            return new Vector4(-a.x, -a.y, -a.z, -a.w);
-        }
-
-        public static Vector4 operator *(Vector4 a, float d)
-        {
-            return new Vector4(a.x * d, a.y * d, a.z * d, a.w * d);
-        }
-
-        public static Vector4 operator *(float d, Vector4 a)
-        {
-            return new Vector4(a.x * d, a.y * d, a.z * d, a.w * d);
-        }
-
-        public static Vector4 operator /(Vector4 a, float d)
-        {
-            return new Vector4(a.x / d, a.y / d, a.z / d, a.w / d);
         }
 
         public static bool operator ==(Vector4 lhs, Vector4 rhs)
@@ -223,24 +82,9 @@ namespace UnityEngine
             return new Vector3(v.x, v.y, v.z);
         }
 
-        public static implicit operator Vector4(Vector2 v)
-        {
-            return new Vector4(v.x, v.y, 0f, 0f);
-        }
-
-        public static implicit operator Vector2(Vector4 v)
-        {
-            return new Vector2(v.x, v.y);
-        }
-
         public override bool Equals(object other)
         {
-            return other is Vector4 v && Equals(v);
-        }
-
-        public bool Equals(Vector4 other)
-        {
-            return x == other.x && y == other.y && z == other.z && w == other.w;
+            return other is Vector4 v && x == v.x && y == v.y && z == v.z && w == v.w;
         }
 
         public override int GetHashCode()
@@ -250,22 +94,7 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            return ToString(null, null);
-        }
-
-        public string ToString(string format)
-        {
-            return ToString(format, null);
-        }
-
-        public string ToString(string format, IFormatProvider formatProvider)
-        {
-            if (string.IsNullOrEmpty(format))
-            {
-                format = "F2";
-            }
-            return "(" + MathFormat.Float(x, format, formatProvider) + ", " + MathFormat.Float(y, format, formatProvider)
-                + ", " + MathFormat.Float(z, format, formatProvider) + ", " + MathFormat.Float(w, format, formatProvider) + ")";
+            return MathFormat.Tuple("F2", x, y, z, w);
         }
     }
 }

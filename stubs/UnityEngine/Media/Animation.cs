@@ -15,8 +15,6 @@ namespace UnityEngine
         public WrapMode wrapMode { get; set; }
     }
 
-    public class RuntimeAnimatorController : Object { }
-
     /// <summary>An Animation Event: the clip sends functionName to its object when its time reaches time (seconds).</summary>
     [Serializable]
     public sealed class AnimationEvent
@@ -30,50 +28,25 @@ namespace UnityEngine
 
     public struct Keyframe
     {
-        public Keyframe(float time, float value)
-        {
-            this.time = time;
-            this.value = value;
-        }
         public float time { get; set; }
-        public float value { get; set; }
     }
 
     [Serializable]
     public class AnimationCurve
     {
-        [SerializeField] Keyframe[] m_Curve;
-
-        public AnimationCurve(params Keyframe[] keys) { m_Curve = keys.OrderBy(k => k.time).ToArray(); }
-
-        public Keyframe[] keys { get { return (Keyframe[])m_Curve.Clone(); } set { m_Curve = value.OrderBy(k => k.time).ToArray(); } }
     }
 
     public struct AnimatorStateInfo
     {
-        internal string stateName;
         internal int layer;
-
-        /// <summary>True for the state's name, or its name under the layer ("Base Layer.Name").</summary>
-        public bool IsName(string name)
-        {
-            if (name == null || stateName == null) return false;
-            return name == stateName || name == Animator.LayerName(layer) + "." + stateName;
-        }
-        public float normalizedTime { get; internal set; }
-        public float length { get; internal set; }
-        public float speed { get; internal set; }
-        public bool loop { get; internal set; }
     }
 
     public struct AnimatorClipInfo
     {
-        public AnimationClip clip { get; internal set; }
-        public float weight { get; internal set; }
     }
 
     /// <summary>
-    /// An animator without a state machine: Play and CrossFade set the current state, whose normalized time grows by
+    /// An animator without a state machine: Play sets the current state, whose normalized time grows by
     /// deltaTime * speed over a state length of one second; parameters are kept as set.
     /// </summary>
     public class Animator : Behaviour
@@ -82,7 +55,6 @@ namespace UnityEngine
         [SerializeField] string m_DefaultState = "";
         [SerializeField] string m_CurrentState;
         [SerializeField] float m_Speed = 1f;
-        [SerializeField] RuntimeAnimatorController m_Controller;
         /// <summary>The Animation Events of the playing clip, which loops: each is sent every time the state's time passes its own.</summary>
         [SerializeField] AnimationEvent[] m_Events = new AnimationEvent[0];
         float normalizedTime;
@@ -92,15 +64,12 @@ namespace UnityEngine
 
         const float StateLength = 1f;
 
-        internal static string LayerName(int layer) { return layer <= 0 ? "Base Layer" : "Layer " + layer; }
-
         /// <summary>The current state's name on the base layer, for the Player and tests.</summary>
         public string CurrentState { get { return m_CurrentState ?? m_DefaultState; } }
         /// <summary>The bool parameters (and triggers) that are set, for the Player's dump.</summary>
         internal IEnumerable<string> TrueBools { get { return parameters.Where(p => p.Value is bool b && b).Select(p => p.Key); } }
 
         public float speed { get { return m_Speed; } set { m_Speed = value; } }
-        public RuntimeAnimatorController runtimeAnimatorController { get { return m_Controller; } set { m_Controller = value; } }
 
         public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
         public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
@@ -109,12 +78,6 @@ namespace UnityEngine
             int l = Math.Max(0, layer);
             string previous = StateOf(l);
             SetState(l, stateName, float.IsNegativeInfinity(normalizedTime) ? (previous == stateName ? TimeOf(l) : 0f) : normalizedTime);
-        }
-        public void CrossFade(string stateName, float normalizedTransitionDuration) { CrossFade(stateName, normalizedTransitionDuration, -1, float.NegativeInfinity); }
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) { CrossFade(stateName, normalizedTransitionDuration, layer, float.NegativeInfinity); }
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset)
-        {
-            SetState(Math.Max(0, layer), stateName, float.IsNegativeInfinity(normalizedTimeOffset) ? 0f : normalizedTimeOffset);
         }
 
         string StateOf(int layer) { return layer == 0 ? CurrentState : layerStates.TryGetValue(layer, out string s) ? s : ""; }
@@ -125,21 +88,11 @@ namespace UnityEngine
             else { layerStates[layer] = state; layerTimes[layer] = time; }
         }
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            return new AnimatorStateInfo { stateName = StateOf(layerIndex), layer = layerIndex, normalizedTime = TimeOf(layerIndex), length = StateLength, speed = m_Speed, loop = false };
-        }
-
         T Get<T>(string name) { return parameters.TryGetValue(name, out object v) && v is T t ? t : default(T); }
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public bool GetBool(string name) { return Get<bool>(name); }
-        public void SetFloat(string name, float value) { parameters[name] = value; }
-        public float GetFloat(string name) { return Get<float>(name); }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-        public int GetInteger(string name) { return Get<int>(name); }
         /// <summary>A trigger stays set until it is reset: there is no state machine to consume it.</summary>
         public void SetTrigger(string name) { parameters[name] = true; }
-        public void ResetTrigger(string name) { parameters[name] = false; }
 
         /// <summary>Goes back to the default state at time zero, with the parameters cleared.</summary>
         public void Rebind()
@@ -174,7 +127,6 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
         public float time { get; set; }
         public float length { get { return clip == null ? 1f : clip.length; } }
-        public float normalizedTime { get { return time / length; } set { time = value * length; } }
         public bool enabled { get; set; }
         public WrapMode wrapMode { get; set; }
     }
@@ -187,10 +139,6 @@ namespace UnityEngine
         [SerializeField] WrapMode m_WrapMode;
         [SerializeField] bool m_PlayAutomatically = true;
         readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
-
-        public AnimationClip clip { get { return m_Animation; } set { m_Animation = value; } }
-        public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
-        public bool playAutomatically { get { return m_PlayAutomatically; } set { m_PlayAutomatically = value; } }
         public bool isPlaying { get { return States().Any(s => s.enabled); } }
 
         IEnumerable<AnimationState> States()
@@ -215,11 +163,7 @@ namespace UnityEngine
             s.enabled = true;
             return true;
         }
-        public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
-        public void Stop() { foreach (AnimationState s in States()) { s.enabled = false; s.time = 0f; } }
-        public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; } }
         public void Rewind() { foreach (AnimationState s in States()) s.time = 0f; }
-        public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0f; }
 
         internal override void OnEnabled() { if (m_PlayAutomatically && !isPlaying) Play(); }
 
@@ -240,24 +184,14 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         [SerializeField] bool m_PlayOnAwake = true;
-        [SerializeField] bool m_Looping = true;
-        [SerializeField] float m_Duration = 5f;
         bool? playing;
         bool paused;
 
         public struct MainModule
         {
             readonly ParticleSystem system;
-            internal MainModule(ParticleSystem system) { this.system = system; }
-            public float duration { get { return system.m_Duration; } set { system.m_Duration = value; } }
-            public bool loop { get { return system.m_Looping; } set { system.m_Looping = value; } }
             public bool playOnAwake { get { return system.m_PlayOnAwake; } set { system.m_PlayOnAwake = value; } }
         }
-
-        public MainModule main { get { return new MainModule(this); } }
-        /// <summary>Plays while its object is active: from the start if it plays on awake, else once Play is called.</summary>
-        public bool isPlaying { get { return (playing ?? m_PlayOnAwake) && !paused && gameObject.activeInHierarchy; } }
-        public bool isPaused { get { return paused; } }
         public float time { get; set; }
 
         IEnumerable<ParticleSystem> Systems(bool withChildren)
@@ -269,13 +203,8 @@ namespace UnityEngine
         public void Play(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) { p.playing = true; p.paused = false; } }
         public void Stop() { Stop(true); }
         public void Stop(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) { p.playing = false; p.paused = false; p.time = 0f; } }
-        public void Pause() { Pause(true); }
-        public void Pause(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) if (p.playing ?? p.m_PlayOnAwake) p.paused = true; }
-        public void Clear() { Clear(true); }
-        public void Clear(bool withChildren) { }
         /// <summary>Moves to time t and leaves the system paused there, as Unity's Simulate does.</summary>
         public void Simulate(float t) { Simulate(t, true, true); }
-        public void Simulate(float t, bool withChildren) { Simulate(t, withChildren, true); }
         public void Simulate(float t, bool withChildren, bool restart) { Simulate(t, withChildren, restart, true); }
         public void Simulate(float t, bool withChildren, bool restart, bool fixedTimeStep)
         {

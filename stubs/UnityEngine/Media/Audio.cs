@@ -15,20 +15,15 @@ namespace UnityEngine
     {
         [SerializeField] AudioClip m_audioClip;
         [SerializeField] bool m_PlayOnAwake = true;
-        [SerializeField] float m_Volume = 1f;
         [SerializeField] bool m_Loop;
         bool playing;
         bool paused;
 
         public AudioClip clip { get { return m_audioClip; } set { m_audioClip = value; } }
         public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
-        public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
-        public bool loop { get { return m_Loop; } set { m_Loop = value; } }
         public bool isPlaying { get { return playing && !paused && isActiveAndEnabled; } }
         /// <summary>The play position in seconds.</summary>
         public float time { get; set; }
-        /// <summary>The last clip given to PlayOneShot, for the Player and tests.</summary>
-        public AudioClip LastOneShot { get; private set; }
 
         public void Play()
         {
@@ -38,9 +33,6 @@ namespace UnityEngine
             time = 0f;
         }
         public void Stop() { playing = false; paused = false; time = 0f; }
-        public void Pause() { if (playing) paused = true; }
-        public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { LastOneShot = clip; }
 
         internal override void OnEnabled() { if (m_PlayOnAwake && m_audioClip != null && !playing) Play(); }
         internal override void OnDisabled() { playing = false; paused = false; }

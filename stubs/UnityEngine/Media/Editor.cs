@@ -10,7 +10,6 @@ namespace UnityEditor
     public sealed class CustomEditor : Attribute
     {
         public CustomEditor(Type inspectedType) { this.inspectedType = inspectedType; }
-        public CustomEditor(Type inspectedType, bool editorForChildClasses) : this(inspectedType) { }
         public Type inspectedType { get; }
     }
 
@@ -36,10 +35,5 @@ namespace UnityEditor
             if (v is IEnumerable list && !(v is string)) return "[" + string.Join(", ", list.Cast<object>().Select(Show)) + "]";
             return v == null ? "None" : v.ToString();
         }
-    }
-
-    public static class EditorUtility
-    {
-        public static void SetDirty(UnityEngine.Object target) { }
     }
 }

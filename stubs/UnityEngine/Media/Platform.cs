@@ -5,10 +5,6 @@ namespace UnityEngine.Android
 {
     public struct Permission
     {
-        public const string Camera = "android.permission.CAMERA";
-        public const string FineLocation = "android.permission.ACCESS_FINE_LOCATION";
-        public const string ExternalStorageWrite = "android.permission.WRITE_EXTERNAL_STORAGE";
-
         /// <summary>The permissions the user has granted; the device grants each one asked for, and the Player may change the set.</summary>
         public static readonly HashSet<string> Granted = new HashSet<string>();
 

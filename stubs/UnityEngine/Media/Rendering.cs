@@ -79,11 +79,6 @@ namespace UnityEngine
             }
             set { sharedMaterial = value; instanced = true; }
         }
-        public Material[] materials
-        {
-            get { MakeInstances(); return (Material[])m_Materials.Clone(); }
-            set { m_Materials = (Material[])value.Clone(); instanced = true; }
-        }
         void MakeInstances()
         {
             if (instanced) return;
@@ -119,17 +114,6 @@ namespace UnityEngine
         bool instanced;
 
         public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; instanced = false; } }
-        /// <summary>The filter's own copy of its mesh, made on first use, as in Unity.</summary>
-        public Mesh mesh
-        {
-            get
-            {
-                if (m_Mesh == null) { m_Mesh = new Mesh(); instanced = true; }
-                if (!instanced) { m_Mesh = m_Mesh.Copy(); instanced = true; }
-                return m_Mesh;
-            }
-            set { m_Mesh = value; instanced = true; }
-        }
     }
 
     /// <summary>A mesh's vertex data, its index lists (one per submesh, each with its topology), and its box.</summary>
@@ -143,29 +127,10 @@ namespace UnityEngine
 
         public Mesh() { name = ""; }
 
-        internal Mesh Copy()
-        {
-            return new Mesh
-            {
-                name = name + " Instance",
-                m_Vertices = (Vector3[])m_Vertices.Clone(),
-                m_Colors = (Color[])m_Colors.Clone(),
-                m_Indices = m_Indices.Select(x => (int[])x.Clone()).ToList(),
-                m_Topologies = m_Topologies.ToList(),
-                m_Bounds = m_Bounds
-            };
-        }
-
         public int vertexCount { get { return m_Vertices.Length; } }
         /// <summary>Setting the vertices recomputes the box, as in Unity.</summary>
         public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = (Vector3[])value.Clone(); RecalculateBounds(); } }
         public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = (Color[])value.Clone(); } }
-        /// <summary>The triangles of every triangle submesh; setting them makes one triangle submesh.</summary>
-        public int[] triangles
-        {
-            get { return m_Indices.Where((x, i) => m_Topologies[i] == MeshTopology.Triangles).SelectMany(x => x).ToArray(); }
-            set { m_Indices = new List<int[]> { (int[])value.Clone() }; m_Topologies = new List<MeshTopology> { MeshTopology.Triangles }; }
-        }
         public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
 
         public void SetIndices(int[] indices, MeshTopology topology, int submesh) { SetIndices(indices, topology, submesh, true); }
@@ -176,8 +141,6 @@ namespace UnityEngine
             m_Topologies[submesh] = topology;
             if (calculateBounds) RecalculateBounds();
         }
-        public int[] GetIndices(int submesh) { return (int[])m_Indices[submesh].Clone(); }
-        public MeshTopology GetTopology(int submesh) { return m_Topologies[submesh]; }
 
         public void RecalculateBounds()
         {
@@ -185,14 +148,6 @@ namespace UnityEngine
             Bounds b = new Bounds(m_Vertices[0], Vector3.zero);
             foreach (Vector3 v in m_Vertices) b.Encapsulate(v);
             m_Bounds = b;
-        }
-        public void Clear()
-        {
-            m_Vertices = new Vector3[0];
-            m_Colors = new Color[0];
-            m_Indices = new List<int[]> { new int[0] };
-            m_Topologies = new List<MeshTopology> { MeshTopology.Triangles };
-            m_Bounds = new Bounds();
         }
     }
 
@@ -202,11 +157,9 @@ namespace UnityEngine
         [SerializeField] Vector3[] m_Positions = new Vector3[0];
         [SerializeField] float m_StartWidth = 1f;
         [SerializeField] float m_EndWidth = 1f;
-        [SerializeField] float m_WidthMultiplier = 1f;
         [SerializeField] Color m_StartColor = Color.white;
         [SerializeField] Color m_EndColor = Color.white;
         [SerializeField] bool m_UseWorldSpace = true;
-        [SerializeField] bool m_Loop;
         [SerializeField] LineAlignment m_Alignment = LineAlignment.View;
 
         public int positionCount
@@ -214,7 +167,6 @@ namespace UnityEngine
             get { return m_Positions.Length; }
             set { Array.Resize(ref m_Positions, Math.Max(0, value)); }
         }
-        public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
         public Vector3 GetPosition(int index) { return m_Positions[index]; }
         /// <summary>Sets the first positionCount points from the array.</summary>
         public void SetPositions(Vector3[] positions)
@@ -230,11 +182,8 @@ namespace UnityEngine
 
         public float startWidth { get { return m_StartWidth; } set { m_StartWidth = value; } }
         public float endWidth { get { return m_EndWidth; } set { m_EndWidth = value; } }
-        public float widthMultiplier { get { return m_WidthMultiplier; } set { m_WidthMultiplier = value; } }
         public Color startColor { get { return m_StartColor; } set { m_StartColor = value; } }
-        public Color endColor { get { return m_EndColor; } set { m_EndColor = value; } }
         public bool useWorldSpace { get { return m_UseWorldSpace; } set { m_UseWorldSpace = value; } }
-        public bool loop { get { return m_Loop; } set { m_Loop = value; } }
         public LineAlignment alignment { get { return m_Alignment; } set { m_Alignment = value; } }
 
         public void SetColors(Color start, Color end) { m_StartColor = start; m_EndColor = end; }

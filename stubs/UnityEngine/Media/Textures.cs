@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14, RGBAHalf = 17, RGBAFloat = 20, ETC_RGB4 = 34, ETC2_RGBA8 = 47, ASTC_6x6 = 50 }
     public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
-    public enum FilterMode { Point, Bilinear, Trilinear }
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, RGB565 = 4, ARGB4444 = 5 }
 
     public class Texture : Object
@@ -18,7 +17,6 @@ namespace UnityEngine
         public virtual int width { get { return m_Width; } set { m_Width = value; } }
         public virtual int height { get { return m_Height; } set { m_Height = value; } }
         public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
     }
 
     /// <summary>A texture whose pixels are kept as Color32, row by row from the bottom, as Unity stores them.</summary>
@@ -82,13 +80,11 @@ namespace UnityEngine
         }
 
         public Color GetPixel(int x, int y) { return pixels[Wrap(y, m_Height) * m_Width + Wrap(x, m_Width)]; }
-        public Color GetPixel(int x, int y, int mipLevel) { return GetPixel(x, y); }
         public void SetPixel(int x, int y, Color color)
         {
             if (x < 0 || y < 0 || x >= m_Width || y >= m_Height) return;
             pixels[y * m_Width + x] = color;
         }
-        public void SetPixel(int x, int y, Color color, int mipLevel) { if (mipLevel == 0) SetPixel(x, y, color); }
 
         /// <summary>Bilinear sample at normalized coordinates, pixel centres at (i + 0.5) / size, as Unity samples.</summary>
         public Color GetPixelBilinear(float u, float v)
@@ -100,7 +96,6 @@ namespace UnityEngine
             Color b = Color.Lerp(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), fx);
             return Color.Lerp(a, b, fy);
         }
-        public Color GetPixelBilinear(float u, float v, int mipLevel) { return GetPixelBilinear(u, v); }
 
         /// <summary>The size of a mip level; only level 0 holds pixels, and other levels are sampled from it.</summary>
         void MipSize(int level, out int w, out int h)
@@ -108,8 +103,6 @@ namespace UnityEngine
             w = Math.Max(1, m_Width >> level);
             h = Math.Max(1, m_Height >> level);
         }
-
-        public Color[] GetPixels() { return GetPixels(0); }
         public Color[] GetPixels(int miplevel)
         {
             MipSize(miplevel, out int w, out int h);
@@ -155,7 +148,6 @@ namespace UnityEngine
         }
 
         public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
-        public Color32[] GetPixels32(int miplevel) { return GetPixels32(); }
         public void SetPixels32(Color32[] colors) { SetPixels32(colors, 0); }
         public void SetPixels32(Color32[] colors, int miplevel)
         {
@@ -165,19 +157,9 @@ namespace UnityEngine
         }
 
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
         /// <summary>Reallocates the texture: the old pixels are dropped.</summary>
         public bool Resize(int width, int height) { Allocate(width, height); return true; }
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-        {
-            this.format = format;
-            mipmapCount = hasMipMap ? MipCount(width, height) : 1;
-            return Resize(width, height);
-        }
-        public bool Reinitialize(int width, int height) { return Resize(width, height); }
-        public bool Reinitialize(int width, int height, TextureFormat format, bool hasMipMap) { return Resize(width, height, format, hasMipMap); }
 
         /// <summary>Copies a rect of the active render texture, or of the screen when none is active, to (destX, destY).</summary>
         public void ReadPixels(Rect source, int destX, int destY) { ReadPixels(source, destX, destY, true); }
@@ -263,15 +245,6 @@ namespace UnityEngine
                 return ms.ToArray();
             }
         }
-        public byte[] EncodeToJPG() { return EncodeToJPG(75); }
-        public byte[] EncodeToJPG(int quality)
-        {
-            using (MemoryStream ms = new MemoryStream())
-            {
-                new StbImageWriteSharp.ImageWriter().WriteJpg(TopDownBytes(3), m_Width, m_Height, StbImageWriteSharp.ColorComponents.RedGreenBlue, ms, quality);
-                return ms.ToArray();
-            }
-        }
 
         /// <summary>Fills the texture with another one scaled to this size (nearest pixel).</summary>
         internal void CopyScaled(Texture2D from)
@@ -304,9 +277,6 @@ namespace UnityEngine
             m_Format = format;
         }
 
-        public int depth { get { return m_Depth; } set { m_Depth = value; } }
-        public RenderTextureFormat format { get { return m_Format; } set { m_Format = value; } }
-
         /// <summary>The pixels, reallocated when the size changed.</summary>
         internal Texture2D Pixels
         {
@@ -317,21 +287,14 @@ namespace UnityEngine
             }
         }
         internal void CopyFrom(Texture2D image) { Pixels.CopyScaled(image); }
-
-        public bool Create() { created = true; return true; }
         public void Release() { created = false; backing = null; }
-        public bool IsCreated() { return created; }
-
-        public static RenderTexture GetTemporary(int width, int height) { return GetTemporary(width, height, 0); }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return new RenderTexture(width, height, depthBuffer); }
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) { return new RenderTexture(width, height, depthBuffer, format); }
         public static void ReleaseTemporary(RenderTexture temp) { if (temp != null) temp.Release(); }
     }
 
     public struct WebCamDevice
     {
         public string name { get; internal set; }
-        public bool isFrontFacing { get; internal set; }
     }
 
     /// <summary>The device's camera: one camera, "Camera 0", giving 1280x720 frames while it plays (16x16 before, as Unity reports).</summary>
@@ -341,8 +304,6 @@ namespace UnityEngine
 
         public WebCamTexture() : this("", 0, 0, 0) { }
         public WebCamTexture(int requestedWidth, int requestedHeight, int requestedFPS) : this("", requestedWidth, requestedHeight, requestedFPS) { }
-        public WebCamTexture(int requestedWidth, int requestedHeight) : this("", requestedWidth, requestedHeight, 0) { }
-        public WebCamTexture(string deviceName) : this(deviceName, 0, 0, 0) { }
         public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight, int requestedFPS)
         {
             name = "";
@@ -362,14 +323,10 @@ namespace UnityEngine
         public override int height { get { return isPlaying ? 720 : 16; } set { } }
 
         public void Play() { isPlaying = true; }
-        public void Pause() { isPlaying = false; }
         public void Stop() { isPlaying = false; }
 
         Texture2D Frame() { return new Texture2D(width, height, TextureFormat.RGBA32, false); }
-        public Color32[] GetPixels32() { return Frame().GetPixels32(); }
-        public Color[] GetPixels() { return Frame().GetPixels(); }
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight) { return Frame().GetPixels(x, y, blockWidth, blockHeight); }
-        public Color GetPixel(int x, int y) { return Frame().GetPixel(x, y); }
     }
 
     public sealed class Sprite : Object
@@ -394,7 +351,6 @@ namespace UnityEngine
         byte[] data = new byte[0];
 
         public TextAsset() { name = ""; }
-        public TextAsset(string text) { name = ""; data = Encoding.UTF8.GetBytes(text ?? ""); }
         public TextAsset(byte[] bytes) { name = ""; data = bytes ?? new byte[0]; }
 
         public string text { get { return Encoding.UTF8.GetString(data); } }

@@ -2,7 +2,6 @@
 namespace UnityEngine.Video
 {
     public enum VideoSource { VideoClip, Url }
-    public enum VideoRenderMode { CameraFarPlane, CameraNearPlane, RenderTexture, MaterialOverride, APIOnly }
 
     public sealed class VideoClip : Object
     {
@@ -12,7 +11,6 @@ namespace UnityEngine.Video
 
         /// <summary>The clip's length in seconds; a placeholder clip lasts ten seconds.</summary>
         public double length { get { return m_Length; } }
-        public double frameRate { get { return 30.0; } }
     }
 
     public sealed class VideoPlayer : Behaviour
@@ -27,8 +25,6 @@ namespace UnityEngine.Video
         [SerializeField] string m_Url = "";
         [SerializeField] bool m_PlayOnAwake = true;
         [SerializeField] bool m_Looping;
-        [SerializeField] VideoRenderMode m_RenderMode = VideoRenderMode.MaterialOverride;
-        [SerializeField] RenderTexture m_TargetTexture;
         float directVolume = 1f;
         bool prepared;
         bool preparing;
@@ -43,18 +39,9 @@ namespace UnityEngine.Video
         public VideoClip clip { get { return m_VideoClip; } set { if (m_VideoClip != value) Unload(); m_VideoClip = value; m_DataSource = VideoSource.VideoClip; } }
         public string url { get { return m_Url; } set { if (m_Url != value) Unload(); m_Url = value; m_DataSource = VideoSource.Url; } }
         public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
-        public bool isLooping { get { return m_Looping; } set { m_Looping = value; } }
-        public VideoRenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
-        public RenderTexture targetTexture { get { return m_TargetTexture; } set { m_TargetTexture = value; } }
-        public Texture texture { get { return prepared ? m_TargetTexture : null; } }
-
-        public bool isPrepared { get { return prepared; } }
         public bool isPlaying { get { return playing && !paused; } }
-        public bool isPaused { get { return paused; } }
         public double time { get; set; }
         public double length { get { return HasContent ? (m_DataSource == VideoSource.VideoClip ? m_VideoClip.length : DefaultLength) : 0.0; } }
-        public double frameRate { get { return 30.0; } }
-        public long frame { get { return (long)(time * frameRate); } set { time = value / frameRate; } }
 
         bool HasContent { get { return m_DataSource == VideoSource.VideoClip ? m_VideoClip != null : !string.IsNullOrEmpty(m_Url); } }
 
@@ -80,13 +67,6 @@ namespace UnityEngine.Video
             playing = true;
             paused = false;
         }
-        public void Pause()
-        {
-            if (!HasContent) return;
-            if (!prepared) Prepare();
-            playing = true;
-            paused = true;
-        }
         public void Stop()
         {
             playing = paused = false;
@@ -95,7 +75,6 @@ namespace UnityEngine.Video
         }
 
         public void SetDirectAudioVolume(ushort trackIndex, float volume) { directVolume = Mathf.Clamp01(volume); }
-        public float GetDirectAudioVolume(ushort trackIndex) { return directVolume; }
 
         internal override void OnEnabled() { if (m_PlayOnAwake) Play(); }
         internal override void OnDisabled() { Stop(); }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UI-related UnityEngine types: Canvas, CanvasGroup, CanvasRenderer, Font, TextAnchor, RectOffset.
+// Stand-in for Unity's UI-related UnityEngine types: Canvas, CanvasGroup, CanvasRenderer, TextAnchor.
 using UnityEngine.UI;
 
 namespace UnityEngine
@@ -6,33 +6,6 @@ namespace UnityEngine
     public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
 
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-
-    /// <summary>A font asset: only its name is kept; text draws nothing.</summary>
-    public sealed class Font : Object
-    {
-        public Font() { }
-        public Font(string name) { this.name = name; }
-    }
-
-    /// <summary>Padding of a layout group.</summary>
-    [System.Serializable]
-    public class RectOffset
-    {
-        [SerializeField] int m_Left;
-        [SerializeField] int m_Right;
-        [SerializeField] int m_Top;
-        [SerializeField] int m_Bottom;
-
-        public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { m_Left = left; m_Right = right; m_Top = top; m_Bottom = bottom; }
-
-        public int left { get { return m_Left; } set { m_Left = value; } }
-        public int right { get { return m_Right; } set { m_Right = value; } }
-        public int top { get { return m_Top; } set { m_Top = value; } }
-        public int bottom { get { return m_Bottom; } set { m_Bottom = value; } }
-        public int horizontal { get { return m_Left + m_Right; } }
-        public int vertical { get { return m_Top + m_Bottom; } }
-    }
 
     /// <summary>Groups the alpha and the interaction of a UI sub-tree.</summary>
     public sealed class CanvasGroup : Behaviour
@@ -51,10 +24,6 @@ namespace UnityEngine
     /// <summary>The renderer of a UI element: draws nothing, keeps its alpha.</summary>
     public sealed class CanvasRenderer : Component
     {
-        [SerializeField] float m_Alpha = 1f;
-
-        public void SetAlpha(float alpha) { m_Alpha = alpha; }
-        public float GetAlpha() { return m_Alpha; }
     }
 
     /// <summary>
@@ -66,15 +35,10 @@ namespace UnityEngine
     {
         [SerializeField] RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
         [SerializeField] int m_SortingOrder;
-        [SerializeField] bool m_OverrideSorting;
-        [SerializeField] Camera m_Camera;
         [SerializeField] float m_ScaleFactor = 1f;
 
         public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; FitToScreen(); } }
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
-        public bool overrideSorting { get { return m_OverrideSorting; } set { m_OverrideSorting = value; } }
-        public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; } }
-        public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = value > 0f ? value : 1f; FitToScreen(); } }
 
         public bool isRootCanvas
         {
@@ -86,19 +50,6 @@ namespace UnityEngine
                     if (c != null && c.isActiveAndEnabled) return false;
                 }
                 return true;
-            }
-        }
-        public Canvas rootCanvas
-        {
-            get
-            {
-                Canvas root = this;
-                for (Transform t = transform.parent; t != null; t = t.parent)
-                {
-                    Canvas c = t.GetComponent<Canvas>();
-                    if (c != null && c.isActiveAndEnabled) root = c;
-                }
-                return root;
             }
         }
 

@@ -34,10 +34,7 @@ namespace UnityEngine.EventSystems
                 if (i > 0) { systems.RemoveAt(i); systems.Insert(0, value); }
             }
         }
-
-        public GameObject firstSelectedGameObject { get { return m_FirstSelected; } set { m_FirstSelected = value; } }
         public int pixelDragThreshold { get { return m_DragThreshold; } set { m_DragThreshold = value; } }
-        public GameObject currentSelectedGameObject { get { return selected; } }
 
         protected override void OnEnable() { systems.Add(this); }
         protected override void OnDisable() { systems.Remove(this); }
@@ -64,26 +61,16 @@ namespace UnityEngine.EventSystems
         public BaseEventData(EventSystem eventSystem) { this.eventSystem = eventSystem; }
 
         public bool used { get; private set; }
-        public void Use() { used = true; }
         public void Reset() { used = false; }
-        public GameObject selectedObject
-        {
-            get { return eventSystem == null ? null : eventSystem.currentSelectedGameObject; }
-            set { if (eventSystem != null) eventSystem.SetSelectedGameObject(value, this); }
-        }
     }
 
     public struct RaycastResult
     {
         public GameObject gameObject { get; set; }
-        public float distance;
         public int index;
         public int depth;
         public Vector2 screenPosition;
         public Vector3 worldPosition;
-
-        public bool isValid { get { return gameObject != null; } }
-        public void Clear() { this = default(RaycastResult); }
     }
 
     public class PointerEventData : BaseEventData
@@ -101,7 +88,6 @@ namespace UnityEngine.EventSystems
         public float clickTime { get; set; }
         public bool eligibleForClick { get; set; }
         public bool dragging { get; set; }
-        public bool useDragThreshold { get; set; } = true;
         public GameObject pointerEnter { get; set; }
         GameObject press;
         /// <summary>The object that took the press; replacing it keeps the former one as lastPress.</summary>

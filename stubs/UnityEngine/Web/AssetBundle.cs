@@ -49,8 +49,6 @@ namespace UnityEngine
             return Open(File.ReadAllBytes(path), Path.GetFileName(path), path);
         }
 
-        public static AssetBundle LoadFromMemory(byte[] binary) { return LoadFromMemory(binary, ""); }
-
         internal static AssetBundle LoadFromMemory(byte[] binary, string name)
         {
             if (binary == null) throw new ArgumentNullException(nameof(binary));
@@ -61,13 +59,6 @@ namespace UnityEngine
         public static AssetBundleCreateRequest LoadFromFileAsync(string path)
         {
             AssetBundleCreateRequest request = new AssetBundleCreateRequest { assetBundle = LoadFromFile(path) };
-            EngineLoop.Post(request.Complete);
-            return request;
-        }
-
-        public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary)
-        {
-            AssetBundleCreateRequest request = new AssetBundleCreateRequest { assetBundle = LoadFromMemory(binary) };
             EngineLoop.Post(request.Complete);
             return request;
         }
@@ -104,13 +95,6 @@ namespace UnityEngine
             return bundle;
         }
 
-        public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles() { return loadedBundles.ToList(); }
-
-        public static void UnloadAllAssetBundles(bool unloadAllObjects)
-        {
-            foreach (AssetBundle bundle in loadedBundles.ToList()) bundle.Unload(unloadAllObjects);
-        }
-
         public string[] GetAllAssetNames() { return entryNames.ToArray(); }
 
         public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
@@ -122,12 +106,6 @@ namespace UnityEngine
             if (type == null) throw new NullReferenceException("The input type cannot be null.");
             string entry = FindEntry(name);
             return entry == null ? null : LoadEntry(entry, type);
-        }
-
-        public T[] LoadAllAssets<T>() where T : Object { return LoadAllAssets(typeof(T)).Cast<T>().ToArray(); }
-        public Object[] LoadAllAssets(Type type)
-        {
-            return entryNames.Select(e => LoadEntry(e, type)).Where(a => a != null).ToArray();
         }
 
         /// <summary>The asset is loaded at once; the request is done on the next frame.</summary>

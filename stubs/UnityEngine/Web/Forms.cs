@@ -1,5 +1,4 @@
 // Stand-in for Unity's WWWForm and multipart form sections: url-encoded or multipart/form-data bodies.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -35,15 +34,6 @@ namespace UnityEngine
         public void AddField(string fieldName, string value)
         {
             sections.Add(new Field(fieldName, Encoding.UTF8.GetBytes(value ?? ""), null, "text/plain; charset=\"utf-8\""));
-        }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-
-        public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, null, null); }
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents, fileName, null); }
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
-        {
-            containsFiles = true;
-            sections.Add(new Field(fieldName, contents ?? new byte[0], fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream"));
         }
 
         public Dictionary<string, string> headers
@@ -83,16 +73,6 @@ namespace UnityEngine.Networking
         readonly byte[] bytes;
         readonly string type;
 
-        public MultipartFormDataSection(string name, byte[] data, string contentType)
-        {
-            if (data == null || data.Length < 1) throw new ArgumentException("Cannot create a multipart form data section without body data");
-            this.name = name;
-            bytes = data;
-            type = contentType;
-        }
-        public MultipartFormDataSection(string name, byte[] data) : this(name, data, null) { }
-        public MultipartFormDataSection(string name, string data) : this(name, Encoding.UTF8.GetBytes(data ?? ""), "text/plain; encoding=utf-8") { }
-
         public string sectionName { get { return name; } }
         public byte[] sectionData { get { return bytes; } }
         public string fileName { get { return null; } }
@@ -105,16 +85,6 @@ namespace UnityEngine.Networking
         readonly byte[] bytes;
         readonly string file;
         readonly string type;
-
-        public MultipartFormFileSection(string name, byte[] data, string fileName, string contentType)
-        {
-            if (data == null || data.Length < 1) throw new ArgumentException("Cannot create a multipart form file section without body data");
-            this.name = name;
-            bytes = data;
-            file = string.IsNullOrEmpty(fileName) ? "file.dat" : fileName;
-            type = string.IsNullOrEmpty(contentType) ? "application/octet-stream" : contentType;
-        }
-        public MultipartFormFileSection(string fileName, byte[] data) : this(null, data, fileName, null) { }
 
         public string sectionName { get { return name; } }
         public byte[] sectionData { get { return bytes; } }

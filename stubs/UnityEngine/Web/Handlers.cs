@@ -13,8 +13,6 @@ namespace UnityEngine.Networking
     {
         internal volatile bool finished;
         string charset;
-
-        public bool isDone { get { return finished; } }
         public string error { get; internal set; }
         public byte[] data { get { return GetData(); } }
         public string text { get { return GetText(); } }

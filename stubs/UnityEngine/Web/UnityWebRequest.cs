@@ -7,7 +7,6 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Security.Authentication;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -16,16 +15,6 @@ namespace UnityEngine.Networking
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
         public UnityWebRequest webRequest { get; internal set; }
-
-        public override float progress
-        {
-            get
-            {
-                if (isDone) return 1f;
-                float p = webRequest == null ? 0f : webRequest.downloadProgress;
-                return p < 0f ? 0f : p;
-            }
-        }
     }
 
     public class UnityWebRequest : IDisposable
@@ -93,44 +82,9 @@ namespace UnityEngine.Networking
         public bool isHttpError { get { return result == Result.ProtocolError; } }
         public string error { get { return done ? errorText : null; } }
         public long responseCode { get; private set; }
-        public ulong downloadedBytes { get { return (ulong)Interlocked.Read(ref receivedBytes); } }
-
-        public float downloadProgress
-        {
-            get
-            {
-                if (!sent) return -1f;
-                if (done) return 1f;
-                long expected = Interlocked.Read(ref expectedBytes);
-                if (expected <= 0) return 0f;
-                return Mathf.Clamp01((float)Interlocked.Read(ref receivedBytes) / expected);
-            }
-        }
-
-        public float uploadProgress
-        {
-            get
-            {
-                if (!sent) return -1f;
-                return done || uploadDone ? 1f : 0f;
-            }
-        }
 
         public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, "GET", new DownloadHandlerBuffer(), null); }
         public static UnityWebRequest Delete(string uri) { return new UnityWebRequest(uri, "DELETE"); }
-        public static UnityWebRequest Head(string uri) { return new UnityWebRequest(uri, "HEAD"); }
-        public static UnityWebRequest Put(string uri, byte[] bodyData) { return new UnityWebRequest(uri, "PUT", new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData)); }
-        public static UnityWebRequest Put(string uri, string bodyData) { return Put(uri, Encoding.UTF8.GetBytes(bodyData)); }
-
-        /// <summary>The string is URL-encoded and sent as a form body, as Unity does.</summary>
-        public static UnityWebRequest Post(string uri, string postData)
-        {
-            UnityWebRequest request = new UnityWebRequest(uri, "POST", new DownloadHandlerBuffer(), null);
-            if (string.IsNullOrEmpty(postData)) return request;
-            request.uploadHandler = new UploadHandlerRaw(Encoding.UTF8.GetBytes(EscapeURL(postData)));
-            request.uploadHandler.contentType = "application/x-www-form-urlencoded";
-            return request;
-        }
 
         public static UnityWebRequest Post(string uri, WWWForm formData)
         {
@@ -142,42 +96,12 @@ namespace UnityEngine.Networking
             return request;
         }
 
-        public static UnityWebRequest Post(string uri, List<IMultipartFormSection> multipartFormSections)
-        {
-            string boundary = FormEncoding.NewBoundary();
-            UnityWebRequest request = new UnityWebRequest(uri, "POST", new DownloadHandlerBuffer(), null);
-            request.uploadHandler = new UploadHandlerRaw(FormEncoding.Multipart(multipartFormSections, boundary));
-            request.uploadHandler.contentType = "multipart/form-data; boundary=" + boundary;
-            return request;
-        }
-
-        public static UnityWebRequest Post(string uri, Dictionary<string, string> formFields)
-        {
-            UnityWebRequest request = new UnityWebRequest(uri, "POST", new DownloadHandlerBuffer(), null);
-            byte[] data = FormEncoding.UrlEncoded(formFields.Select(p => new KeyValuePair<string, byte[]>(p.Key, Encoding.UTF8.GetBytes(p.Value))));
-            request.uploadHandler = new UploadHandlerRaw(data.Length == 0 ? null : data);
-            request.uploadHandler.contentType = "application/x-www-form-urlencoded";
-            return request;
-        }
-
         public void SetRequestHeader(string name, string value)
         {
             if (string.IsNullOrEmpty(name)) throw new ArgumentException("Cannot set a Request Header with a null or empty name");
             if (value == null) throw new ArgumentException("Cannot set a Request header with a null");
             if (sent) throw new InvalidOperationException("UnityWebRequest has already been sent and its request headers cannot be altered");
             requestHeaders[name] = value;
-        }
-
-        public string GetResponseHeader(string name)
-        {
-            if (!done || responseHeaders == null) return null;
-            return responseHeaders.TryGetValue(name, out string v) ? v : null;
-        }
-
-        public Dictionary<string, string> GetResponseHeaders()
-        {
-            if (!done || responseHeaders == null) return null;
-            return new Dictionary<string, string>(responseHeaders, StringComparer.OrdinalIgnoreCase);
         }
 
         /// <summary>Starts the transfer; it always ends on a later frame, never inside this call.</summary>
@@ -436,45 +360,6 @@ namespace UnityEngine.Networking
             if (value.Contains("://")) return value;
             if (value.StartsWith("/")) return new Uri(Path.GetFullPath(value)).AbsoluteUri;
             return "http://" + value;
-        }
-
-        const string UrlForbidden = "@&;:<>=?\"'/\\!#%+$,{}|^[]`";
-
-        /// <summary>Unity's URL escaping: space as '+', other reserved or non-ASCII bytes as lower-case %xx.</summary>
-        public static string EscapeURL(string s) { return EscapeURL(s, Encoding.UTF8); }
-        public static string EscapeURL(string s, Encoding e)
-        {
-            if (s == null) return null;
-            if (s == "") return "";
-            if (e == null) return null;
-            StringBuilder sb = new StringBuilder();
-            foreach (byte b in e.GetBytes(s))
-            {
-                if (b == (byte)' ') sb.Append('+');
-                else if (b < 32 || b > 126 || UrlForbidden.IndexOf((char)b) >= 0) sb.Append('%').Append(b.ToString("x2"));
-                else sb.Append((char)b);
-            }
-            return sb.ToString();
-        }
-
-        public static string UnEscapeURL(string s) { return UnEscapeURL(s, Encoding.UTF8); }
-        public static string UnEscapeURL(string s, Encoding e)
-        {
-            if (s == null) return null;
-            if (s.IndexOf('%') < 0 && s.IndexOf('+') < 0) return s;
-            List<byte> bytes = new List<byte>();
-            byte[] raw = e.GetBytes(s);
-            for (int i = 0; i < raw.Length; i++)
-            {
-                if (raw[i] == (byte)'+') bytes.Add((byte)' ');
-                else if (raw[i] == (byte)'%' && i + 2 < raw.Length && Uri.IsHexDigit((char)raw[i + 1]) && Uri.IsHexDigit((char)raw[i + 2]))
-                {
-                    bytes.Add(Convert.ToByte(new string(new[] { (char)raw[i + 1], (char)raw[i + 2] }), 16));
-                    i += 2;
-                }
-                else bytes.Add(raw[i]);
-            }
-            return e.GetString(bytes.ToArray());
         }
     }
 }

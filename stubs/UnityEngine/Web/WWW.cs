@@ -1,6 +1,5 @@
 // Stand-in for Unity's legacy WWW: a UnityWebRequest underneath, waited on with `yield return www` or by polling isDone.
 using System;
-using System.Collections.Generic;
 using System.Threading;
 using UnityEngine.Networking;
 
@@ -13,35 +12,10 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction, IDisposable
     {
         readonly UnityWebRequest request;
-        AssetBundle bundle;
 
         public WWW(string url)
         {
             request = UnityWebRequest.Get(url);
-            Send();
-        }
-
-        public WWW(string url, WWWForm form)
-        {
-            request = UnityWebRequest.Post(url, form);
-            Send();
-        }
-
-        public WWW(string url, byte[] postData)
-        {
-            request = new UnityWebRequest(url, "POST", new DownloadHandlerBuffer(), new UploadHandlerRaw(postData));
-            request.uploadHandler.contentType = "application/x-www-form-urlencoded";
-            Send();
-        }
-
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers)
-        {
-            UploadHandler upload = postData == null ? null : new UploadHandlerRaw(postData);
-            request = new UnityWebRequest(url, postData == null ? "GET" : "POST", new DownloadHandlerBuffer(), upload);
-            if (headers != null)
-            {
-                foreach (KeyValuePair<string, string> h in headers) request.SetRequestHeader(h.Key, h.Value);
-            }
             Send();
         }
 
@@ -53,15 +27,6 @@ namespace UnityEngine
 
         public override bool keepWaiting { get { return !request.isDone; } }
         public bool isDone { get { return request.isDone; } }
-
-        public float progress
-        {
-            get
-            {
-                float p = request.downloadProgress;
-                return p < 0f ? 0f : p;
-            }
-        }
 
         /// <summary>Null while loading or on success; else the network error or "404 Not Found".</summary>
         public string error
@@ -103,34 +68,6 @@ namespace UnityEngine
             {
                 if (!WaitUntilDoneIfPossible() || request.isNetworkError || request.downloadHandler == null) return "";
                 return request.downloadHandler.text;
-            }
-        }
-
-        /// <summary>A new texture decoded from the body on each call.</summary>
-        public Texture2D texture
-        {
-            get
-            {
-                if (!WaitUntilDoneIfPossible()) return new Texture2D(2, 2);
-                if (request.isNetworkError || request.downloadHandler == null) return null;
-                Texture2D tex = new Texture2D(2, 2);
-                tex.LoadImage(request.downloadHandler.data);
-                return tex;
-            }
-        }
-
-        public AssetBundle assetBundle
-        {
-            get
-            {
-                if (bundle == null)
-                {
-                    if (!WaitUntilDoneIfPossible() || request.isNetworkError) return null;
-                    byte[] data = bytes;
-                    if (data == null) return null;
-                    bundle = AssetBundle.LoadFromMemory(data);
-                }
-                return bundle;
             }
         }
 
