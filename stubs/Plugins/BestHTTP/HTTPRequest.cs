@@ -14,8 +14,6 @@ namespace BestHTTP
 {
     public enum HTTPMethods { Get, Head, Post, Put, Delete, Patch, Merge, Options, Connect }
 
-    public enum HTTPRequestStates { Initial, Queued, Processing, Finished, Error, Aborted, ConnectionTimedOut, TimedOut }
-
     public delegate void OnRequestFinishedDelegate(HTTPRequest originalRequest, HTTPResponse response);
 
     public delegate void OnDownloadProgressDelegate(HTTPRequest originalRequest, long progress, long length);
@@ -23,7 +21,7 @@ namespace BestHTTP
     /// <summary>
     /// One HTTP request. Send() returns at once; the reply is read on a worker thread and every callback
     /// (streamed fragments, download progress, the finished callback) is handed to the main thread with
-    /// EngineLoop.Post, in that order. A null response means no reply: see State and Exception.
+    /// EngineLoop.Post, in that order. A null response means no reply.
     /// Any server certificate is accepted. Cookies are not managed: send them with SetHeader("Cookie", ...)
     /// and read "set-cookie" from the response's Headers.
     /// </summary>
@@ -61,8 +59,6 @@ namespace BestHTTP
         public Uri CurrentUri { get; private set; }
         public HTTPMethods MethodType { get; set; }
         public OnRequestFinishedDelegate Callback { get; set; }
-        public HTTPRequestStates State { get; private set; } = HTTPRequestStates.Initial;
-        public Exception Exception { get; private set; }
         /// <summary>The raw request body; when set, fields and binary data are not sent.</summary>
         public byte[] RawData { get; set; }
         /// <summary>The whole exchange must end within this time (default 60 s).</summary>
@@ -91,23 +87,19 @@ namespace BestHTTP
         public HTTPRequest Send()
         {
             if (Interlocked.Exchange(ref sent, 1) == 1) return this;
-            State = HTTPRequestStates.Queued;
             Task.Run(Run);
             return this;
         }
 
-        /// <summary>Stops the request; the callback still runs, with a null response and State Aborted.</summary>
+        /// <summary>Stops the request; the callback still runs, with a null response.</summary>
         public void Abort() { abort.Cancel(); }
 
         async Task Run()
         {
-            State = HTTPRequestStates.Processing;
             using CancellationTokenSource timeout = CancellationTokenSource.CreateLinkedTokenSource(abort.Token);
             timeout.CancelAfter(Timeout);
             HTTPResponse response = null;
             Uri current = Uri;
-            HTTPRequestStates final = HTTPRequestStates.Finished;
-            Exception error = null;
             try
             {
                 using HttpRequestMessage message = BuildMessage();
@@ -116,20 +108,13 @@ namespace BestHTTP
                 response = new HTTPResponse((int)reply.StatusCode, reply.ReasonPhrase ?? "", ReadHeaders(reply));
                 await ReadBody(reply, response, timeout.Token);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 response = null;
-                error = ex;
-                if (abort.IsCancellationRequested) final = HTTPRequestStates.Aborted;
-                else if (ex is OperationCanceledException) final = HTTPRequestStates.TimedOut;
-                else if (IsConnectTimeout(ex)) final = HTTPRequestStates.ConnectionTimedOut;
-                else final = HTTPRequestStates.Error;
             }
             EngineLoop.Post(() =>
             {
-                State = final;
                 CurrentUri = current;
-                Exception = error;
                 Callback?.Invoke(this, response);
             });
         }
@@ -215,15 +200,6 @@ namespace BestHTTP
                 }
             }
             if (kept != null) response.Data = kept.ToArray();
-        }
-
-        static bool IsConnectTimeout(Exception ex)
-        {
-            for (Exception e = ex; e != null; e = e.InnerException)
-            {
-                if (e is TimeoutException) return true;
-            }
-            return false;
         }
 
         static HttpClient CreateClient()

@@ -67,7 +67,6 @@ namespace DG.Tweening.Core
                 // First use, or the scene was emptied: tweens of the old scene are gone with their driver.
                 tweens.Clear();
                 GameObject go = new GameObject("[DOTween]");
-                go.hideFlags = HideFlags.HideAndDontSave;
                 UnityEngine.Object.DontDestroyOnLoad(go);
                 driver = go.AddComponent<DOTweenComponent>();
             }

@@ -162,7 +162,6 @@ namespace DG.Tweening
         }
 
         readonly List<Entry> entries = new List<Entry>();
-        float lastInsertTime;
         /// <summary>Where the children were last applied, on the sequence's own timeline.</summary>
         float appliedTime;
         int appliedLoop;
@@ -186,7 +185,6 @@ namespace DG.Tweening
             int i = entries.Count;
             while (i > 0 && entries[i - 1].start > atPosition) i--;
             entries.Insert(i, e);
-            lastInsertTime = atPosition;
             if (e.End > duration) duration = e.End;
         }
 

@@ -25,7 +25,6 @@ namespace VELDERA
         public static string Url { get; private set; }
         public static string MapId { get; private set; }
         public static string Token { get; private set; }
-        public static int SendFrameRate { get; private set; }
         public static bool Recognising { get; private set; }
         public static bool Recording { get; private set; }
         public static IZTEARCallback Callback { get; private set; }
@@ -64,7 +63,6 @@ namespace VELDERA
             Url = url;
             MapId = mapId;
             Token = token;
-            SendFrameRate = sendFrameRate;
             Log("init url=" + url + " map=" + mapId + " token=" + token + " rate=" + sendFrameRate);
         }
 

@@ -29,7 +29,6 @@ namespace UnityImageLoader
             if (runner == null)
             {
                 GameObject go = new GameObject("[ImageLoader]");
-                go.hideFlags = HideFlags.HideAndDontSave;
                 Object.DontDestroyOnLoad(go);
                 runner = go.AddComponent<Runner>();
             }

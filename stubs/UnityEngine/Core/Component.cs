@@ -23,7 +23,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return owner.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
         public void SendMessage(string methodName) { owner.SendMessage(methodName); }
 
         internal override void DestroyNow()
@@ -137,13 +136,13 @@ namespace UnityEngine
             foreach (Coroutine c in coroutines.ToArray()) c.Stop();
         }
 
-        class Invocation { public string name; public EngineLoop.Timer timer; }
+        class Invocation { public EngineLoop.Timer timer; }
         readonly List<Invocation> invokes = new List<Invocation>();
 
         public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, -1f); }
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
-            Invocation entry = new Invocation { name = methodName };
+            Invocation entry = new Invocation();
             Action call = null;
             call = () =>
             {

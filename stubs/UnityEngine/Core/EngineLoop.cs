@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 
 namespace UnityEngine
 {
@@ -126,9 +125,6 @@ namespace UnityEngine
         static readonly List<Timer> timers = new List<Timer>();
         static readonly List<Object> pendingDestroy = new List<Object>();
         static readonly ConcurrentQueue<Action> mainThreadQueue = new ConcurrentQueue<Action>();
-        static DateTime startTime = DateTime.UtcNow;
-
-        public static int MainThreadId { get; private set; } = Thread.CurrentThread.ManagedThreadId;
 
         /// <summary>Hands an action to the main thread; it runs at the start of the next frame.</summary>
         public static void Post(Action action) { mainThreadQueue.Enqueue(action); }
@@ -154,8 +150,6 @@ namespace UnityEngine
             pendingDestroy.Clear();
             while (mainThreadQueue.TryDequeue(out _)) { }
             Time.Reset();
-            startTime = DateTime.UtcNow;
-            MainThreadId = Thread.CurrentThread.ManagedThreadId;
         }
 
         static void Safe(Action a)
@@ -167,7 +161,6 @@ namespace UnityEngine
         /// <summary>Runs one frame that lasts deltaTime seconds.</summary>
         public static void Frame(float deltaTime)
         {
-            MainThreadId = Thread.CurrentThread.ManagedThreadId;
             Time.Advance(deltaTime);
             while (mainThreadQueue.TryDequeue(out Action a)) Safe(a);
 

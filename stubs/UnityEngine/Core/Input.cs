@@ -9,9 +9,7 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, A = 97, D = 100, S = 115, W = 119, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Mouse0 = 323, Mouse1 = 324 }
@@ -60,7 +58,7 @@ namespace UnityEngine
         {
             Vector2 last = touchList.Count > 0 ? touchList[0].position : (Vector2)mousePosition;
             touchList.Clear();
-            if (button == 0) touchList.Add(new Touch { fingerId = 0, position = position, deltaPosition = position - last, phase = phase, tapCount = 1 });
+            if (button == 0) touchList.Add(new Touch { fingerId = 0, position = position, phase = phase });
             mouseDelta = phase == TouchPhase.Began ? Vector2.zero : position - last;
             mouseButton = button;
             mousePosition = position;
@@ -75,7 +73,7 @@ namespace UnityEngine
             {
                 Touch t = touchList[i];
                 if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) { touchList.RemoveAt(i); continue; }
-                if (t.phase == TouchPhase.Began || t.phase == TouchPhase.Moved) { t.phase = TouchPhase.Stationary; t.deltaPosition = Vector2.zero; touchList[i] = t; }
+                if (t.phase == TouchPhase.Began || t.phase == TouchPhase.Moved) { t.phase = TouchPhase.Stationary; touchList[i] = t; }
             }
             mouseDown = mouseUp = false;
             mouseDelta = Vector2.zero;

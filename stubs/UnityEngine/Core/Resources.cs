@@ -10,11 +10,6 @@ using UnityEngine.Events;
 
 namespace UnityEngine
 {
-    public class ResourceRequest : AsyncOperation
-    {
-        public Object asset { get; internal set; }
-    }
-
     public static class Resources
     {
         /// <summary>The folders searched, in order: by default the Resources folder beside the app.</summary>

@@ -125,46 +125,6 @@ namespace UnityEngine
         [JsonIgnore]
         public Matrix4x4 inverse => Inverse(this);
 
-        // The rotation part with scale divided out; a mirrored matrix gets its X axis flipped.
-        [JsonIgnore]
-        public Quaternion rotation
-        {
-            get
-            {
-                double c0x = m00, c0y = m10, c0z = m20;
-                double c1x = m01, c1y = m11, c1z = m21;
-                double c2x = m02, c2y = m12, c2z = m22;
-                double l0 = Math.Sqrt(c0x * c0x + c0y * c0y + c0z * c0z);
-                double l1 = Math.Sqrt(c1x * c1x + c1y * c1y + c1z * c1z);
-                double l2 = Math.Sqrt(c2x * c2x + c2y * c2y + c2z * c2z);
-                if (l0 < 1e-12 || l1 < 1e-12 || l2 < 1e-12)
-                {
-                    return Quaternion.LookRotation(new Vector3(m02, m12, m22), new Vector3(m01, m11, m21));
-                }
-                if (Determinant3x3() < 0.0)
-                {
-                    l0 = -l0;
-                }
-                c0x /= l0;
-                c0y /= l0;
-                c0z /= l0;
-                c1x /= l1;
-                c1y /= l1;
-                c1z /= l1;
-                c2x /= l2;
-                c2y /= l2;
-                c2z /= l2;
-                return Quaternion.FromRotationMatrix(c0x, c1x, c2x, c0y, c1y, c2y, c0z, c1z, c2z);
-            }
-        }
-
-        private double Determinant3x3()
-        {
-            return (double)m00 * ((double)m11 * m22 - (double)m12 * m21)
-                - (double)m01 * ((double)m10 * m22 - (double)m12 * m20)
-                + (double)m02 * ((double)m10 * m21 - (double)m11 * m20);
-        }
-
         public Vector4 GetColumn(int index)
         {
             switch (index)

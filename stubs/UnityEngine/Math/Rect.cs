@@ -58,17 +58,6 @@ namespace UnityEngine
         }
 
         [JsonIgnore]
-        public Vector2 position
-        {
-            get => new Vector2(m_XMin, m_YMin);
-            set
-            {
-                m_XMin = value.x;
-                m_YMin = value.y;
-            }
-        }
-
-        [JsonIgnore]
         public Vector2 center
         {
             get => new Vector2(x + m_Width / 2f, y + m_Height / 2f);

@@ -17,11 +17,9 @@ namespace UnityEngine
         private static readonly Vector3 zeroVector = new Vector3(0f, 0f, 0f);
         private static readonly Vector3 oneVector = new Vector3(1f, 1f, 1f);
         private static readonly Vector3 upVector = new Vector3(0f, 1f, 0f);
-        private static readonly Vector3 downVector = new Vector3(0f, -1f, 0f);
         private static readonly Vector3 leftVector = new Vector3(-1f, 0f, 0f);
         private static readonly Vector3 rightVector = new Vector3(1f, 0f, 0f);
         private static readonly Vector3 forwardVector = new Vector3(0f, 0f, 1f);
-        private static readonly Vector3 backVector = new Vector3(0f, 0f, -1f);
 
         public Vector3(float x, float y, float z)
         {
@@ -40,11 +38,9 @@ namespace UnityEngine
         public static Vector3 zero => zeroVector;
         public static Vector3 one => oneVector;
         public static Vector3 up => upVector;
-        public static Vector3 down => downVector;
         public static Vector3 left => leftVector;
         public static Vector3 right => rightVector;
         public static Vector3 forward => forwardVector;
-        public static Vector3 back => backVector;
 
         public float this[int index]
         {

@@ -3,16 +3,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine.XR.ARSubsystems;
 
-namespace UnityEngine
-{
-    public struct Pose
-    {
-        public Vector3 position;
-        public Quaternion rotation;
-        public override string ToString() { return "(" + position + ", " + rotation + ")"; }
-    }
-}
-
 namespace UnityEngine.XR.ARSubsystems
 {
     public enum NotTrackingReason { None, Initializing, Relocalizing, InsufficientLight, InsufficientFeatures, ExcessiveMotion, Unsupported, CameraUnavailable }
@@ -57,22 +47,13 @@ namespace UnityEngine.XR.ARFoundation
     /// <summary>A detected plane: its object sits at the plane's centre, turned so that its up is the plane's normal.</summary>
     public class ARPlane : ARTrackable
     {
-        internal static readonly List<ARPlane> reported = new List<ARPlane>();
-
         public Vector3 center { get { return transform.position; } }
     }
 
     public struct ARPlanesChangedEventArgs
     {
-        public ARPlanesChangedEventArgs(List<ARPlane> added, List<ARPlane> updated, List<ARPlane> removed)
-        {
-            this.added = added;
-            this.updated = updated;
-            this.removed = removed;
-        }
+        public ARPlanesChangedEventArgs(List<ARPlane> added) { this.added = added; }
         public List<ARPlane> added { get; }
-        public List<ARPlane> updated { get; }
-        public List<ARPlane> removed { get; }
     }
 
     public class ARPlaneManager : MonoBehaviour
@@ -90,8 +71,7 @@ namespace UnityEngine.XR.ARFoundation
             ARPlane plane = go.GetComponent<ARPlane>() ?? go.AddComponent<ARPlane>();
             plane.trackableId = TrackableId.NewId();
             go.name = "ARPlane " + plane.trackableId;
-            ARPlane.reported.Add(plane);
-            planesChanged?.Invoke(new ARPlanesChangedEventArgs(new List<ARPlane> { plane }, new List<ARPlane>(), new List<ARPlane>()));
+            planesChanged?.Invoke(new ARPlanesChangedEventArgs(new List<ARPlane> { plane }));
             return plane;
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's animation components: Animator and legacy Animation keep their current state and advance its time each frame, the Animator sending its Animation Events; ParticleSystem keeps its play state.
+// Stand-in for Unity's animation components: Animator and legacy Animation keep their current state and advance its time each frame, the Animator sending its Animation Events; ParticleSystem does nothing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,11 +26,6 @@ namespace UnityEngine
         public string functionName { get { return m_FunctionName; } set { m_FunctionName = value; } }
     }
 
-    public struct Keyframe
-    {
-        public float time { get; set; }
-    }
-
     [Serializable]
     public class AnimationCurve
     {
@@ -38,7 +33,6 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        internal int layer;
     }
 
     public struct AnimatorClipInfo
@@ -180,39 +174,11 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A particle system that keeps whether it plays; nothing is emitted.</summary>
+    /// <summary>A particle system: nothing is emitted, so playing, stopping and simulating change nothing.</summary>
     public class ParticleSystem : Component
     {
-        [SerializeField] bool m_PlayOnAwake = true;
-        bool? playing;
-        bool paused;
-
-        public struct MainModule
-        {
-            readonly ParticleSystem system;
-            public bool playOnAwake { get { return system.m_PlayOnAwake; } set { system.m_PlayOnAwake = value; } }
-        }
-        public float time { get; set; }
-
-        IEnumerable<ParticleSystem> Systems(bool withChildren)
-        {
-            return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
-        }
-
-        public void Play() { Play(true); }
-        public void Play(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) { p.playing = true; p.paused = false; } }
-        public void Stop() { Stop(true); }
-        public void Stop(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) { p.playing = false; p.paused = false; p.time = 0f; } }
-        /// <summary>Moves to time t and leaves the system paused there, as Unity's Simulate does.</summary>
-        public void Simulate(float t) { Simulate(t, true, true); }
-        public void Simulate(float t, bool withChildren, bool restart) { Simulate(t, withChildren, restart, true); }
-        public void Simulate(float t, bool withChildren, bool restart, bool fixedTimeStep)
-        {
-            foreach (ParticleSystem p in Systems(withChildren))
-            {
-                p.time = restart ? t : p.time + t;
-                p.playing = true;
-                p.paused = true;
-            }
-        }    }
+        public void Play() { }
+        public void Stop() { }
+        public void Simulate(float t) { }
+    }
 }

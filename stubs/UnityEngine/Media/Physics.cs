@@ -5,13 +5,10 @@ using System.Linq;
 
 namespace UnityEngine
 {
-
     public struct RaycastHit
     {
         internal Collider m_Collider;
 
-        public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get { return m_Collider; } }
         public Transform transform { get { return m_Collider == null ? null : m_Collider.transform; } }
@@ -33,20 +30,9 @@ namespace UnityEngine
                 Bounds b = c.bounds;
                 // A ray that starts inside a collider does not hit it, as in Unity.
                 if (!b.IntersectRay(ray, out float distance) || distance < 0f || distance > maxDistance) continue;
-                Vector3 point = ray.GetPoint(distance);
-                hits.Add(new RaycastHit { m_Collider = c, point = point, distance = distance, normal = FaceNormal(b, point) });
+                hits.Add(new RaycastHit { m_Collider = c, distance = distance });
             }
             return hits.OrderBy(h => h.distance).ToList();
-        }
-
-        static Vector3 FaceNormal(Bounds b, Vector3 p)
-        {
-            Vector3 min = b.min, max = b.max;
-            float[] gaps = { Math.Abs(p.x - min.x), Math.Abs(p.x - max.x), Math.Abs(p.y - min.y), Math.Abs(p.y - max.y), Math.Abs(p.z - min.z), Math.Abs(p.z - max.z) };
-            Vector3[] normals = { Vector3.left, Vector3.right, Vector3.down, Vector3.up, Vector3.back, Vector3.forward };
-            int best = 0;
-            for (int i = 1; i < 6; i++) if (gaps[i] < gaps[best]) best = i;
-            return normals[best];
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
@@ -146,7 +132,6 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
         public void MovePosition(Vector3 position) { transform.position = position; }
     }
 }

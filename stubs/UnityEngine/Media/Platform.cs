@@ -1,4 +1,4 @@
-// Stand-in for Unity's platform namespaces: Android runtime permissions (granted on request), and the iOS and social-platform namespaces.
+// Stand-in for Unity's platform namespaces: Android runtime permissions (granted on request), and the iOS, social-platform and scene-management namespaces.
 using System.Collections.Generic;
 
 namespace UnityEngine.Android
@@ -20,6 +20,12 @@ namespace UnityEngine.iOS
 }
 
 namespace UnityEngine.SocialPlatforms
+{
+    /// <summary>Holds the namespace, which the scripts import without using it.</summary>
+    internal static class Placeholder { }
+}
+
+namespace UnityEngine.SceneManagement
 {
     /// <summary>Holds the namespace, which the scripts import without using it.</summary>
     internal static class Placeholder { }

@@ -41,13 +41,9 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
         public int renderQueue { get; set; } = 2000;
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
         T Get<T>(string property, T fallback) { return properties.TryGetValue(property, out object v) && v is T t ? t : fallback; }
-
-        public void SetColor(string property, Color value) { properties[property] = value; }
-        public Color GetColor(string property) { return Get(property, Color.white); }
         public void SetTexture(string property, Texture value) { properties[property] = value; }
         public Texture GetTexture(string property) { return Get<Texture>(property, null); }
         public void SetFloat(string property, float value) { properties[property] = value; }
@@ -111,9 +107,8 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         [SerializeField] Mesh m_Mesh;
-        bool instanced;
 
-        public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; instanced = false; } }
+        public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
     }
 
     /// <summary>A mesh's vertex data, its index lists (one per submesh, each with its topology), and its box.</summary>
@@ -158,7 +153,6 @@ namespace UnityEngine
         [SerializeField] float m_StartWidth = 1f;
         [SerializeField] float m_EndWidth = 1f;
         [SerializeField] Color m_StartColor = Color.white;
-        [SerializeField] Color m_EndColor = Color.white;
         [SerializeField] bool m_UseWorldSpace = true;
         [SerializeField] LineAlignment m_Alignment = LineAlignment.View;
 
@@ -186,7 +180,7 @@ namespace UnityEngine
         public bool useWorldSpace { get { return m_UseWorldSpace; } set { m_UseWorldSpace = value; } }
         public LineAlignment alignment { get { return m_Alignment; } set { m_Alignment = value; } }
 
-        public void SetColors(Color start, Color end) { m_StartColor = start; m_EndColor = end; }
+        public void SetColors(Color start, Color end) { m_StartColor = start; }
         public void SetWidth(float start, float end) { m_StartWidth = start; m_EndWidth = end; }
     }
 }

@@ -47,15 +47,7 @@ namespace UnityEngine
         {
             name = "";
             format = textureFormat;
-            mipmapCount = mipChain ? MipCount(width, height) : 1;
             Allocate(width, height);
-        }
-
-        static int MipCount(int w, int h)
-        {
-            int n = 1;
-            for (int s = Math.Max(w, h); s > 1; s >>= 1) n++;
-            return n;
         }
 
         void Allocate(int w, int h)
@@ -69,7 +61,6 @@ namespace UnityEngine
         public override int width { get { return m_Width; } set { throw new UnityException("Texture2D width can't be set; use Reinitialize."); } }
         public override int height { get { return m_Height; } set { throw new UnityException("Texture2D height can't be set; use Reinitialize."); } }
         public TextureFormat format { get; private set; }
-        public int mipmapCount { get; private set; }
 
         int Wrap(int v, int size)
         {
@@ -259,10 +250,7 @@ namespace UnityEngine
     /// <summary>A render target; its pixels are kept in a Texture2D so that ReadPixels from it works.</summary>
     public class RenderTexture : Texture
     {
-        [SerializeField] int m_Depth;
-        [SerializeField] RenderTextureFormat m_Format;
         Texture2D backing;
-        bool created;
 
         public static RenderTexture active { get; set; }
 
@@ -273,8 +261,6 @@ namespace UnityEngine
             name = "";
             m_Width = width;
             m_Height = height;
-            m_Depth = depth;
-            m_Format = format;
         }
 
         /// <summary>The pixels, reallocated when the size changed.</summary>
@@ -287,7 +273,7 @@ namespace UnityEngine
             }
         }
         internal void CopyFrom(Texture2D image) { Pixels.CopyScaled(image); }
-        public void Release() { created = false; backing = null; }
+        public void Release() { backing = null; }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return new RenderTexture(width, height, depthBuffer); }
         public static void ReleaseTemporary(RenderTexture temp) { if (temp != null) temp.Release(); }
     }
@@ -308,15 +294,9 @@ namespace UnityEngine
         {
             name = "";
             this.deviceName = string.IsNullOrEmpty(deviceName) ? devices[0].name : deviceName;
-            this.requestedWidth = requestedWidth;
-            this.requestedHeight = requestedHeight;
-            this.requestedFPS = requestedFPS;
         }
 
         public string deviceName { get; set; }
-        public int requestedWidth { get; set; }
-        public int requestedHeight { get; set; }
-        public float requestedFPS { get; set; }
         public bool isPlaying { get; private set; }
 
         public override int width { get { return isPlaying ? 1280 : 16; } set { } }
@@ -333,16 +313,13 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        /// <summary>The pivot in pixels from the rect's bottom-left corner, as Unity reports it.</summary>
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
 
         Sprite() { name = ""; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, name = texture == null ? "" : texture.name };
+            return new Sprite { texture = texture, rect = rect, name = texture == null ? "" : texture.name };
         }
     }
 

@@ -25,11 +25,9 @@ namespace UnityEngine.Video
         [SerializeField] string m_Url = "";
         [SerializeField] bool m_PlayOnAwake = true;
         [SerializeField] bool m_Looping;
-        float directVolume = 1f;
         bool prepared;
         bool preparing;
         bool playing;
-        bool paused;
 
         public event EventHandler prepareCompleted;
         public event EventHandler loopPointReached;
@@ -39,7 +37,7 @@ namespace UnityEngine.Video
         public VideoClip clip { get { return m_VideoClip; } set { if (m_VideoClip != value) Unload(); m_VideoClip = value; m_DataSource = VideoSource.VideoClip; } }
         public string url { get { return m_Url; } set { if (m_Url != value) Unload(); m_Url = value; m_DataSource = VideoSource.Url; } }
         public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
-        public bool isPlaying { get { return playing && !paused; } }
+        public bool isPlaying { get { return playing; } }
         public double time { get; set; }
         public double length { get { return HasContent ? (m_DataSource == VideoSource.VideoClip ? m_VideoClip.length : DefaultLength) : 0.0; } }
 
@@ -47,7 +45,7 @@ namespace UnityEngine.Video
 
         void Unload()
         {
-            prepared = preparing = playing = paused = false;
+            prepared = preparing = playing = false;
             time = 0.0;
         }
 
@@ -65,16 +63,15 @@ namespace UnityEngine.Video
             if (!isActiveAndEnabled || !HasContent) return;
             if (!prepared) Prepare();
             playing = true;
-            paused = false;
         }
         public void Stop()
         {
-            playing = paused = false;
+            playing = false;
             prepared = preparing = false;
             time = 0.0;
         }
 
-        public void SetDirectAudioVolume(ushort trackIndex, float volume) { directVolume = Mathf.Clamp01(volume); }
+        public void SetDirectAudioVolume(ushort trackIndex, float volume) { }
 
         internal override void OnEnabled() { if (m_PlayOnAwake) Play(); }
         internal override void OnDisabled() { Stop(); }
@@ -88,7 +85,7 @@ namespace UnityEngine.Video
                 prepareCompleted?.Invoke(this);
                 return;
             }
-            if (!prepared || !playing || paused) return;
+            if (!prepared || !playing) return;
             time += Time.deltaTime;
             if (time < length) return;
             if (m_Looping) time = length > 0.0 ? time % length : 0.0;

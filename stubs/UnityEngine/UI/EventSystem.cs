@@ -56,21 +56,12 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        readonly EventSystem eventSystem;
-
-        public BaseEventData(EventSystem eventSystem) { this.eventSystem = eventSystem; }
-
-        public bool used { get; private set; }
-        public void Reset() { used = false; }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public struct RaycastResult
     {
         public GameObject gameObject { get; set; }
-        public int index;
-        public int depth;
-        public Vector2 screenPosition;
-        public Vector3 worldPosition;
     }
 
     public class PointerEventData : BaseEventData
@@ -79,7 +70,6 @@ namespace UnityEngine.EventSystems
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
-        public int pointerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
@@ -97,10 +87,8 @@ namespace UnityEngine.EventSystems
             set { if (press == value) return; lastPress = press; press = value; }
         }
         public GameObject lastPress { get; private set; }
-        public GameObject rawPointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
-        public RaycastResult pointerPressRaycast { get; set; }
         public bool IsPointerMoving() { return delta.sqrMagnitude > 0f; }
     }
 

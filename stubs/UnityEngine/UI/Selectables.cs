@@ -309,7 +309,6 @@ namespace UnityEngine.UI
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] protected string m_Text = "";
-        bool focused;
         public bool readOnly { get { return m_ReadOnly; } set { m_ReadOnly = value; } }
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
@@ -344,12 +343,10 @@ namespace UnityEngine.UI
         }
 
         protected override void OnEnable() { UpdateLabel(); }
-        protected override void OnDisable() { focused = false; }
 
         public void ActivateInputField()
         {
             if (!IsActive() || !IsInteractable()) return;
-            focused = true;
             Select();
         }
 

@@ -75,7 +75,7 @@ namespace UnityEngine.EventSystems
             }
 
             Vector2 pos = ScreenCenter(go);
-            RaycastResult hit = new RaycastResult { gameObject = go, screenPosition = pos, worldPosition = pos };
+            RaycastResult hit = new RaycastResult { gameObject = go };
             PointerEventData data = new PointerEventData(EventSystem.current)
             {
                 position = pos,
@@ -85,8 +85,6 @@ namespace UnityEngine.EventSystems
                 clickTime = Time.unscaledTime,
                 eligibleForClick = true,
                 pointerCurrentRaycast = hit,
-                pointerPressRaycast = hit,
-                rawPointerPress = go,
             };
             GameObject pressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
             data.pointerPress = pressed ?? clickTarget;
@@ -166,9 +164,8 @@ namespace UnityEngine.EventSystems
             GameObject over = hit.gameObject;
             overObject = over;
             overFrame = Time.frameCount;
-            if (pointer == null) pointer = new PointerEventData(es) { pointerId = 0 };
+            if (pointer == null) pointer = new PointerEventData(es);
             PointerEventData p = pointer;
-            p.Reset();
             p.button = PointerEventData.InputButton.Left;
             p.delta = phase == TouchPhase.Began ? Vector2.zero : screenPos - p.position;
             p.position = screenPos;
@@ -193,7 +190,6 @@ namespace UnityEngine.EventSystems
             p.eligibleForClick = true;
             p.dragging = false;
             p.pressPosition = p.position;
-            p.pointerPressRaycast = p.pointerCurrentRaycast;
             GameObject pressed = ExecuteEvents.ExecuteHierarchy(over, p, ExecuteEvents.pointerDownHandler);
             if (pressed == null) pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);
             float time = Time.unscaledTime;
@@ -201,7 +197,6 @@ namespace UnityEngine.EventSystems
             else p.clickCount = 1;
             p.clickTime = time;
             p.pointerPress = pressed;
-            p.rawPointerPress = over;
             p.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(over);
         }
 
@@ -220,7 +215,6 @@ namespace UnityEngine.EventSystems
                 ExecuteEvents.Execute(p.pointerPress, p, ExecuteEvents.pointerUpHandler);
                 p.eligibleForClick = false;
                 p.pointerPress = null;
-                p.rawPointerPress = null;
             }
             ExecuteEvents.Execute(p.pointerDrag, p, ExecuteEvents.dragHandler);
         }
@@ -235,7 +229,6 @@ namespace UnityEngine.EventSystems
             }
             p.eligibleForClick = false;
             p.pointerPress = null;
-            p.rawPointerPress = null;
             if (p.pointerDrag != null && p.dragging) ExecuteEvents.Execute(p.pointerDrag, p, ExecuteEvents.endDragHandler);
             p.dragging = false;
             p.pointerDrag = null;
@@ -299,15 +292,12 @@ namespace UnityEngine.EventSystems
             foreach (GameObject go in Scene.Roots()) CollectRootCanvases(go.transform, roots);
             roots = roots.OrderBy(c => c.sortingOrder).ToList();
             RaycastResult best = new RaycastResult();
-            int depth = 0;
             foreach (Canvas canvas in roots)
             {
                 if (canvas.renderMode == RenderMode.WorldSpace) continue;
                 canvas.FitToScreen();
-                Walk(canvas.transform, pos, false, false, ref best, ref depth);
+                Walk(canvas.transform, pos, false, false, ref best);
             }
-            best.screenPosition = pos;
-            best.worldPosition = pos;
             return best;
         }
 
@@ -319,7 +309,7 @@ namespace UnityEngine.EventSystems
             for (int i = 0; i < t.childCount; i++) CollectRootCanvases(t.GetChild(i), roots);
         }
 
-        static void Walk(Transform t, Vector2 pos, bool blocked, bool raycastable, ref RaycastResult best, ref int depth)
+        static void Walk(Transform t, Vector2 pos, bool blocked, bool raycastable, ref RaycastResult best)
         {
             GameObject go = t.gameObject;
             if (!go.activeSelf) return;
@@ -345,12 +335,11 @@ namespace UnityEngine.EventSystems
                 {
                     if (!g.enabled || !g.raycastTarget) continue;
                     if (!ScreenRect(rt).Contains(pos)) break;
-                    best = new RaycastResult { gameObject = go, depth = depth, index = depth };
+                    best = new RaycastResult { gameObject = go };
                     break;
                 }
             }
-            depth++;
-            for (int i = 0; i < t.childCount; i++) Walk(t.GetChild(i), pos, blocked, raycastable, ref best, ref depth);
+            for (int i = 0; i < t.childCount; i++) Walk(t.GetChild(i), pos, blocked, raycastable, ref best);
         }
 
         /// <summary>The sub-tree as text for the Player: one line per node, indented by depth, with the UI values.</summary>

@@ -18,7 +18,6 @@ namespace UnityEngine
     public class AssetBundleRequest : AsyncOperation
     {
         public Object asset { get; internal set; }
-        public Object[] allAssets { get; internal set; }
     }
 
     /// <summary>
@@ -113,7 +112,7 @@ namespace UnityEngine
         public AssetBundleRequest LoadAssetAsync(string name, Type type)
         {
             Object asset = LoadAsset(name, type);
-            AssetBundleRequest request = new AssetBundleRequest { asset = asset, allAssets = asset != null ? new[] { asset } : new Object[0] };
+            AssetBundleRequest request = new AssetBundleRequest { asset = asset };
             EngineLoop.Post(request.Complete);
             return request;
         }

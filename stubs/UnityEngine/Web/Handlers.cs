@@ -11,9 +11,7 @@ namespace UnityEngine.Networking
     /// </summary>
     public class DownloadHandler : IDisposable
     {
-        internal volatile bool finished;
         string charset;
-        public string error { get; internal set; }
         public byte[] data { get { return GetData(); } }
         public string text { get { return GetText(); } }
 

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -14,7 +13,6 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
     }
 
     public class UnityWebRequest : IDisposable
@@ -27,7 +25,6 @@ namespace UnityEngine.Networking
             public Result result;
             public string error;
             public long code;
-            public Dictionary<string, string> headers;
             public string handlerError;
         }
 
@@ -35,14 +32,11 @@ namespace UnityEngine.Networking
 
         string requestUrl;
         readonly Dictionary<string, string> requestHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-        Dictionary<string, string> responseHeaders;
         readonly CancellationTokenSource abortSource = new CancellationTokenSource();
         UnityWebRequestAsyncOperation operation;
         bool sent;
         bool disposed;
         volatile bool done;
-        volatile bool uploadDone;
-        long receivedBytes;
         long expectedBytes = -1;
         Result requestResult = Result.InProgress;
         string errorText;
@@ -110,7 +104,7 @@ namespace UnityEngine.Networking
             if (disposed) throw new InvalidOperationException("The UnityWebRequest has already been disposed");
             if (sent) throw new InvalidOperationException("UnityWebRequest has already been sent; its properties cannot be modified");
             sent = true;
-            operation = new UnityWebRequestAsyncOperation { webRequest = this };
+            operation = new UnityWebRequestAsyncOperation();
             Task.Run(Transfer);
             return operation;
         }
@@ -153,7 +147,6 @@ namespace UnityEngine.Networking
         {
             if (done) return;
             responseCode = outcome.code;
-            responseHeaders = outcome.headers;
             requestResult = outcome.result;
             errorText = outcome.error;
             DownloadHandler handler = downloadHandler;
@@ -167,11 +160,9 @@ namespace UnityEngine.Networking
                 }
                 if (handlerError != null)
                 {
-                    handler.error = handlerError;
                     requestResult = Result.DataProcessingError;
                     errorText = "Data Processing Error, see Download Handler error";
                 }
-                handler.finished = true;
             }
             done = true;
             operation.Complete();
@@ -203,13 +194,7 @@ namespace UnityEngine.Networking
             {
                 using HttpResponseMessage response = await client.SendAsync(message, HttpCompletionOption.ResponseHeadersRead, token);
                 headersRead = true;
-                uploadDone = true;
                 outcome.code = (long)response.StatusCode;
-                outcome.headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-                foreach (KeyValuePair<string, IEnumerable<string>> h in response.Headers.Concat(response.Content.Headers))
-                {
-                    outcome.headers[h.Key] = string.Join(", ", h.Value);
-                }
                 Interlocked.Exchange(ref expectedBytes, response.Content.Headers.ContentLength ?? -1);
                 using Stream body = await response.Content.ReadAsStreamAsync(token);
                 outcome.handlerError = await Deliver(body, response.Content.Headers.ContentType?.CharSet, token);
@@ -280,7 +265,6 @@ namespace UnityEngine.Networking
             int n;
             while ((n = await body.ReadAsync(buffer, 0, buffer.Length, token)) > 0)
             {
-                Interlocked.Add(ref receivedBytes, n);
                 if (handler == null || handlerError != null) continue;
                 try { handler.Receive(buffer, n); }
                 catch (Exception ex) { handlerError = ex.Message; }
@@ -302,7 +286,6 @@ namespace UnityEngine.Networking
                 using FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 Interlocked.Exchange(ref expectedBytes, stream.Length);
                 outcome.code = 200;
-                outcome.headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase) { { "Content-Length", stream.Length.ToString() } };
                 outcome.handlerError = await Deliver(stream, null, abortSource.Token);
                 outcome.result = Result.Success;
                 return outcome;
