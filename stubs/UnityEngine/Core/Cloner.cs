@@ -73,7 +73,7 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in SerializedFields(src.GetType()))
             {
-                f.SetValue(dst, CopyValue(f.GetValue(src), f.FieldType, map, 0));
+                f.SetValue(dst, CopyValue(f.GetValue(src), map, 0));
             }
         }
 
@@ -114,7 +114,7 @@ namespace UnityEngine
             return t.IsSerializable;
         }
 
-        static object CopyValue(object v, Type type, Dictionary<Object, Object> map, int depth)
+        static object CopyValue(object v, Dictionary<Object, Object> map, int depth)
         {
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out Object m) ? m : o;
@@ -125,21 +125,20 @@ namespace UnityEngine
             {
                 Type et = arr.GetType().GetElementType();
                 Array copy = Array.CreateInstance(et, arr.Length);
-                for (int i = 0; i < arr.Length; i++) copy.SetValue(CopyValue(arr.GetValue(i), et, map, depth + 1), i);
+                for (int i = 0; i < arr.Length; i++) copy.SetValue(CopyValue(arr.GetValue(i), map, depth + 1), i);
                 return copy;
             }
             if (v is IList list && v.GetType().IsGenericType)
             {
-                Type et = v.GetType().GetGenericArguments()[0];
                 IList copy = (IList)Activator.CreateInstance(v.GetType());
-                foreach (object item in list) copy.Add(CopyValue(item, et, map, depth + 1));
+                foreach (object item in list) copy.Add(CopyValue(item, map, depth + 1));
                 return copy;
             }
             if (v.GetType().IsValueType) return v;
             object clone = Activator.CreateInstance(v.GetType(), true);
             foreach (FieldInfo f in SerializedFields(v.GetType()))
             {
-                f.SetValue(clone, CopyValue(f.GetValue(v), f.FieldType, map, depth + 1));
+                f.SetValue(clone, CopyValue(f.GetValue(v), map, depth + 1));
             }
             return clone;
         }

@@ -173,14 +173,12 @@ namespace UnityEngine
 
         static Type Search(string name)
         {
+            Type[] all = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a =>
             {
-                Type[] all = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a =>
-                {
-                    try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); }
-                }).ToArray();
-                return all.FirstOrDefault(x => x.FullName == name) ?? all.FirstOrDefault(x => x.Name == name && typeof(Object).IsAssignableFrom(x))
-                    ?? all.FirstOrDefault(x => x.Name == name);
-            }
+                try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); }
+            }).ToArray();
+            return all.FirstOrDefault(x => x.FullName == name) ?? all.FirstOrDefault(x => x.Name == name && typeof(Object).IsAssignableFrom(x))
+                ?? all.FirstOrDefault(x => x.Name == name);
         }
 
         static void SetFields(object target, JObject fields, GameObject root, AssetResolver assets)
