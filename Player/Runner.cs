@@ -84,9 +84,16 @@ namespace Player
 
         static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-        /// <summary>Finds an object by its path from a scene root, or by its name.</summary>
+        /// <summary>Finds an object by its path from a scene root, or by its name; PATH#N is the N-th object of that path or name, in hierarchy order (list items share one name).</summary>
         public static GameObject FindObject(string path)
         {
+            int hash = path.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out int n))
+            {
+                string tail = "/" + path.Substring(0, hash).TrimStart('/');
+                return UnityEngine.Scene.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>(true))
+                    .Where(t => ScenePath(t).EndsWith(tail)).Select(t => t.gameObject).ElementAtOrDefault(n - 1);
+            }
             GameObject go = GameObject.Find(path.Contains("/") ? "/" + path.TrimStart('/') : path);
             if (go != null) return go;
             foreach (GameObject root in UnityEngine.Scene.Roots())
@@ -100,6 +107,8 @@ namespace Player
             }
             return UnityEngine.Scene.AllObjects().FirstOrDefault(g => g.name == path);
         }
+
+        static string ScenePath(Transform t) { return t == null ? "" : ScenePath(t.parent) + "/" + t.name; }
 
         GameObject Target(List<string> args)
         {
@@ -160,6 +169,9 @@ namespace Player
                     break;
                 case "key":
                     Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), args[1], true));
+                    break;
+                case "scroll":
+                    Input.Scroll(F(args[1]));
                     break;
                 case "camera":
                     CameraCommand(args);

@@ -32,9 +32,8 @@ public class ControlCamera : MonoBehaviour
         }//摄像机以相机主方向的zoomRate*Input.GetAxis("Mouse ScrollWheel")
         float orbitX = Input.GetAxis("Mouse X") * orbitXSpeed;
         float orbitY = -(Input.GetAxis("Mouse Y") * orbitYSpeed);
-        // The pivot is transform.forward scaled by orbitDistance, and it is used as a world-space
-        // point.
-        Vector3 target = transform.forward * orbitDistance;//指定目标位置为自身向前2的位置
+        // The pivot is the world-space point orbitDistance in front of the camera.
+        Vector3 target = transform.position + transform.forward * orbitDistance;//指定目标位置为自身向前2的位置
         if (Input.GetMouseButton(1)) //按鼠标右键的情况下才能转动视角
         {
             transform.RotateAround(target, Vector3.up, orbitX * Time.deltaTime);//围绕着当前相机的目标位置，沿世界up方向

@@ -16,7 +16,7 @@ namespace Server
     /// "uploads/..." in the store folder; a file the server built at start; a file under data/files.
     /// At start every "{base}/files/..." URL written in the data is built, by its folder, unless
     /// data/files holds it: images/*.png (a blank image), maps/*.zip (a zip holding a plain PNG map),
-    /// pointclouds/*.zip (a zip holding a small ASCII .ply) and models/{modelId}.bundle (a zip holding
+    /// pointclouds/*.zip (a zip holding an ASCII .ply, a grid whose size follows from the map's name) and models/{modelId}.bundle (a zip holding
     /// the view data/models/{modelId}.json as assets/{name}.prefab, plus the hot-fix DLL when asked).
     /// </summary>
     public class FileStore
@@ -119,7 +119,7 @@ namespace Server
             string ext = Path.GetExtension(path).ToLowerInvariant();
             if (folder == "images" && ext == ".png") return Png(64, 64, false);
             if (folder == "maps" && ext == ".zip") return Zip(new Dictionary<string, byte[]> { { name + ".png", Png(MapSize, MapSize, true) } });
-            if (folder == "pointclouds" && ext == ".zip") return Zip(new Dictionary<string, byte[]> { { name + ".ply", Ply() } });
+            if (folder == "pointclouds" && ext == ".zip") return Zip(new Dictionary<string, byte[]> { { name + ".ply", Ply(2 + name.Sum(c => c) % 4) } });
             if (folder == "models" && ext == ".bundle") return Bundle(name);
             return null;
         }
@@ -145,20 +145,20 @@ namespace Server
             }
         }
 
-        /// <summary>An ASCII .ply with a 3x3x3 grid of coloured points.</summary>
-        static byte[] Ply()
+        /// <summary>An ASCII .ply with an n x n x n grid of coloured points.</summary>
+        static byte[] Ply(int n)
         {
             StringBuilder b = new StringBuilder();
-            b.Append("ply\nformat ascii 1.0\nelement vertex 27\n");
+            b.Append("ply\nformat ascii 1.0\nelement vertex " + n * n * n + "\n");
             b.Append("property float x\nproperty float y\nproperty float z\n");
             b.Append("property uchar red\nproperty uchar green\nproperty uchar blue\nend_header\n");
-            for (int x = 0; x < 3; x++)
+            for (int x = 0; x < n; x++)
             {
-                for (int y = 0; y < 3; y++)
+                for (int y = 0; y < n; y++)
                 {
-                    for (int z = 0; z < 3; z++)
+                    for (int z = 0; z < n; z++)
                     {
-                        b.AppendFormat(CultureInfo.InvariantCulture, "{0} {1} {2} {3} {4} {5}\n", x * 0.5f, y * 0.5f, z * 0.5f, 80 * x, 80 * y, 80 * z);
+                        b.AppendFormat(CultureInfo.InvariantCulture, "{0} {1} {2} {3} {4} {5}\n", x * 0.5f, y * 0.5f, z * 0.5f, x * 255 / (n - 1), y * 255 / (n - 1), z * 255 / (n - 1));
                     }
                 }
             }

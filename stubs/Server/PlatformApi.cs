@@ -15,11 +15,10 @@ namespace Server
 {
     /// <summary>
     /// Every endpoint answers HTTP 200 with {"code": string, "message": string, "data": ...}; the success
-    /// code is "0", or "0000" for register and photo/upload/v2. Both prefixes serve every endpoint; under
-    /// /jaltafenar/api all but publicKey, login, register, logout, findAllExperiencePointsOfArea and
-    /// photo/upload/v2 (the mobile editor shares photos without that login) need
-    /// the session cookie that login sets (code "401" without it). NetWorkManager's UnityWebRequest sends
-    /// no cookie, so /esurfingar/api needs none. "{base}" in any answer becomes this server's HTTP origin.
+    /// code is "0", or "0000" for register and photo/upload/v2. Both prefixes serve every endpoint; all but
+    /// publicKey, login, register, logout, findAllExperiencePointsOfArea and photo/upload/v2 (the mobile
+    /// editor shares photos without that login) need the session cookie that login sets (code "401"
+    /// without it). "{base}" in any answer becomes this server's HTTP origin.
     /// </summary>
     public static class PlatformApi
     {
@@ -129,14 +128,13 @@ namespace Server
             {
                 foreach (Endpoint endpoint in Endpoints)
                 {
-                    string p = prefix;
                     Endpoint e = endpoint;
-                    app.MapMethods("/" + prefix + "/" + endpoint.path, new[] { endpoint.method }, context => Handle(context, state, p, e));
+                    app.MapMethods("/" + prefix + "/" + endpoint.path, new[] { endpoint.method }, context => Handle(context, state, e));
                 }
             }
         }
 
-        static async Task Handle(HttpContext context, ServerState state, string prefix, Endpoint endpoint)
+        static async Task Handle(HttpContext context, ServerState state, Endpoint endpoint)
         {
             Call call = new Call { context = context, state = state };
             call.sessionId = context.Request.Cookies[ServerState.SessionCookie];
@@ -163,7 +161,7 @@ namespace Server
             }
 
             Reply reply;
-            if (prefix == "jaltafenar" && !endpoint.sessionFree && call.user == null)
+            if (!endpoint.sessionFree && call.user == null)
             {
                 reply = Fail(NotLoggedIn, "not logged in", endpoint.failData);
             }

@@ -97,20 +97,32 @@ namespace VELDERA.Tests
         }
 
         [Fact]
-        public void TapSelectsThePlacedObjectForTheGizmoAndDeleteRemovesIt()
+        public void TapSelectsThePlacedModelThroughItsChildsColliderDragsEditItAndDeleteRemovesIt()
         {
-            GameObject cube = RecognizeAndPlaceCube();
+            EnterArrangement();
+            Assert.True(WaitShown("Canvas/ArrangePanel") && runner.WaitUntil(() => Previews().childCount > 0, 10));
+            runner.Execute("native recognize");
+            runner.Execute("click Button_Preview#1");
+            Assert.True(runner.WaitUntil(() => Find("Root/CityTest(Clone)") != null, 10));
+            Transform city = Find("Root/CityTest(Clone)").transform;
             runner.Execute("touch 540 960");
-            Assert.Same(cube, TransformGizmo.hitObj);
+            Assert.Same(city.gameObject, TransformGizmo.hitObj);
+
+            runner.Execute("click Canvas/ArrangePanel/Move");
+            runner.Execute("drag 540 960 740 960");
+            Assert.True(city.position == new Vector3(Mathf.Tan(30 * Mathf.Deg2Rad) * 200 / 960, 0, 1));
             runner.Execute("click Canvas/ArrangePanel/Rotate");
             Assert.Equal(TransformType.Rotate, TransformGizmo.Instance.transformType);
+            runner.Execute("drag 740 960 940 960");
+            Assert.Equal(260f, city.eulerAngles.y, 3);
             runner.Execute("click Canvas/ArrangePanel/Scale");
-            Assert.Equal(TransformType.Scale, TransformGizmo.Instance.transformType);
+            runner.Execute("drag 740 960 940 960");
+            Assert.True(city.localScale == Vector3.one * 2);
 
             runner.Execute("click Canvas/ArrangePanel/Delete");
             Assert.Equal("是否删除选中物体", Get<Text>("Canvas/TipPanel_TwoBtn1/Text_Content").text);
             runner.Execute("click Canvas/TipPanel_TwoBtn1/Btn_Confirm");
-            Assert.False(cube.activeSelf);
+            Assert.False(city.gameObject.activeSelf);
             Assert.Empty(ArrangeObjectManager.Instance._list_ArrangeObjects);
             Assert.Null(TransformGizmo.hitObj);
         }

@@ -54,19 +54,22 @@ namespace VELDERA.Tests
             Tap("Btn_Reform");
             Assert.Equal(2, Root.childCount);
 
-            runner.Execute("touch 540 960");
-            Assert.True(TransformGizmo.hitObj.transform.position == new Vector3(0, 0, 1));
+            Tap("Btn_Rotate");
+            Assert.Equal(TransformType.Rotate, Get<TransformGizmo>("EditorManager").transformType);
+            runner.Execute("drag 540 960 740 960");
+            Transform placed = TransformGizmo.hitObj.transform;
+            Assert.True(placed.position == new Vector3(0, 0, 1) && placed.rotation == Quaternion.Euler(0, -100, 0));
+            Tap("Btn_Scale");
+            runner.Execute("drag 540 960 340 960");
+            Tap("Btn_Move");
+            runner.Execute("drag 540 960 540 1160");
+            Vector3 moved = new Vector3(0, Mathf.Tan(30 * Mathf.Deg2Rad) * 200 / 960, 1);
+            Assert.True(placed.position == moved && placed.localScale == Vector3.one / 2);
             Tap("Btn_Delete");
             Tap("Btn_DeleteConfirm");
             Assert.Equal(1, Root.childCount);
             Tap("Btn_Revocation");
-            Assert.True(Root.GetChild(1).position == new Vector3(0, 0, 1));
-
-            foreach (TransformType type in new[] { TransformType.Rotate, TransformType.Scale, TransformType.Move })
-            {
-                Tap("Btn_" + type);
-                Assert.Equal(type, Get<TransformGizmo>("EditorManager").transformType);
-            }
+            Assert.True(Root.GetChild(1).position == moved && Root.GetChild(1).rotation == Quaternion.Euler(0, -100, 0) && Root.GetChild(1).localScale == Vector3.one / 2);
 
             Tap("Btn_Save");
             runner.Execute("type Input_SaveName mine");
@@ -79,7 +82,9 @@ namespace VELDERA.Tests
             Tap("Btn_Choreography");
             runner.Execute("native recognize");
             Assert.True(runner.WaitUntil(() => Root.childCount == 2, 10));
-            Assert.True(Root.GetChild(1).position == new Vector3(0, 0, 1));
+            Assert.True(Root.GetChild(1).position == moved && Root.GetChild(1).localScale == Vector3.one / 2);
+            Tap(Models + "ModelButton(Clone)#2");
+            Assert.True(runner.WaitUntil(() => Find("Root/Sphere(Clone)") != null, 10));
         }
 
         [Fact]

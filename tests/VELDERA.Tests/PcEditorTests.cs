@@ -19,6 +19,36 @@ namespace VELDERA.Tests
 
         static Mesh Cloud(GameObject root) { return root.GetComponentInChildren<MeshFilter>().sharedMesh; }
 
+        /// <summary>The vertex count in the PLY file that the server serves in a map's zip.</summary>
+        int ServedVertices(string zip)
+        {
+            byte[] bytes = new System.Net.Http.HttpClient().GetByteArrayAsync("http://127.0.0.1:" + httpPort + "/files/pointclouds/" + zip).Result;
+            using (System.IO.Compression.ZipArchive archive = new System.IO.Compression.ZipArchive(new MemoryStream(bytes)))
+            using (StreamReader reader = new StreamReader(archive.Entries[0].Open()))
+            {
+                string line;
+                while (!(line = reader.ReadLine()).StartsWith("element vertex")) { }
+                return int.Parse(line.Substring("element vertex".Length));
+            }
+        }
+
+        [Fact]
+        public void WrongPasswordKeepsTheLoginScreenWithItsTipAndTipsShowInTheOpenedPanel()
+        {
+            runner.Open("PcEditor");
+            Login("admin", "wrong", httpPort);
+            Assert.True(runner.WaitUntil(() => Shown("PcUI/Tip1") && Get<Text>("PcUI/Tip1/Text").text == "登录失败", 10));
+            // The tree request that follows is refused without a session.
+            Assert.True(runner.WaitUntil(() => Get<Text>("PcUI/Tip1/Text").text == "无法获取商户、活动、地图信息", 10));
+            Assert.True(Shown("PcUI/Login") && !Shown("PcUI/Arrange"));
+            runner.Execute("click Btn_TipClose");
+            runner.Execute("click Btn_Set");
+            runner.Execute("type Input_IP \"\"");
+            runner.Execute("click Button_SetConfirm");
+            Assert.True(Shown("PcUI/Tip1"));
+            Assert.Equal("IP地址未输入", Get<Text>("PcUI/Tip1/Text").text);
+        }
+
         [Fact]
         public void ChosenMapLoadsItsPointCloudAndLayoutForEditingAndTheNextChoiceReadsTheCache()
         {
@@ -28,16 +58,37 @@ namespace VELDERA.Tests
             Assert.Equal("Plain Mall", Get<Text>(Tree + "market(Clone)/Label").text);
             runner.Execute("toggle market(Clone) off");
             runner.Execute("toggle activity(Clone) off");
-            Assert.Equal("Hall A", Get<Text>(Tree + "activityParent(Clone)/activityParent(Clone)/activityButton(Clone)/Text").text);
+            Assert.Equal("Hall B", Find(Tree + "activityParent(Clone)/activityParent(Clone)/activityButton(Clone)#2").GetComponentInChildren<Text>().text);
+            runner.Execute("click activityButton(Clone)#2");
+            Assert.True(runner.WaitUntil(() => Find("PointClouds") != null && Cloud(Find("PointClouds")).vertexCount == ServedVertices("hall-b.zip"), 10));
             runner.Execute("click activityButton(Clone)");
             Assert.True(runner.WaitUntil(() => Find("PointClouds") != null && Root.childCount == 1, 10));
-            Assert.Equal(27, Cloud(Find("PointClouds")).vertexCount);
+            Assert.Equal(ServedVertices("hall-a.zip"), Cloud(Find("PointClouds")).vertexCount);
+            Assert.NotEqual(ServedVertices("hall-a.zip"), ServedVertices("hall-b.zip"));
             Assert.True(Find("PointClouds").transform.localScale == Vector3.one * 2);
             string cache = File.ReadAllText(Path.Combine(Application.persistentDataPath, "cacheMapsPath.json"));
-            string ply = JsonConvert.DeserializeObject<Dictionary<string, string>>(cache).Values.Single();
+            string ply = JsonConvert.DeserializeObject<Dictionary<string, string>>(cache).Single(kv => kv.Key.EndsWith("hall-a.zip")).Value;
 
-            runner.Execute("click PcUI/Arrange/DropdownArrange/Panel/ModelButton(Clone)(Clone)");
-            Assert.Equal(2, Root.childCount);
+            // The free camera: a key moves it forward, a right drag orbits the point 2 in front of it, the wheel dollies it.
+            Transform cam = Camera.main.transform;
+            runner.Execute("key W");
+            Assert.True(cam.position.z > 0 && cam.position.x == 0);
+            Vector3 pivot = cam.position + cam.forward * 2;
+            runner.Execute("drag 540 960 640 960 10 right");
+            Assert.True(cam.rotation != Quaternion.identity);
+            Assert.Equal(2f, Vector3.Distance(cam.position, pivot), 3);
+            Assert.True(cam.position + cam.forward * 2 == pivot);
+            Vector3 before = cam.position;
+            runner.Execute("scroll 1");
+            Assert.True((cam.position - before).normalized == cam.forward);
+
+            runner.Execute("click PcUI/Arrange/DropdownArrange/Panel/ModelButton(Clone)(Clone)#2");
+            Assert.True(runner.WaitUntil(() => Find("Root/Sphere(Clone)") != null, 10));
+            Assert.True(Find("Root/Sphere(Clone)").transform.position == cam.position + cam.forward);
+            runner.Execute("click Btn_Delete");
+            runner.Execute("click Btn_DeleteConfirm");
+            Assert.Equal("删除物体信息为空", Get<Text>("PcUI/Tip1/Text").text);
+            runner.Execute("click Btn_TipClose");
             runner.Execute("click Btn_Rotate");
             Assert.Equal(TransformType.Rotate, Get<TransformGizmo>("PcEditorManager").transformType);
             runner.Execute("touch 540 960");
@@ -45,7 +96,7 @@ namespace VELDERA.Tests
             runner.Execute("click Btn_DeleteConfirm");
             Assert.Equal(1, Root.childCount);
             runner.Execute("click Btn_Revocation");
-            Assert.True(Root.GetChild(1).position == new Vector3(0, 0, 1));
+            Assert.True(Root.GetChild(1).position == cam.position + cam.forward);
             runner.Execute("click Btn_Save");
             runner.Execute("click Btn_SaveConfirm");
             Assert.True(runner.WaitUntil(() => Get<Text>("PcUI/Tip1/Text").text == "保存成功", 10));

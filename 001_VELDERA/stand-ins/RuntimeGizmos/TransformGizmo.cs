@@ -1,4 +1,4 @@
-// Stand-in for the app's copy of the RuntimeGizmos transform gizmo: a tap selects the object under the pointer (no handles are drawn or dragged).
+// Stand-in for the app's copy of the RuntimeGizmos transform gizmo: a tap selects the placed object under the pointer, and a drag that goes on from that tap moves, rotates or scales it (no handles are drawn).
 using System.Collections.Generic;
 using common;
 using UnityEngine;
@@ -9,8 +9,9 @@ namespace RuntimeGizmos
     public enum TransformType { Move, Rotate, Scale }
 
     /// <summary>
-    /// While enabled, a tap that is not on the UI casts a ray from the main camera: the object hit becomes
-    /// hitObj and the only target; a tap on nothing clears both.
+    /// While enabled, a tap that is not on the UI casts a ray from the main camera: the placed object hit
+    /// becomes hitObj and the only target; a tap on nothing clears both. While the pointer stays down after
+    /// selecting, its moves apply to the object by transformType.
     /// </summary>
     public class TransformGizmo : MonoSingleton<TransformGizmo>
     {
@@ -19,25 +20,68 @@ namespace RuntimeGizmos
 
         public TransformType transformType = TransformType.Move;
 
+        /// <summary>Degrees about the up axis per pixel of a horizontal drag.</summary>
+        const float RotateSpeed = 0.5f;
+        /// <summary>Pixels of a horizontal drag that double (or halve) the scale.</summary>
+        const float ScaleDoublingPixels = 200f;
+
         readonly List<Transform> targetRootsOrdered = new List<Transform>();
+        Transform dragged;
+        Vector3 lastPointer;
 
         void Update()
         {
-            if (!Input.GetMouseButtonDown(0)) return;
-            if (EventSystem.current != null && EventSystem.current.IsPointerOverGameObject()) return;
             Camera cam = Camera.main;
             if (cam == null) return;
+            if (Input.GetMouseButtonDown(0)) Select(cam);
+            else if (Input.GetMouseButton(0) && dragged != null) Drag(cam, dragged, Input.mousePosition - lastPointer);
+            lastPointer = Input.mousePosition;
+        }
 
+        void Select(Camera cam)
+        {
+            dragged = null;
+            if (EventSystem.current != null && EventSystem.current.IsPointerOverGameObject()) return;
             if (Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out RaycastHit hit))
             {
-                hitObj = hit.transform.gameObject;
+                dragged = Placed(hit.transform);
+                hitObj = dragged.gameObject;
                 ClearTargets(false);
-                AddTarget(hit.transform, false);
+                AddTarget(dragged, false);
             }
             else
             {
                 hitObj = null;
                 ClearTargets(false);
+            }
+        }
+
+        /// <summary>The object the app placed: the ancestor right under Root, where the collider sits on a child.</summary>
+        static Transform Placed(Transform hit)
+        {
+            for (Transform t = hit; t.parent != null; t = t.parent)
+            {
+                if (t.parent.name == "Root") return t;
+            }
+            return hit;
+        }
+
+        /// <summary>Move follows the pointer in the camera's plane at the object's depth; Rotate turns it about the up axis; Scale scales it evenly.</summary>
+        void Drag(Camera cam, Transform target, Vector3 delta)
+        {
+            switch (transformType)
+            {
+                case TransformType.Move:
+                    float depth = cam.WorldToViewportPoint(target.position).z;
+                    Vector3 now = Input.mousePosition, before = now - delta;
+                    target.position += cam.ScreenToWorldPoint(new Vector3(now.x, now.y, depth)) - cam.ScreenToWorldPoint(new Vector3(before.x, before.y, depth));
+                    break;
+                case TransformType.Rotate:
+                    target.Rotate(Vector3.up, -delta.x * RotateSpeed, Space.World);
+                    break;
+                case TransformType.Scale:
+                    target.localScale *= Mathf.Pow(2f, delta.x / ScaleDoublingPixels);
+                    break;
             }
         }
 

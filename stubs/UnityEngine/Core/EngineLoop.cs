@@ -150,6 +150,7 @@ namespace UnityEngine
             pendingDestroy.Clear();
             while (mainThreadQueue.TryDequeue(out _)) { }
             Time.Reset();
+            Networking.UnityWebRequest.Cookies = new System.Net.CookieContainer();
         }
 
         static void Safe(Action a)

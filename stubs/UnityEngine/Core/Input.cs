@@ -1,4 +1,4 @@
-// Stand-in for Unity's Input: the Player's pointer (a finger or a mouse button), keys and the axes they move, and the device's GPS.
+// Stand-in for Unity's Input: the Player's pointer (a finger or a mouse button), keys, the scroll wheel and the axes they move, and the device's GPS.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -66,6 +66,8 @@ namespace UnityEngine
             if (phase == TouchPhase.Ended) { mouseUp = true; mouseHeld = false; }
         }
         public static void PressKey(KeyCode key) { down.Add(key); up.Add(key); }
+        /// <summary>The Player's scroll wheel: the "Mouse ScrollWheel" axis for one frame.</summary>
+        public static void Scroll(float amount) { axes["Mouse ScrollWheel"] = amount; }
 
         internal static void EndFrame()
         {
@@ -79,6 +81,7 @@ namespace UnityEngine
             mouseDelta = Vector2.zero;
             down.Clear();
             up.Clear();
+            axes.Clear();
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for the user's hands on the UI: taps, typing, toggles, dropdowns, sliders and touches for the Player, and a dump of a tree (UI values, positions, animator, audio and video states).
+// Stand-in for the user's hands on the UI: taps, typing, toggles, dropdowns, sliders and touches for the Player, and a dump of a tree (UI values, positions, rotations and scales, animator, audio and video states).
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -355,6 +355,8 @@ namespace UnityEngine.EventSystems
             sb.Append(' ', level * 2).Append(t.name);
             if (!t.gameObject.activeSelf) sb.Append(" [inactive]");
             if (!(t is RectTransform) && t.position != Vector3.zero) sb.Append(" at ").Append(t.position);
+            if (!(t is RectTransform) && t.rotation != Quaternion.identity) sb.Append(" rotation ").Append(t.eulerAngles);
+            if (!(t is RectTransform) && t.lossyScale != Vector3.one) sb.Append(" scale ").Append(t.lossyScale);
             List<string> parts = new List<string>();
             foreach (Component c in t.gameObject.GetComponents<Component>())
             {

@@ -170,6 +170,9 @@ namespace UnityEngine.Networking
 
         static Outcome Failure(string error) { return new Outcome { result = Result.ConnectionError, error = error }; }
 
+        /// <summary>The cookies that answers set, kept per host and sent back, as Unity does; an app start has none.</summary>
+        internal static CookieContainer Cookies = new CookieContainer();
+
         async Task<Outcome> Run()
         {
             if (string.IsNullOrEmpty(requestUrl) || !Uri.TryCreate(requestUrl, UriKind.Absolute, out Uri uri)) return Failure("Malformed URL");
@@ -180,7 +183,7 @@ namespace UnityEngine.Networking
             using CancellationTokenSource linked = CancellationTokenSource.CreateLinkedTokenSource(abortSource.Token, timeoutSource.Token);
             CancellationToken token = linked.Token;
             CertificateHandler certificates = certificateHandler;
-            using HttpClientHandler clientHandler = new HttpClientHandler { UseCookies = false, AutomaticDecompression = DecompressionMethods.All };
+            using HttpClientHandler clientHandler = new HttpClientHandler { CookieContainer = Cookies, AutomaticDecompression = DecompressionMethods.All };
             if (certificates != null)
             {
                 clientHandler.ServerCertificateCustomValidationCallback = (message, certificate, chain, errors) =>
