@@ -38,7 +38,7 @@ public class LocationListHandle : MonoBehaviour, IPointerClickHandler
         gameObject.GetComponent<InputField>().onValueChanged.AddListener((string str) =>
         {
             //清除下面的UIButton
-            foreach (Button button in ParentofDestinationBtn.GetComponentsInChildren<Button>())
+            foreach (Button button in ParentofDestinationBtn.GetComponentsInChildren<Button>(true))
             {
                 //清除指定对象
                 UnityEngine.Object.DestroyImmediate(button.gameObject);
@@ -64,6 +64,9 @@ public class LocationListHandle : MonoBehaviour, IPointerClickHandler
             }
             if (selectedSearchResult.Count > 0)
             {
+                // Shown only when there are results, and before the buttons are built, so that their
+                // texts can be found. With none, the scroll view keeps its previous visibility.
+                LocationScrollView.SetActive(true);
                 for (int i = 0; i < selectedSearchResult.Count; i++)
                 {
                     GameObject locationBtn = GameObject.Instantiate(LocationBtn);
@@ -75,9 +78,6 @@ public class LocationListHandle : MonoBehaviour, IPointerClickHandler
                 }
                 //按钮响应用户的操作，因此需要在创建按钮的同时增加相应的方法。这样才能监听用户对按钮的操作
                 DestinationBtnHandle.Instance.DestinationHandle();
-                // Shown only when there are results. With none, the scroll view keeps its previous
-                // visibility.
-                LocationScrollView.SetActive(true);
             }
             GC.Collect();
         });
