@@ -904,7 +904,7 @@ public class ARNavigation_UIInput : MonoBehaviour
                     tempBtn1.GetComponent<Image>().color = new Color(0.50f, 0.8f, 0.97f, 1f);
                     LoadMapCallBack(floors[index].mapUrl);
 
-                    FloorInfoBtn.GetComponentInChildren<Text>().text = floors[index].floor + "楼";
+                    FloorInfoBtn.GetComponentInChildren<Text>(true).text = floors[index].floor + "楼";
                     FloorInfoBtn.gameObject.SetActive(true);
                     FloorInfoBtn.GetComponent<Button>().onClick.RemoveAllListeners();
                     FloorInfoBtn.GetComponent<Button>().onClick.AddListener(() =>
@@ -916,7 +916,7 @@ public class ARNavigation_UIInput : MonoBehaviour
                     {
                         // Floor buttons in both rows are matched by their label text ("F" +
                         // floor), so two floors with the same label would both be highlighted.
-                        if (element.gameObject.GetComponentInChildren<Text>().text == tempBtn.GetComponentInChildren<Text>().text)
+                        if (element.gameObject.GetComponentInChildren<Text>(true).text == tempBtn.GetComponentInChildren<Text>(true).text)
                         {
                             element.gameObject.GetComponent<Image>().color = new Color(0.50f, 0.8f, 0.97f, 1f);
                         }
@@ -941,7 +941,7 @@ public class ARNavigation_UIInput : MonoBehaviour
                 {
                     tempBtn1.interactable = false;
                     LoadMapCallBack(floors[index].mapUrl);
-                    FloorInfoBtn.GetComponentInChildren<Text>().text = floors[index].floor + "楼";
+                    FloorInfoBtn.GetComponentInChildren<Text>(true).text = floors[index].floor + "楼";
                     FloorInfoBtn.gameObject.SetActive(true);
                     FloorInfoBtn.GetComponent<Button>().onClick.RemoveAllListeners();
                     FloorInfoBtn.GetComponent<Button>().onClick.AddListener(() =>
