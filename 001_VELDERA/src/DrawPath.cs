@@ -199,6 +199,8 @@ public class DrawPath : MonoBehaviour
                 // theta goes straight into Mathf.Cos and Mathf.Sin, which take radians, while
                 // InitialPosition stores it as an integer.
                 float theta = InitialPosition.Instance.GetRotation();
+                arrowpath.Clear();
+                pathPlane.Clear();
                 for (int i = 0; i < r.route.Count; i++)
                 {
                     float xx = (float)r.route[i][0];
@@ -208,8 +210,6 @@ public class DrawPath : MonoBehaviour
                     float rx = (deltax * Mathf.Cos(theta) + deltay * Mathf.Sin(theta)) * pixeltoreal;
                     float ry = (deltay * Mathf.Cos(theta) - deltax * Mathf.Sin(theta)) * pixeltoreal;
 
-                    // arrowpath is never cleared here, so every call appends to the nodes already
-                    // stored; pathPlane is cleared only by resetPath.
                     arrowpath.Add(new Vector3(rx, 0, ry)); //将所有节点保存到arrowpath列表中，用于更新铺在纸面path
                     float xxx = (xx / Width * 10 - 5) * -1;
                     float yyy = (yy / Height * 10 - 5) * -1;
