@@ -111,8 +111,8 @@ public class Navigation : MonoBehaviour
         Debug.LogFormat("当前坐标{0}", x.ToString() + " " + y.ToString());
         Debug.LogFormat("终点坐标：{0}", DrawPath.DesUPload);
         string str = DrawPath.DesUPload;
-        // DesUPload is null before any route; else it must hold "x y", because res[1] is read.
-        string[] res = str?.Split(' ') ?? new string[0];
+        // DesUPload must hold two numbers separated by a single space, because res[1] is read.
+        string[] res = str.Split(' ');
         if (res.Length > 0)
         {
             destination.x = float.Parse(res[0]);
