@@ -29,6 +29,8 @@ namespace VELDERA.Tests
         public void MapTapAsksForARouteAndTheLineFollowsTheAnswer()
         {
             OpenFloorOne();
+            EngineLoop.Reset(); // a second start on the same folder takes the floor's map from the cache
+            OpenFloorOne();
             runner.Execute("click ExpandBtn");
             Assert.True(runner.WaitUntil(() => !Shown("Canvas/transition"), 5)); // the login's overlay covers the map for 2 s
             // Tea Shop is at map pixel (128, 96): on the 1080-wide map image of a 512-pixel map that is x = 128 * 1080 / (512 * 0.512).
@@ -57,10 +59,15 @@ namespace VELDERA.Tests
             Assert.Contains("floor-1.png", File.ReadAllText(Path.Combine(Application.persistentDataPath, "cacheNavigationMapsPath.json")));
             Near(new Vector3(0, 0, -3.75f), Find("MinimapPlane/StartPoint").transform.localPosition);
 
+            runner.Execute("type SearchLocation Book");
+            runner.Execute("click Canvas/SearchPanel/LocationScrollView/Content/LocationBtn(Clone)");
+            Assert.True(runner.WaitUntil(() => DrawPath.Instance.GetVector3().Count == 5, 10));
+            // A search after a pick shows the list again, with the new results alone; the second route replaces the first.
             runner.Execute("type SearchLocation Shop");
             Assert.Equal(new[] { "Tea Shop", "Book Shop" }, Find("Canvas/SearchPanel/LocationScrollView/Content").GetComponentsInChildren<Text>().Select(t => t.text));
             runner.Execute("click Canvas/SearchPanel/LocationScrollView/Content/LocationBtn(Clone)");
-            Assert.True(WaitShown("Canvas/Route"));
+            Assert.True(runner.WaitUntil(() => DrawPath.Instance.GetVector3().Last().x < 0, 10));
+            Assert.Equal(5, Get<LineRenderer>("LineObject").positionCount);
 
             runner.Execute("click StartNavigationBtn");
             runner.Execute("plane 0 -1.4 0");
@@ -77,6 +84,14 @@ namespace VELDERA.Tests
             runner.Execute("click ConfirmBtn");
             Assert.False(Shown("Canvas/NavigationPanel"));
             Assert.True(WaitShown("Btn_Enter"));
+
+            // Entering again and picking floor 2 (its button lies over floor 1's) lists that floor's store.
+            Assert.True(runner.WaitUntil(() => !Shown("Canvas/transition"), 5));
+            runner.Execute("click Btn_Enter");
+            runner.Execute("touch 30 30");
+            Assert.True(runner.WaitUntil(() => ARNavigation_UIInput.Instance.getStoreInfo().Count == 1 && Shown("SearchLocation"), 10));
+            runner.Execute("type SearchLocation Shop");
+            Assert.Equal(new[] { "Toy Shop" }, Find("Canvas/SearchPanel/LocationScrollView/Content").GetComponentsInChildren<Text>().Select(t => t.text));
         }
     }
 }
