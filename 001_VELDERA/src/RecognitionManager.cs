@@ -86,6 +86,7 @@ public class RecognitionManager : common.MonoSingleton<RecognitionManager>
                 RspServerMapConfig config = common.MonoSingleton<CacheManager>.Instance.serverMapConfig;
                 init(config.algorithmAddress, common.MonoSingleton<CacheManager>.Instance.mapId, config.algorithmToken, 3);
                 startRecognition();
+                TORTAVIAInterface.wz = true;
                 Debug.Log("ar识别进入");
             }
             else
@@ -93,6 +94,7 @@ public class RecognitionManager : common.MonoSingleton<RecognitionManager>
                 //关闭检测
                 arSessionReady = false;
                 stopRecognition();
+                TORTAVIAInterface.wz = false;
                 Debug.Log("ar识别登出");
                 // Leaving recognition clears all arranged objects and dismisses the "wz" and
                 // "Tracking" tips.

@@ -194,10 +194,8 @@ public class TORTAVIAInterface : IZTEARCallback
             // 1080-wide screen gives 540 px.
             float x = (Screen.width * poseList[INDEX_RIGHT_WRIST].x) / 96f;
             float y = (Screen.height * (96f - poseList[INDEX_RIGHT_WRIST].y)) / 96f;
-            Vector3 afterPos = Camera.main.transform.position + Camera.main.transform.forward * 3;
-            // The world z of a point 3 units in front of the camera is used as the screen depth.
-            // This only equals a 3-unit distance when the camera faces along z.
-            float z = afterPos.z;
+            // The screen depth is the distance in front of the camera: 3 units.
+            float z = 3;
             Vector3 targetPos = Camera.main.ScreenToWorldPoint(new Vector3(x, y, z));
 
             hand = targetPos;
