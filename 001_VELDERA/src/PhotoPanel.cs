@@ -76,10 +76,11 @@ public class PhotoPanel : BasePanel
         base.OnEnter();
         FindTransform();
         Init();
-        // Collected after Init has instantiated the preview toggles, so the array includes them;
-        // the index of each toggle here is the frame index used everywhere else.
+        // Collected after Init has instantiated the preview toggles, inactive ones included (the frame
+        // picker starts hidden), so the array includes them; the index of each toggle here is the
+        // frame index used everywhere else.
         photoFrameSelectToggles =
-            PhotoFramePreviewContent.GetComponentsInChildren<Toggle>(); //预览界面的相框toggle仅可以使用此方法获取，放在awake里，否则拿到的toggle数量为0
+            PhotoFramePreviewContent.GetComponentsInChildren<Toggle>(true); //预览界面的相框toggle仅可以使用此方法获取，放在awake里，否则拿到的toggle数量为0
 
         // Listener setup runs on every OnEnter, and Init appends textures and instantiates toggles
         // each time as well.
