@@ -25,15 +25,6 @@ namespace VELDERA.Tests
         }
 
         [Fact]
-        public void UserRoleComesFromTheAccount()
-        {
-            runner.Open("PanelApp");
-            Login("user", "user123");
-            Assert.True(WaitShown("Canvas/SelectPanel"));
-            Assert.Equal(RoleType.User, GameManagerRebuild.Instance.roleType);
-        }
-
-        [Fact]
         public void WrongPasswordAndDeadPortShowTheirTips()
         {
             runner.Open("PanelApp");

@@ -22,6 +22,9 @@ namespace VELDERA.Tests
         public void DrawnStrokesAreSavedAndReplayed()
         {
             runner.Open("PainterApp");
+            // A faded auto tip lies over the end of the second stroke and takes no touches.
+            TipPanel_Text.Instance.TipCreate_Text_auto("tip");
+            runner.Wait(2.1f);
             runner.Execute("drag 300 900 700 1100 4");
             runner.Execute("slide Canvas/PainterPanel/SelectPanel/ColorPanel/Slider_ColorSelect 0.25");
             runner.Execute("slide Canvas/PainterPanel/SelectPanel/ColorPanel/Slider_Alpha 0.5");
@@ -35,6 +38,7 @@ namespace VELDERA.Tests
             Camera cam = Camera.main;
             Vector3[] expected = Enumerable.Range(1, 4).Select(i => cam.ScreenToWorldPoint(new Vector3(300 + 100 * i, 900 + 50 * i, 15))).ToArray();
             Assert.Equal(expected, Points(drawn[0]));
+            Assert.Equal(4, drawn[1].positionCount);
             Assert.All(Points(drawn[1]), p => Assert.Equal(15f, p.z, 4));
             Assert.Equal(new Color(1, 0, 0, 1), drawn[0].startColor);
             Assert.Equal(0.1f, drawn[0].startWidth);

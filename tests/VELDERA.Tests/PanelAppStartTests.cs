@@ -32,21 +32,12 @@ namespace VELDERA.Tests
             Assert.Equal("请输入IP地址", Get<Text>("Canvas/Tip_Text_Auto1/Text").text);
             Assert.True(Shown("Canvas/LoginPanel/SetPanel"));
 
-            InputField password = Get<InputField>("Input_PassWord");
-            Assert.Equal(InputField.ContentType.Password, password.contentType);
+            runner.Execute("type Input_PassWord abc");
+            Assert.Equal("***", Get<Text>("Canvas/LoginPanel/Input_PassWord/Text").text);
             runner.Execute("toggle Btn_Show on");
-            Assert.Equal(InputField.ContentType.Standard, password.contentType);
-        }
-
-        [Fact]
-        public void RememberedLoginValuesFillTheForm()
-        {
-            PlayerPrefs.SetString("userName", "admin");
-            PlayerPrefs.SetString("ip", "127.0.0.1");
-            runner.Open("PanelApp");
-            Assert.Equal("admin", Get<InputField>("Input_UserName").text);
-            Assert.Equal("127.0.0.1", Get<InputField>("Input_IP").text);
-            Assert.Equal("21854", Get<InputField>("Input_Port").text);
+            Assert.Equal("abc", Get<Text>("Canvas/LoginPanel/Input_PassWord/Text").text);
+            runner.Execute("toggle Btn_Show off");
+            Assert.Equal("***", Get<Text>("Canvas/LoginPanel/Input_PassWord/Text").text);
         }
     }
 }

@@ -16,6 +16,7 @@ namespace VELDERA.Tests
         public void ChosenFrameFillsTheView()
         {
             EnterPhotoPanel();
+            runner.Execute("click PhotoframeButton");
             Toggle[] toggles = Get<Transform>(Panel + "PhotoFrameSelectPanel/PhotoFramePreviewContent").GetComponentsInChildren<Toggle>();
             Assert.Equal(new[] { "PhotoFrame_H1", "PhotoFrame_V1", "PhotoFrame_H2", "PhotoFrame_V2" },
                 toggles.Skip(1).Select(t => t.transform.Find("Icon").GetComponent<Image>().overrideSprite.texture.name));
@@ -34,7 +35,6 @@ namespace VELDERA.Tests
         public void PhotoSharesAsQrCodeOfTheStoredPhoto()
         {
             EnterPhotoPanel();
-            runner.Execute("click photoFrame_Cancel");
             runner.Execute("click Btn_TakePhoto");
             Assert.True(WaitShown(Panel + "PhotoSharePanel"));
             Assert.NotNull(Get<RawImage>("RawImage_shareImagePreview").texture);
@@ -58,7 +58,6 @@ namespace VELDERA.Tests
         public void RecordingRunsUntilOffOrTheLimitThenReturnPops()
         {
             EnterPhotoPanel();
-            runner.Execute("click photoFrame_submit");
             runner.Execute("click Btn_RecordSelect");
             runner.Execute("toggle Toggle_Record on");
             Assert.True(NativeDevice.Recording);
@@ -73,6 +72,14 @@ namespace VELDERA.Tests
             runner.Execute("click Canvas/TipPanel_TwoBtn1/Btn_Confirm");
             Assert.True(Shown("Canvas/SelectPanel"));
             Assert.False(Shown("Canvas/PhotoPanel"));
+
+            // The second entry opens as the first did: the camera view, not the frame picker.
+            runner.Execute("click Canvas/SelectPanel/Btn_Login");
+            Assert.True(WaitShown("Canvas/PhotoPanel") && Shown(Panel + "TakePhotoPanel"));
+            Assert.False(Shown(Panel + "PhotoFrameSelectPanel"));
+            runner.Execute("click " + Panel + "TakePhotoPanel/Btn_Return");
+            runner.Execute("click Canvas/TipPanel_TwoBtn1/Btn_Confirm");
+            Assert.True(Shown("Canvas/SelectPanel"));
         }
     }
 }

@@ -42,30 +42,29 @@ namespace VELDERA.Tests
         public void SensorAndTrackingTipsFollowTheDevice()
         {
             EnterPhotoPanel();
-            TORTAVIAInterface.wz = true;
-            try
-            {
-                runner.Execute("native sensor 1");
-                Assert.True(Shown("Canvas/Tip_Text_manual1"));
-                Assert.Equal("相机方向不正确", Get<Text>("Canvas/Tip_Text_manual1/Text").text);
-                runner.Execute("native sensor 0");
-                Assert.False(Shown("Canvas/Tip_Text_manual1"));
+            runner.Execute("native sensor 1");
+            Assert.True(Shown("Canvas/Tip_Text_manual1"));
+            Assert.Equal("相机方向不正确", Get<Text>("Canvas/Tip_Text_manual1/Text").text);
+            runner.Execute("native sensor 0");
+            Assert.False(Shown("Canvas/Tip_Text_manual1"));
 
-                string[] tips = { "光照不足", "纹理特征不足", "移动太快" };
-                for (int reason = 3; reason <= 5; reason++)
-                {
-                    runner.Execute("native tracking " + reason);
-                    Assert.Equal(tips[reason - 3], Get<Text>("Canvas/Tip_Text_manual1/Text").text);
-                    Assert.False(TORTAVIAInterface.openIdentify);
-                    runner.Execute("native tracking 0");
-                    Assert.False(Shown("Canvas/Tip_Text_manual1"));
-                    Assert.True(TORTAVIAInterface.openIdentify);
-                }
-            }
-            finally
+            string[] tips = { "光照不足", "纹理特征不足", "移动太快" };
+            for (int reason = 3; reason <= 5; reason++)
             {
-                TORTAVIAInterface.wz = false;
+                runner.Execute("native tracking " + reason);
+                Assert.Equal(tips[reason - 3], Get<Text>("Canvas/Tip_Text_manual1/Text").text);
+                Assert.False(TORTAVIAInterface.openIdentify);
+                runner.Execute("native tracking 0");
+                Assert.False(Shown("Canvas/Tip_Text_manual1"));
+                Assert.True(TORTAVIAInterface.openIdentify);
             }
+
+            runner.Execute("native sensor 1");
+            runner.Execute("click Canvas/PhotoPanel/TakePhotoPanel/Btn_Return");
+            runner.Execute("click Canvas/TipPanel_TwoBtn1/Btn_Confirm");
+            Assert.False(Shown("Canvas/Tip_Text_manual1"));
+            runner.Execute("native sensor 1");
+            Assert.False(Shown("Canvas/Tip_Text_manual1"));
         }
 
         [Fact]
@@ -82,6 +81,12 @@ namespace VELDERA.Tests
             runner.Execute("native gesture 2");
             runner.Wait(5.2f);
             Assert.False(button.activeSelf);
+
+            // Turned 90 degrees, the button still ends 3 units in front of the camera.
+            runner.Execute("camera turn 0 90 0");
+            runner.Execute("native gesture 0");
+            runner.Wait(5.2f);
+            Assert.True(Vector3.Distance(new Vector3(3, 0, 0), button.transform.position) < 1e-3f);
         }
     }
 }

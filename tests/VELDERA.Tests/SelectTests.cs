@@ -26,6 +26,12 @@ namespace VELDERA.Tests
             Assert.Equal("Garden Walk", Get<Dropdown>("Dropdown_Activity").options[0].text);
             Assert.Equal(new[] { "Garden", "Pond" }, Get<Dropdown>("Dropdown_Map").options.ConvertAll(o => o.text));
             Assert.Equal("Plain Park", Get<Text>("Text_Location").text);
+            runner.Execute("select Dropdown_Activity 1");
+            Assert.Equal(new[] { "Lantern Hall", "Square" }, Get<Dropdown>("Dropdown_Map").options.ConvertAll(o => o.text));
+            runner.Execute("click Canvas/SelectPanel/Btn_Login");
+            Assert.True(WaitShown("Canvas/PhotoPanel"));
+            Assert.Equal("20213620000103", CacheManager.Instance.activityId);
+            Assert.Equal("20213620000205", CacheManager.Instance.mapId);
         }
 
         [Fact]
