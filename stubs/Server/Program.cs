@@ -24,7 +24,8 @@ namespace Server
     /// Usage: Server [--https-port N] [--http-port M] [--data DIR] [--store DIR] [--hotfix DIR]
     /// Both ports listen on 127.0.0.1 and serve both API prefixes: the app calls /jaltafenar/api over
     /// HTTPS (a self-signed certificate made at start) and /esurfingar/api, /files/... and /algorithm
-    /// over plain HTTP (the HTTP port takes TLS too). A port of 0 picks a free one (read it back with StateOf(app)).
+    /// over plain HTTP (the HTTP port takes TLS too); the device posts phone uploads to /phone/upload.
+    /// A port of 0 picks a free one (read it back with StateOf(app)).
     /// </summary>
     public static class Program
     {
@@ -105,6 +106,7 @@ namespace Server
             app.MapPost("/algorithm/api/loc", context => Algorithm.Locate(context, state));
             app.MapPost("/algorithm", context => Algorithm.Locate(context, state));
             app.MapGet("/files/{**path}", context => ServeFile(context, state));
+            app.MapPost("/phone/upload", context => SaveForPhone(context, state));
             app.StartAsync().GetAwaiter().GetResult();
 
             IServerAddressesFeature addresses = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>();
@@ -171,6 +173,25 @@ namespace Server
             context.Response.ContentType = contentType;
             context.Response.ContentLength = bytes.Length;
             await context.Response.Body.WriteAsync(bytes, 0, bytes.Length);
+        }
+
+        /// <summary>The device's sendImageToServer: stores the part "file" under uploads/phones/{phone}/.</summary>
+        static async Task SaveForPhone(HttpContext context, ServerState state)
+        {
+            IFormCollection form = context.Request.HasFormContentType ? await context.Request.ReadFormAsync() : null;
+            IFormFile file = form?.Files["file"];
+            string phone = form?["phone"].ToString();
+            bool ok = file != null && file.Length > 0 && !string.IsNullOrEmpty(phone);
+            if (ok)
+            {
+                using (MemoryStream stream = new MemoryStream())
+                {
+                    await file.CopyToAsync(stream);
+                    state.Files.SaveUpload("phones/" + ServerState.Safe(phone), file.FileName, stream.ToArray());
+                }
+            }
+            Console.WriteLine("[server] POST /phone/upload " + phone + " -> " + (ok ? "200" : "400"));
+            context.Response.StatusCode = ok ? 200 : 400;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using RenveRel;
@@ -97,7 +98,9 @@ namespace VELDERA.Tests
             Assert.False(Shown("BarragePanel"));
             Assert.Equal("icon_弹幕框_关闭", Get<Image>(Icon).sprite.name);
 
+            runner.Execute("toggle Frame2 on");
             runner.Execute("toggle Frame1 on");
+            Assert.False(Get<Toggle>("Frame2").isOn);
             Tap("Btn_FrameSubmit");
             Assert.Equal("img_poster_model_sel", Find("PhotoFrameGO").GetComponent<MeshRenderer>().material.mainTexture.name);
             Tap("Btn_Photograph");
@@ -108,6 +111,10 @@ namespace VELDERA.Tests
             Assert.NotNull(Get<RawImage>("QRCode").texture);
             Tap("Btn_QRCancel");
             Tap("Btn_ShareCancel");
+            Tap("Btn_PhotoFrame");
+            runner.Execute("toggle Frame0 on");
+            Tap("Btn_FrameSubmit");
+            Assert.False(Find("PhotoFrameGO").activeSelf);
 
             Tap("Option_Record");
             runner.Execute("toggle RecordToggle on");
@@ -120,7 +127,7 @@ namespace VELDERA.Tests
         }
 
         [Fact]
-        public void PhoneCheckRefusesABadNumberVersionComesFromTheServerAndExitLogsOut()
+        public void PhoneUploadRefusesABadNumberAndStoresAGoodOneVersionComesFromTheServerAndExitLogsOut()
         {
             List<string> log = new List<string>();
             Application.LogCallback keep = (text, stack, type) => log.Add(text);
@@ -134,7 +141,8 @@ namespace VELDERA.Tests
                 Assert.Equal("手机号输入有误", Get<Text>("Text_Tip").text);
                 runner.Execute("type Input_Phone 13912345678");
                 Tap("Btn_Uploading");
-                Assert.Contains("[NativeSDK] sendImageToServer url=https://127.0.0.1:" + httpPort + " phone=13912345678", log);
+                Assert.True(runner.WaitUntil(() => Find("Tip_Text_Auto1")?.GetComponentInChildren<Text>().text == "上传成功", 10));
+                Assert.Single(Directory.GetFiles(Path.Combine(Server.Program.StateOf(server).StoreDir, "phones", "13912345678")));
 
                 UIInput.Instance.Versuon("127.0.0.1", httpPort);
                 Assert.True(runner.WaitUntil(() => log.Contains("uiinput:V4.00.02P1"), 10));

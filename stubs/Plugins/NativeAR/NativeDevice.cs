@@ -101,7 +101,7 @@ namespace VELDERA
             DeliverImagePath(path);
         }
 
-        /// <summary>Posts the last saved image (else the camera image) as the multipart part "file", then reports the outcome.</summary>
+        /// <summary>Posts the last saved image (else the camera image) as the multipart part "file" to {baseUrl}/phone/upload, then reports the outcome.</summary>
         internal static void SendImageToServer(string baseUrl, string phone)
         {
             Log("sendImageToServer url=" + baseUrl + " phone=" + phone);
@@ -117,7 +117,7 @@ namespace VELDERA
                     file.Headers.TryAddWithoutValidation("Content-Type", "image/png");
                     form.Add(file, "file", fileName);
                     form.Add(new StringContent(phone ?? ""), "phone");
-                    using HttpResponseMessage reply = await client.PostAsync(baseUrl, form);
+                    using HttpResponseMessage reply = await client.PostAsync(baseUrl + "/phone/upload", form);
                     ok = reply.IsSuccessStatusCode;
                     Log("sendImageToServer reply " + (int)reply.StatusCode);
                 }
