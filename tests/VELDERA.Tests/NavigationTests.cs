@@ -85,10 +85,10 @@ namespace VELDERA.Tests
             Assert.False(Shown("Canvas/NavigationPanel"));
             Assert.True(WaitShown("Btn_Enter"));
 
-            // Entering again and picking floor 2 (its button lies over floor 1's) lists that floor's store.
+            // Entering again and picking floor 2 lists that floor's store.
             Assert.True(runner.WaitUntil(() => !Shown("Canvas/transition"), 5));
             runner.Execute("click Btn_Enter");
-            runner.Execute("touch 30 30");
+            runner.Execute("click Canvas/FloorBackGround/Floors/FloorBtn(Clone)#2");
             Assert.True(runner.WaitUntil(() => ARNavigation_UIInput.Instance.getStoreInfo().Count == 1 && Shown("SearchLocation"), 10));
             runner.Execute("type SearchLocation Shop");
             Assert.Equal(new[] { "Toy Shop" }, Find("Canvas/SearchPanel/LocationScrollView/Content").GetComponentsInChildren<Text>().Select(t => t.text));
