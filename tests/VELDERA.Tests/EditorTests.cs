@@ -82,7 +82,7 @@ namespace VELDERA.Tests
 
             Tap("Btn_Choreography");
             runner.Execute("native recognize");
-            Assert.True(runner.WaitUntil(() => Root.childCount == 2, 10));
+            Assert.True(runner.WaitUntil(() => Root.childCount == 2 && Find(Models + "ModelButton(Clone)#2") != null, 10));
             Assert.True(Root.GetChild(1).position == moved && Root.GetChild(1).localScale == Vector3.one / 2);
             Tap(Models + "ModelButton(Clone)#2");
             Assert.True(runner.WaitUntil(() => Find("Root/Sphere(Clone)") != null, 10));

@@ -62,7 +62,7 @@ namespace VELDERA.Tests
             runner.Execute("click activityButton(Clone)#2");
             Assert.True(runner.WaitUntil(() => Find("PointClouds") != null && Cloud(Find("PointClouds")).vertexCount == ServedVertices("hall-b.zip"), 10));
             runner.Execute("click activityButton(Clone)");
-            Assert.True(runner.WaitUntil(() => Find("PointClouds") != null && Root.childCount == 1, 10));
+            Assert.True(runner.WaitUntil(() => Find("PointClouds") != null && Root.childCount == 1 && Find("ModelButton(Clone)(Clone)#2") != null, 10));
             Assert.Equal(ServedVertices("hall-a.zip"), Cloud(Find("PointClouds")).vertexCount);
             Assert.NotEqual(ServedVertices("hall-a.zip"), ServedVertices("hall-b.zip"));
             Assert.True(Find("PointClouds").transform.localScale == Vector3.one * 2);
