@@ -37,36 +37,16 @@ namespace Server
         public List<string> supported = new List<string>();
     }
 
-    /// <summary>getDistinguishConfig's answer for one activity and map.</summary>
-    public class MapConfigData
+    /// <summary>getDistinguishConfig's answer for one activity and map; studioFileStoragePath is the absolute URL of the saved layout, or null while none is saved.</summary>
+    public class MapConfigData : ServerMapConfigBean
     {
         public string activityId;
         public string mapId;
-        public string algorithmAddress;
-        public string algorithmToken;
-        /// <summary>Absolute URL of the saved layout, or null while none is saved.</summary>
-        public string studioFileStoragePath;
-        public string studioFileName;
-        public string plyUrl;
-        public string settingsUrl;
     }
 
-    /// <summary>A ModelConfig, plus whether its bundle carries the hot-fix DLL.</summary>
-    public class ModelData
+    /// <summary>A ModelConfig (modelType: FbxModel = 0, ObjModel = 1, UnityAB = 2, Barrage = 3), plus whether its bundle carries the hot-fix DLL.</summary>
+    public class ModelData : ModelConfigBean
     {
-        public string modelId;
-        public string modelTitle;
-        /// <summary>ModelType: FbxModel = 0, ObjModel = 1, UnityAB = 2, Barrage = 3.</summary>
-        public int modelType;
-        public string modelUrl;
-        public string updateTime;
-        public string androidUrl;
-        public string iosUrl;
-        public string pcUrl;
-        public string hwArUrl;
-        public string thumbnailUrl;
-        public string startFileRelativeUrl;
-        public float range;
         public string description;
         public bool hotfix;
     }
