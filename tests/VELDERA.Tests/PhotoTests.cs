@@ -44,7 +44,7 @@ namespace VELDERA.Tests
             // Texture rows run bottom-up; the image is read top-down.
             byte[] rgb = Enumerable.Range(0, qr.height).Reverse()
                 .SelectMany(y => qr.GetPixels32().Skip(y * qr.width).Take(qr.width)).SelectMany(c => new[] { c.r, c.g, c.b }).ToArray();
-            string url = new BarcodeReaderGeneric().Decode(new RGBLuminanceSource(rgb, qr.width, qr.height, RGBLuminanceSource.BitmapFormat.RGB24)).Text;
+            string url = new BarcodeReaderGeneric { Options = { PureBarcode = true } }.Decode(new RGBLuminanceSource(rgb, qr.width, qr.height, RGBLuminanceSource.BitmapFormat.RGB24)).Text;
             using MemoryStream served = new MemoryStream();
             new HttpClient().Send(new HttpRequestMessage(HttpMethod.Get, url)).Content.ReadAsStream().CopyTo(served);
             Assert.Equal(File.ReadAllBytes(NativeDevice.LastImagePath), served.ToArray());
