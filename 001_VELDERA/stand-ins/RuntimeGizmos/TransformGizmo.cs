@@ -73,7 +73,7 @@ namespace RuntimeGizmos
             {
                 case TransformType.Move:
                     float depth = cam.WorldToViewportPoint(target.position).z;
-                    Vector3 now = Input.mousePosition, before = now - delta;
+                    Vector3 now = Input.mousePosition, before = lastPointer;
                     target.position += cam.ScreenToWorldPoint(new Vector3(now.x, now.y, depth)) - cam.ScreenToWorldPoint(new Vector3(before.x, before.y, depth));
                     break;
                 case TransformType.Rotate:
