@@ -34,7 +34,7 @@ namespace RuntimeGizmos
             Camera cam = Camera.main;
             if (cam == null) return;
             if (Input.GetMouseButtonDown(0)) Select(cam);
-            else if (Input.GetMouseButton(0) && dragged != null) Drag(cam, dragged, Input.mousePosition - lastPointer);
+            else if (Input.GetMouseButton(0) && dragged != null) Drag(cam, dragged, lastPointer, Input.mousePosition);
             lastPointer = Input.mousePosition;
         }
 
@@ -67,20 +67,19 @@ namespace RuntimeGizmos
         }
 
         /// <summary>Move follows the pointer in the camera's plane at the object's depth; Rotate turns it about the up axis; Scale scales it evenly.</summary>
-        void Drag(Camera cam, Transform target, Vector3 delta)
+        void Drag(Camera cam, Transform target, Vector3 before, Vector3 now)
         {
             switch (transformType)
             {
                 case TransformType.Move:
                     float depth = cam.WorldToViewportPoint(target.position).z;
-                    Vector3 now = Input.mousePosition, before = lastPointer;
                     target.position += cam.ScreenToWorldPoint(new Vector3(now.x, now.y, depth)) - cam.ScreenToWorldPoint(new Vector3(before.x, before.y, depth));
                     break;
                 case TransformType.Rotate:
-                    target.Rotate(Vector3.up, -delta.x * RotateSpeed, Space.World);
+                    target.Rotate(Vector3.up, -(now.x - before.x) * RotateSpeed, Space.World);
                     break;
                 case TransformType.Scale:
-                    target.localScale *= Mathf.Pow(2f, delta.x / ScaleDoublingPixels);
+                    target.localScale *= Mathf.Pow(2f, (now.x - before.x) / ScaleDoublingPixels);
                     break;
             }
         }
