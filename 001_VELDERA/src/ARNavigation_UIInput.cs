@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
@@ -251,8 +252,9 @@ public class ARNavigation_UIInput : MonoBehaviour
 
     #region 获取店铺信息
     /// <summary>
-    /// The dictionary maps business name to "axisX axisY". Because Add is used, two stores with the
-    /// same business name throw. When storeInfos is empty, the dictionary is returned unchanged.
+    /// The dictionary maps business name to "axisX axisY", rebuilt from storeInfos on each call; of
+    /// two stores with the same business name the later one is kept. When storeInfos is empty, the
+    /// dictionary is returned unchanged.
     /// </summary>
     public Dictionary<string, string> getStoreInfoIndex()
     {
@@ -262,13 +264,10 @@ public class ARNavigation_UIInput : MonoBehaviour
                 SearchDic.Clear();
 
             }
-            else
+            foreach (NavigationStoreInfo item in storeInfos)
             {
-                foreach (NavigationStoreInfo item in storeInfos)
-                {
-                    SearchDic.Add(item.business.businessName, item.axisX + " " + item.axisY);
+                SearchDic[item.business.businessName] = item.axisX + " " + item.axisY;
 
-                }
             }
         }
         return SearchDic;
@@ -404,9 +403,9 @@ public class ARNavigation_UIInput : MonoBehaviour
             var userNameText = userName.GetComponent<InputField>().text;
             var passWorldText = passWorld.GetComponent<InputField>().text;
             var ipText = ipInput.GetComponent<InputField>().text;
-            // int.Parse throws on an empty or non-numeric port. TipLogin above only shows a tip
-            // and does not stop this code from running.
-            var pointText = int.Parse(portInput.GetComponent<InputField>().text);
+            // An empty or non-numeric port stops the login here; TipLogin above has shown the tip
+            // for an empty one.
+            if (!int.TryParse(portInput.GetComponent<InputField>().text, out int pointText)) return;
 
             monoBehaviour.Login(ipText, pointText, userNameText, passWorldText, (b, roleType) =>
             {
@@ -421,10 +420,9 @@ public class ARNavigation_UIInput : MonoBehaviour
                         if (toggleButton.isOn)
                         {
                             // Remembering credentials wipes every PlayerPrefs key first, then
-                            // writes back only the name, password, ip and port.
+                            // writes back only the name, ip and port; the password is not kept.
                             PlayerPrefs.DeleteAll();
                             PlayerPrefs.SetString("name", userNameText);
-                            PlayerPrefs.SetString("password", passWorldText);
                             PlayerPrefs.SetString("ip", ipText);
                             PlayerPrefs.SetString("point", pointText.ToString());
                             PlayerPrefs.Save();
@@ -512,8 +510,9 @@ public class ARNavigation_UIInput : MonoBehaviour
                 try
                 {
                     // Old entries are destroyed immediately so that the new list is not mixed with
-                    // leftovers in the same frame.
-                    foreach (Transform item in BusniessNavigatinInfoPanelParent.transform)
+                    // leftovers in the same frame; the children are copied first, since each removal
+                    // shifts the ones after it.
+                    foreach (Transform item in BusniessNavigatinInfoPanelParent.transform.Cast<Transform>().ToList())
                     {
                         DestroyImmediate(item.gameObject);
                     }
@@ -623,14 +622,15 @@ public class ARNavigation_UIInput : MonoBehaviour
     {
         ExitNavigationBtn.gameObject.SetActive(true);
 
-        // The exit button's listeners are replaced each time a business is entered. ConfirmBtn and
-        // CancleBtn only have listeners added, so repeated entries stack their handlers.
+        // The exit button's listeners, and those of ConfirmBtn and CancleBtn, are replaced each time
+        // a business is entered, so repeated entries do not stack their handlers.
         ExitNavigationBtn.onClick.RemoveAllListeners();
         ExitNavigationBtn.onClick.AddListener(delegate ()
         {
             NavigationReturn.SetActive(true);
         });
 
+        ConfirmBtn.onClick.RemoveAllListeners();
         ConfirmBtn.onClick.AddListener(delegate ()
         {
             GetMapPositionHandle.Instance?.setValues(false);
@@ -687,6 +687,7 @@ public class ARNavigation_UIInput : MonoBehaviour
             // position.
             GetNavigationBizAndActList(); 
         });
+        CancleBtn.onClick.RemoveAllListeners();
         CancleBtn.onClick.AddListener(delegate ()
         {
             NavigationReturn.SetActive(false);
@@ -1368,12 +1369,11 @@ public class ARNavigation_UIInput : MonoBehaviour
     /// </summary>
     public void NameIp()
     {
-        // The saved name and password are filled in only when both keys exist, and the same rule
-        // applies to the ip and port pair.
-        if (PlayerPrefs.HasKey("name") && PlayerPrefs.HasKey("password"))
+        // The saved name is filled in when its key exists (the password is not saved); the ip and
+        // port are filled in only when both keys exist.
+        if (PlayerPrefs.HasKey("name"))
         {
             userName.GetComponent<InputField>().text = PlayerPrefs.GetString("name");
-            passWorld.GetComponent<InputField>().text = PlayerPrefs.GetString("password");
         }
         if (PlayerPrefs.HasKey("ip") && PlayerPrefs.HasKey("point"))
         {
