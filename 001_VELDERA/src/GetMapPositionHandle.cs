@@ -131,8 +131,8 @@ public class GetMapPositionHandle : MonoBehaviour,IPointerClickHandler
                     // A store counts as hit when it lies within minDis, 10 map units, of the tap.
                     if (Mathf.Abs((mapPosition2D - Info).magnitude) <= minDis)
                     {
-                        // Add throws if two in-range stores share a businessName.
-                        searchList.Add(navigationStoreInfo.business.businessName, Info);
+                        // Of two in-range stores that share a businessName, the later one is kept.
+                        searchList[navigationStoreInfo.business.businessName] = Info;
                     }
                 }
             }
@@ -185,8 +185,8 @@ public class GetMapPositionHandle : MonoBehaviour,IPointerClickHandler
     }
     public void OnFingerSliding()
     {
-        // lastPos is reset only on Began, so the move is the total displacement since the touch
-        // started, not since the last frame.
+        // lastPos is set on Began and after each applied move, so each move is the displacement
+        // since the last one, not since the touch started.
         if (Input.touchCount == 1)
         {
             if (Input.touches[0].phase == TouchPhase.Began)
@@ -204,6 +204,7 @@ public class GetMapPositionHandle : MonoBehaviour,IPointerClickHandler
                 if (timer > offetTime)
                 {
                     CaculateSlidingArea();
+                    lastPos = currentPos;
                 }
             }
         }
