@@ -196,8 +196,8 @@ public class DrawPath : MonoBehaviour
                 // Metres per map pixel; route offsets from the start pixel are rotated by theta
                 // and scaled by it.
                 float pixeltoreal = 0.041538f;
-                // theta goes straight into Mathf.Cos and Mathf.Sin, which take radians, while
-                // InitialPosition stores it as an integer.
+                // theta comes in radians, as Mathf.Cos and Mathf.Sin take it; InitialPosition
+                // converts the whole degrees the server sends.
                 float theta = InitialPosition.Instance.GetRotation();
                 arrowpath.Clear();
                 pathPlane.Clear();
@@ -278,16 +278,15 @@ public class DrawPath : MonoBehaviour
         Texture2D t = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
         Rect rec = new Rect(0, 0, Screen.width, Screen.height);
         t.ReadPixels(rec, 0, 0);
-        // Texture2D.Resize reallocates the texture and drops the pixels just read, so what gets
-        // scaled afterwards is not the captured frame.
-        t.Resize(512, 512);
         t.Apply();
         Texture2D newTex = Navigation.Instance.ScaleTexture(t, 512, 512);
+        Destroy(t);
 
         arcamera.targetTexture = null;
         RenderTexture.active = null;
         Destroy(renderTexture);
         byte[] oldBt = newTex.EncodeToPNG();
+        Destroy(newTex);
         return Convert.ToBase64String(oldBt);
     }
 

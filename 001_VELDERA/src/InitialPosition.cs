@@ -81,7 +81,7 @@ public class InitialPosition : MonoBehaviour
 
     public float GetRotation()
     {
-        return rotation;
+        return rotation * Mathf.Deg2Rad;
     }
 
     public void InitLoc(string locUrl, Action<bool> callBack)
@@ -190,12 +190,14 @@ public class InitialPosition : MonoBehaviour
         t.ReadPixels(rec, 0, 0);
         t.Apply();
         Texture2D newTex = Navigation.Instance.ScaleTexture(t, 512, 512);
+        Destroy(t);
 
         Camera.main.targetTexture = null;
         RenderTexture.active = null;
         Destroy(renderTexture);
 
         byte[] oldBt = newTex.EncodeToPNG();
+        Destroy(newTex);
         return Convert.ToBase64String(oldBt);
     }
 
@@ -205,7 +207,7 @@ public class InitialPosition : MonoBehaviour
         public List<List<double>> route { get; set; }
         public List<double> start { get; set; }
         /// <summary>
-        /// The heading arrives as a whole number and is later used in radians by DrawPath.
+        /// The heading arrives in whole degrees; GetRotation hands it on in radians.
         /// </summary>
         public int rotation { get; set; }
     }

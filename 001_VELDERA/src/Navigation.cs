@@ -82,10 +82,10 @@ public class Navigation : MonoBehaviour
             {
                 theta = InitialPosition.Instance.GetRotation();//使用之前校准的角度
                 // Rotates camera x/z by the calibrated theta (radians, as Mathf.Cos takes),
-                // converts to map pixels and adds the start point. Camera (1,0,0) with theta 0
-                // gives x ≈ 24.07 + start.x.
-                float x = (Camera.main.transform.position.x * Mathf.Cos(theta) - Camera.main.transform.position.z * Mathf.Sin(theta)) / piexltoreal + InitialPosition.Instance.GetStatPoint().x;//旋转后的x世界距离换算到地图上，加初始点x
-                float y = (Camera.main.transform.position.x * Mathf.Sin(theta) + Camera.main.transform.position.z * Mathf.Cos(theta)) / piexltoreal + InitialPosition.Instance.GetStatPoint().y;//旋转后的y世界距离换算到地图上，加初始点y
+                // converts to map pixels and adds the start point and the server's correction.
+                // Camera (1,0,0) with theta 0 gives x ≈ 24.07 + start.x + offsetx.
+                float x = (Camera.main.transform.position.x * Mathf.Cos(theta) - Camera.main.transform.position.z * Mathf.Sin(theta)) / piexltoreal + InitialPosition.Instance.GetStatPoint().x + offsetx;//旋转后的x世界距离换算到地图上，加初始点x
+                float y = (Camera.main.transform.position.x * Mathf.Sin(theta) + Camera.main.transform.position.z * Mathf.Cos(theta)) / piexltoreal + InitialPosition.Instance.GetStatPoint().y + offsety;//旋转后的y世界距离换算到地图上，加初始点y
                 // Maps 0..width to 5..-5 marker-plane units. For example, x = width/4 gives
                 // (2.5-5)*-1 = 2.5.
                 float resW = (((x) / DrawPath.Instance.getWidth()) * 10 - 5) * -1;//【-5,5】取反
@@ -105,8 +105,8 @@ public class Navigation : MonoBehaviour
     //判断是否已经走到终点
     public bool isover()
     {
-        float x = (Camera.main.transform.position.x * Mathf.Cos(theta) - Camera.main.transform.position.z * Mathf.Sin(theta)) / piexltoreal + InitialPosition.Instance.GetStatPoint().x;//旋转后的x世界距离换算到地图上，加初始点x
-        float y = (Camera.main.transform.position.x * Mathf.Sin(theta) + Camera.main.transform.position.z * Mathf.Cos(theta)) / piexltoreal + InitialPosition.Instance.GetStatPoint().y;//旋转后的y世界距离换算到地图上，加初始点y
+        float x = (Camera.main.transform.position.x * Mathf.Cos(theta) - Camera.main.transform.position.z * Mathf.Sin(theta)) / piexltoreal + InitialPosition.Instance.GetStatPoint().x + offsetx;//旋转后的x世界距离换算到地图上，加初始点x
+        float y = (Camera.main.transform.position.x * Mathf.Sin(theta) + Camera.main.transform.position.z * Mathf.Cos(theta)) / piexltoreal + InitialPosition.Instance.GetStatPoint().y + offsety;//旋转后的y世界距离换算到地图上，加初始点y
         Vector2 destination = Vector2.one;
         Debug.LogFormat("当前坐标{0}", x.ToString() + " " + y.ToString());
         Debug.LogFormat("终点坐标：{0}", DrawPath.DesUPload);
@@ -173,7 +173,7 @@ public class Navigation : MonoBehaviour
                     float mapy = (arx * Mathf.Sin(theta) + ary * Mathf.Cos(theta)) / piexltoreal + InitialPosition.Instance.GetStatPoint().y;
                     float dis = (mapx - sx) * (mapx - sx) + (mapy - sz) * (mapy - sz);
                     // A server start point is accepted only within 50 map units of the recorded
-                    // pose. Farther replies are ignored.
+                    // pose, and Update and isover then add the offset. Farther replies are ignored.
                     if (Mathf.Sqrt(dis) < 50)
                     {
                         offsetx = (sx - mapx);
@@ -205,10 +205,12 @@ public class Navigation : MonoBehaviour
         tex.Apply();
         // Downscaled to 256x256 before PNG encoding to keep the upload small.
         Texture2D newTexture = ScaleTexture(tex, 256, 256);
+        UnityEngine.Object.Destroy(tex);
         Camera.main.targetTexture = null;
         RenderTexture.active = null;
         UnityEngine.Object.Destroy(tempRT);
         byte[] data = newTexture.EncodeToPNG();
+        UnityEngine.Object.Destroy(newTexture);
         return Convert.ToBase64String(data);
     }
 
