@@ -152,7 +152,7 @@ public class AppController : MonoBehaviour
                 var js = new LitJson.JsonReader(result);
                 Root r = JsonMapper.ToObject<Root>(js);
                 // points holds the start followed by every route node, so points[1] needs at least
-                // one route node; an empty route throws here.
+                // one route node; an empty route leaves the heading as it is.
                 points.Clear();
                 float sx = (float)r.start[0];
                 float sz = (float)r.start[1];
@@ -163,17 +163,19 @@ public class AppController : MonoBehaviour
                     float yy = (float)r.route[i][1];
                     points.Add(new Vector2(xx, yy));
                 }
+                if (points.Count < 2) yield break;
 
                 // Heading from the second point back to the first, in degrees. Example: points
                 // (0,0) and (1,0) give atan2(0,-1) = 180.
                 float angle1 = (Mathf.Atan2(points[0].y - points[1].y, points[0].x - points[1].x)) / Mathf.PI * 180;
                 float angle;
                 // With more than four points the heading is averaged with the segment from
-                // points[3] to points[2]; a plain average of angles near +180 and -180 gives about
-                // 0.
+                // points[3] to points[2]; angle2 is first taken a turn round to within 180 of
+                // angle1, so angles near +180 and -180 average to about 180, not 0.
                 if (points.Count > 4)
                 {
                     float angle2 = (Mathf.Atan2(points[2].y - points[3].y, points[2].x - points[3].x)) / Mathf.PI * 180;
+                    if (Mathf.Abs(angle1 - angle2) > 180) angle2 += angle2 < angle1 ? 360 : -360;
                     angle = (angle1 + angle2) / 2;
                 }
                 else
@@ -182,7 +184,8 @@ public class AppController : MonoBehaviour
                 }
                 Quaternion rot = Quaternion.Euler(0, -90 + angle, 0);
 
-                spawnedObject.transform.rotation = rot;
+                // The arrow is gone if navigation finished while the request was pending.
+                if (spawnedObject != null) spawnedObject.transform.rotation = rot;
 
                 Debug.Log("Form upload");
                 StopCoroutine(UPload()); //coroutine只会执行一遍
@@ -206,6 +209,7 @@ public class AppController : MonoBehaviour
         t.ReadPixels(rec, 0, 0);
         t.Apply();
         Texture2D newTex = ScaleTexture(t, 256, 256);
+        Destroy(t);
 
         // The camera target and active render texture are restored before the texture is
         // destroyed, so the camera does not keep rendering into a freed target.
@@ -213,6 +217,7 @@ public class AppController : MonoBehaviour
         RenderTexture.active = null;
         Destroy(renderTexture);
         byte[] oldBt = newTex.EncodeToPNG();
+        Destroy(newTex);
         return Convert.ToBase64String(oldBt);
     }
 

@@ -39,8 +39,8 @@ public class GetMap : MonoBehaviour
     }
 
     /// <summary>
-    /// mapId is used as the full request URL; the callback gets the decoded map texture or false
-    /// and null.
+    /// mapId is used as the full request URL; the callback gets the decoded map texture, or false
+    /// and null when the request fails or the reply is not an image.
     /// </summary>
     public void GetNavigationMap(string mapId, Action<bool, Texture2D> callBack)
     {
@@ -67,7 +67,11 @@ public class GetMap : MonoBehaviour
                 // The start size is replaced by LoadImage, which resizes the texture to the image
                 // it decodes.
                 Texture2D MMap = new Texture2D(957, 947);
-                MMap.LoadImage(map);
+                if (!MMap.LoadImage(map))
+                {
+                    callBack?.Invoke(false, null);
+                    yield break;
+                }
                 // Width and Height are set from the loaded image, but the pixel-to-plane mapping
                 // in DrawPath reads its own fields, which Start sets to 512.
                 Width = MMap.width;

@@ -41,6 +41,7 @@ public class HttpInterfaceManager : MonoSingleton<HttpInterfaceManager> {
         else {
             Debug.LogErrorFormat("NetworkError = {0},HttpError = {1}", www.isNetworkError, www.isHttpError);
         }
+        www.Dispose();
     }
 
 }
