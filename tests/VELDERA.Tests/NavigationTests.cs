@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -8,8 +9,22 @@ namespace VELDERA.Tests
 {
     public class NavigationTests : ServerPlayer
     {
-        /// <summary>Logs in on the navigation view, enters the mall and opens floor 1 until localisation is done.</summary>
-        void OpenFloorOne()
+        readonly List<string> logs = new List<string>();
+
+        public NavigationTests() { Application.logMessageReceived += Collect; }
+
+        public override void Dispose()
+        {
+            Application.logMessageReceived -= Collect;
+            base.Dispose();
+        }
+
+        void Collect(string text, string stackTrace, LogType type) { lock (logs) logs.Add(type + " " + text); }
+
+        int Logged(string part) { lock (logs) return logs.Count(l => l.Contains(part)); }
+
+        /// <summary>Opens the navigation view and logs in as the administrator, with remember on, up to the lobby.</summary>
+        void LogIn()
         {
             runner.Open("Navigation");
             foreach (string line in new[] { "click setButton", "type ipInput 127.0.0.1", "type portInput " + httpPort, "click confrimButton",
@@ -18,12 +33,26 @@ namespace VELDERA.Tests
                 runner.Execute(line);
             }
             Assert.True(WaitShown("Btn_Enter"));
+        }
+
+        /// <summary>Logs in on the navigation view, enters the mall and opens floor 1 until localisation is done.</summary>
+        void OpenFloorOne()
+        {
+            LogIn();
             runner.Execute("click Btn_Enter");
             runner.Execute("click Canvas/FloorBackGround/Floors/FloorBtn(Clone)");
             Assert.True(runner.WaitUntil(() => InitialPosition.Instance.GetStatPoint() == new Vector2(256, 448) && ARNavigation_UIInput.Instance.getStoreInfo().Count == 2, 10));
         }
 
         static void Near(Vector3 expected, Vector3 actual) { Assert.True((expected - actual).magnitude < 0.01f, expected + " != " + actual); }
+
+        /// <summary>Searches for Tea Shop at map pixel (128, 96), picks it and waits for the five route nodes.</summary>
+        void RouteToTeaShop()
+        {
+            runner.Execute("type SearchLocation Tea");
+            runner.Execute("click Canvas/SearchPanel/LocationScrollView/Content/LocationBtn(Clone)");
+            Assert.True(runner.WaitUntil(() => DrawPath.Instance.GetVector3().Count == 5, 10));
+        }
 
         [Fact]
         public void MapTapAsksForARouteAndTheLineFollowsTheAnswer()
@@ -92,6 +121,104 @@ namespace VELDERA.Tests
             Assert.True(runner.WaitUntil(() => ARNavigation_UIInput.Instance.getStoreInfo().Count == 1 && Shown("SearchLocation"), 10));
             runner.Execute("type SearchLocation Shop");
             Assert.Equal(new[] { "Toy Shop" }, Find("Canvas/SearchPanel/LocationScrollView/Content").GetComponentsInChildren<Text>().Select(t => t.text));
+        }
+
+        [Fact]
+        public void RememberedLoginKeepsTheNameButNotThePassword()
+        {
+            LogIn();
+            Assert.Equal("admin", PlayerPrefs.GetString("name"));
+            Assert.False(PlayerPrefs.HasKey("password"));
+
+            EngineLoop.Reset();
+            runner.Open("Navigation");
+            Assert.Equal("admin", Get<InputField>("userName").text);
+            Assert.Equal("", Get<InputField>("passWorld").text);
+            Assert.Equal(httpPort.ToString(), Get<InputField>("portInput").text);
+        }
+
+        [Fact]
+        public void AnEmptyPortStopsTheLoginAtItsTip()
+        {
+            runner.Open("Navigation");
+            foreach (string line in new[] { "click setButton", "type ipInput 127.0.0.1", "click confrimButton", "click tipButton",
+                "type userName admin", "type passWorld admin123", "click enter" })
+            {
+                runner.Execute(line);
+            }
+            Assert.Equal("端口号未输入", Get<Text>("Canvas/tipInterface/tip").text);
+            runner.Wait(2);
+            Assert.Equal(0, Logged("FormatException"));
+            Assert.True(Shown("Canvas/loginInterface"));
+        }
+
+        [Fact]
+        public void LeavingAVenueASecondTimeReloadsTheLobbyOnce()
+        {
+            OpenFloorOne();
+            for (int i = 0; i < 2; i++)
+            {
+                runner.Execute("click ExitNavigationBtn");
+                int before = Logged("getArNvigationMapInfo url");
+                runner.Execute("click ConfirmBtn");
+                Assert.Equal(before + 1, Logged("getArNvigationMapInfo url"));
+                Assert.True(WaitShown("Btn_Enter"));
+                Assert.True(runner.WaitUntil(() => !Shown("Canvas/transition"), 5));
+                runner.Execute("click Btn_Enter");
+            }
+        }
+
+        [Fact]
+        public void TheServerHeadingInDegreesTurnsTheArrowRoute()
+        {
+            Server.Program.StateOf(server).Data.algorithm.rotation = 90;
+            OpenFloorOne();
+            RouteToTeaShop();
+            // Tea Shop lies (-128, -352) pixels from the start; turned a quarter turn that is (-352, 128) pixels, in metres (-14.621, 5.317).
+            Near(new Vector3(-14.621f, 0f, 5.317f), DrawPath.Instance.GetVector3()[4]);
+
+            runner.Execute("click StartNavigationBtn");
+            runner.Execute("camera at -14.6 0 5.3");
+            Assert.True(WaitShown("Canvas/DesNoticePanel"));
+        }
+
+        [Fact]
+        public void TheServerCorrectionMovesTheSelfMarker()
+        {
+            OpenFloorOne();
+            RouteToTeaShop();
+            runner.Execute("click StartNavigationBtn");
+            // One metre to the right is 24 pixels on the map: the marker moves off the start point (0, 0, -3.75) on the plane.
+            runner.Execute("camera at 1 0 0");
+            Assert.True(runner.WaitUntil(() => Navigation.Instance.getCurrentPos().x < -0.4f, 5));
+            // The stand-in's next answer puts the user at the start point, which is within 50 pixels, so the marker goes back there.
+            Assert.True(runner.WaitUntil(() => (Navigation.Instance.getCurrentPos() - new Vector3(0, 0, -3.75f)).magnitude < 0.01f, 20));
+        }
+
+        [Fact]
+        public void DraggingTheMapMovesItWithTheFinger()
+        {
+            OpenFloorOne();
+            runner.Execute("click ExpandBtn");
+            Vector3 before = Find("Canvas/MapImage").transform.localPosition;
+            // 0.04 map units per screen pixel: 200 pixels to the left move the map 8 units.
+            runner.Execute("drag 900 1000 700 1000");
+            Near(before + new Vector3(-8f, 0, 0), Find("Canvas/MapImage").transform.localPosition);
+        }
+
+        [Fact]
+        public void OlderFlowArrowFacesARouteThatRunsAlongTheMapX()
+        {
+            DrawPath.DesUPload = null; // no route was planned on the newer screen
+            // Eastward from (256, 448) to (512, 448.01): the first segment runs straight (180 degrees), the second rises by 0.01 (-179.99).
+            Server.Program.StateOf(server).Data.algorithm.destination = new List<double> { 512, 448.01 };
+            runner.Open("NavigationOld");
+            Object.FindObjectOfType<AppController>().locUrl = "http://127.0.0.1:" + httpPort + "/algorithm/api/loc";
+            runner.Execute("click SelectDes");
+            runner.Execute("click RealNav");
+            runner.Execute("frames 2");
+            Assert.Equal(270f, Find("Arrow(Clone)").transform.eulerAngles.y, 1);
+            Assert.True(runner.WaitUntil(() => Mathf.Abs(Find("Arrow(Clone)").transform.eulerAngles.y - 90f) < 0.1f, 5));
         }
     }
 }
