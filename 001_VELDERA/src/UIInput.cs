@@ -319,7 +319,6 @@ public class UIInput : MonoBehaviour
                     {
                         PlayerPrefs.DeleteAll();
                         PlayerPrefs.SetString("name", userNameText);
-                        PlayerPrefs.SetString("password", passWorldText);
                         PlayerPrefs.SetString("ip", ipText);
                         PlayerPrefs.SetString("point", pointText.ToString());
                         PlayerPrefs.Save();
@@ -518,12 +517,20 @@ public class UIInput : MonoBehaviour
             TipLogin();
             string userNameText = userName.GetComponent<InputField>().text;
             string passWorldText = passWorld.GetComponent<InputField>().text;
+            if (userNameText == "" || passWorldText == "")
+            {
+                return;
+            }
             string ipText;
             int pointText;
             if (switchIP)
             {
                 ipText = ipInput.GetComponent<InputField>().text;
-                pointText = int.Parse(portInput.GetComponent<InputField>().text);
+                if (!int.TryParse(portInput.GetComponent<InputField>().text, out pointText))
+                {
+                    TipButton("端口号输入有误");
+                    return;
+                }
                 NetWorkManager.switchIP = true;
             }
             else
@@ -545,7 +552,6 @@ public class UIInput : MonoBehaviour
                         {
                             PlayerPrefs.DeleteAll();
                             PlayerPrefs.SetString("name", userNameText);
-                            PlayerPrefs.SetString("password", passWorldText);
                             PlayerPrefs.SetString("ip", ipText);
                             PlayerPrefs.SetString("point", pointText.ToString());
                             PlayerPrefs.Save();
@@ -591,10 +597,9 @@ public class UIInput : MonoBehaviour
 
     public void NameIp()
     {
-        if (PlayerPrefs.HasKey("name") && PlayerPrefs.HasKey("password"))
+        if (PlayerPrefs.HasKey("name"))
         {
             userName.GetComponent<InputField>().text = PlayerPrefs.GetString("name");
-            passWorld.GetComponent<InputField>().text = PlayerPrefs.GetString("password");
         }
         if (PlayerPrefs.HasKey("ip") && PlayerPrefs.HasKey("point"))
         {
@@ -867,7 +872,7 @@ public class UIInput : MonoBehaviour
         if (callBack1.resourceModelList.Count > 5)
         {
             panel.GetComponent<RectTransform>().sizeDelta = new Vector2(panel.GetComponent<RectTransform>().sizeDelta.x, callBack1.resourceModelList.Count * 175);
-            panel.GetComponent<RectTransform>().position = new Vector2(panel.GetComponent<RectTransform>().position.x, panel.GetComponent<RectTransform>().position.y - callBack1.resourceModelList.Count * 175 / 2);
+            panel.GetComponent<RectTransform>().position = new Vector2(panel.GetComponent<RectTransform>().position.x, 439.8543f - callBack1.resourceModelList.Count * 175 / 2);
         }
         else
         {
@@ -1115,16 +1120,17 @@ public class UIInput : MonoBehaviour
         {
             string phoneText = mobilePhoneSavedInput.GetComponent<InputField>().text;
             bool phoneNumber = CheckPhoneIsAble(phoneText);
-            if (phoneNumber)
+            int port;
+            if (phoneNumber && int.TryParse(portInput.GetComponent<InputField>().text, out port))
             {
-                string adres = "https://" + ipInput.GetComponent<InputField>().text + ":" + int.Parse(portInput.GetComponent<InputField>().text);
+                string adres = "https://" + ipInput.GetComponent<InputField>().text + ":" + port;
                 veldeRaInterface.sendImageToServer(adres, phoneText);
                 mobilePhoneSaved.SetActive(false);
                 Debug.Log(adres + "   DH:" + phoneText);
             }
             else
             {
-                TipButton("手机号输入有误");
+                TipButton(phoneNumber ? "端口号输入有误" : "手机号输入有误");
             }
         });
 

@@ -200,10 +200,9 @@ public class pcUIInput : MonoBehaviour
         };
         
         
-        if (PlayerPrefs.HasKey("name") && PlayerPrefs.HasKey("password"))
+        if (PlayerPrefs.HasKey("name"))
         {
             userName.GetComponent<InputField>().text = PlayerPrefs.GetString("name");
-            passWorld.GetComponent<InputField>().text = PlayerPrefs.GetString("password");
         }
 
         if (PlayerPrefs.HasKey("ip") && PlayerPrefs.HasKey("point"))
@@ -333,12 +332,20 @@ public class pcUIInput : MonoBehaviour
             TipLogin();
             string userNameText = userName.GetComponent<InputField>().text;
             string passWorldText = passWorld.GetComponent<InputField>().text;
+            if (userNameText == "" || passWorldText == "")
+            {
+                return;
+            }
             string ip;
             int port;
             if (switchIP)
             {
                 ip = ipInput.GetComponent<InputField>().text;
-                port = int.Parse(portInput.GetComponent<InputField>().text);
+                if (!int.TryParse(portInput.GetComponent<InputField>().text, out port))
+                {
+                    TipButton("端口号输入有误");
+                    return;
+                }
                 NetWorkManager.switchIP = true;
             }
             else
@@ -353,9 +360,8 @@ public class pcUIInput : MonoBehaviour
             monoBehaviour.Login(ip, port, userNameText, passWorldText, (b, roleType) =>
             {
                 enterRoleType = roleType;
-                PlayerPrefs.DeleteAll();
+                PlayerPrefs.DeleteKey("password");
                 PlayerPrefs.SetString("name", userNameText);
-                PlayerPrefs.SetString("password", passWorldText);
                 PlayerPrefs.Save();
                 enterButton();
             });
@@ -826,7 +832,7 @@ public class pcUIInput : MonoBehaviour
                         callBack.resourceModelList.Count * 175);
                 panel.GetComponent<RectTransform>().position =
                     new Vector2(panel.GetComponent<RectTransform>().position.x,
-                        panel.GetComponent<RectTransform>().position.y - callBack.resourceModelList.Count * 175 / 2);
+                        439.8543f - callBack.resourceModelList.Count * 175 / 2);
             }
             else
             {
