@@ -5,6 +5,7 @@ namespace RenveRel {
     {
         public LayoutInterface layoutInterface;
         public ModelConfig config;
+        public VirtualObject virtualObject;
         public AddCommandSetting(LayoutInterface layoutInterface, ModelConfig config)
         {
             this.layoutInterface = layoutInterface;
@@ -17,16 +18,16 @@ namespace RenveRel {
             UIInput.Instance?.GetVELDERAInterface().stopRecognition();      
             layoutInterface.AddVirtualObject(config, (go) =>
             {
+                virtualObject = VirtualObjectManger.Instance.GetVirtualObjects().FindLast((VirtualObject vo) => vo.gameObject == go);
                 UIInput.Instance?.GetVELDERAInterface().startRecognition();
             });
         }
 
         public void Undo()
         {
-            // Undo removes the last entry in the manager's list, so it expects the model this
-            // command added to still be last.
-            var list = VirtualObjectManger.Instance.GetVirtualObjects();
-            layoutInterface.DeleteVirtualObject(list[list.Count - 1].gameObject);
+            // Undo removes the model of the entry this command added, wherever it now sits in the
+            // manager's list; undoing a delete reuses that entry for the restored model.
+            layoutInterface.DeleteVirtualObject(virtualObject?.gameObject);
         }
     }
 }

@@ -38,6 +38,7 @@ namespace RenveRel {
                 undoStack.Clear();
             }
             UndoStateChanged(undoStack.Count > 0);
+            ReverseUndoStateChanged(reverseStack.Count > 0);
 
         }
 
@@ -49,6 +50,7 @@ namespace RenveRel {
             if (command == null) return;
             command.Undo();
             reverseStack.Push(command);
+            UndoStateChanged(undoStack.Count > 0);
             ReverseUndoStateChanged(reverseStack.Count > 0);
         }
 

@@ -42,7 +42,8 @@ public class DeleteCommandSetting : IBackableCommand
         {
             layoutInterface.AddVirtualObject(m_VirtualObject.config, (go) =>
             {
-                VirtualObject vo = new VirtualObject();
+                // Reuses the deleted entry, so the add command that made it still finds its model.
+                VirtualObject vo = m_VirtualObject;
                 vo.gameObject = go;
                 vo.config = m_VirtualObject.config;
                 // Scale is set after reparenting to Root, so it is relative to Root.
