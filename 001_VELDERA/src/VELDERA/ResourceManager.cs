@@ -13,7 +13,7 @@ namespace VELDERA
     /// <summary>
     /// 资源下载管理器
     /// 
-    /// 1.一次启动下载同一个模型只允许下载一次，
+    /// 1.一次启动下载同一个模型只允许下载一次（加载失败后可再次请求下载），
     /// 2.若文件已经存在，通过缓存判断是否需要读取本地模型给上层，超时继续下载重新读取
     /// </summary>
     public class ResourceManager : VELDERA.Singleton<ResourceManager>
@@ -114,6 +114,7 @@ namespace VELDERA
             Action<IContextualizedError> onError = delegate (IContextualizedError error)
             {
                 Debug.LogError(error.GetInnerException().Message);
+                LoadFail(config);
             };
 
             Action<AssetLoaderContext, float> onProgress = delegate (AssetLoaderContext cont, float progress)
@@ -122,7 +123,7 @@ namespace VELDERA
                  // coroutine.
                  if (progress >= 1)
                  {
-                     _monoBehaviour.StartCoroutine(InstanceGameObjectFormTrilib(config,cont.RootBone.gameObject));
+                     _monoBehaviour.StartCoroutine(InstanceGameObjectFormTrilib(config,cont.RootGameObject));
                  }
              };
             var options = AssetLoader.CreateDefaultLoaderOptions();
@@ -174,6 +175,23 @@ namespace VELDERA
             foreach (var item in renders)
             {
                 item.enabled = active;
+            }
+        }
+
+        /// <summary>
+        /// 加载失败:结束下载中状态,并回调null给等待的上层,之后的请求重新下载
+        /// </summary>
+        /// <param name="config"></param>
+        void LoadFail(ModelConfig config)
+        {
+            List<Action<GameObject>> list;
+            if (downLoadingCache.TryGetValue(config.modelId, out list))
+            {
+                downLoadingCache.Remove(config.modelId);
+                for (int i = 0; i < list.Count; i++)
+                {
+                    list[i]?.Invoke(null);
+                }
             }
         }
 
@@ -397,6 +415,7 @@ namespace VELDERA
                         else
                         {
                             Debug.LogError("AddModel DownLoad Fail Check Ab");
+                            LoadFail(config);
                         }
                     }
                 }
@@ -434,7 +453,7 @@ namespace VELDERA
                         if (item.Contains(config.startFileRelativeUrl))
                         {
                             //判断模型文件类型
-                            if (Path.GetExtension(config.startFileRelativeUrl).ToLower() == ".obj" || Path.GetExtension(config.startFileRelativeUrl).ToLower() == ".fbx")
+                            if (Path.GetExtension(item).ToLower() == ".obj" || Path.GetExtension(item).ToLower() == ".fbx")
                             {
                                 fileName = item;
                             }
@@ -453,6 +472,10 @@ namespace VELDERA
                     UnpdateLocalCache(config2);
 
                     LoadFbxOrObj(config2);
+                }
+                else
+                {
+                    LoadFail(config);
                 }
             });
         }
