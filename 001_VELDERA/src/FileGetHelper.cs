@@ -19,7 +19,7 @@ public static class FileGetHelper
         // Busy-waits on the main thread until the read finishes, and never returns if the request
         // never completes.
         string path = "file://" + Application.dataPath + "/StreamingAssets/" + fileName;
-        WWW w = new WWW(path);
+        using WWW w = new WWW(path);
         while (true)
         {
             if (w.isDone)
@@ -32,7 +32,7 @@ public static class FileGetHelper
     {
         // No separator is added after persistentDataPath, so fileName must begin with "/".
         string path = "file://" + Application.persistentDataPath + fileName;
-        WWW w = new WWW(path);
+        using WWW w = new WWW(path);
         while (true)
         {
             if (w.isDone)

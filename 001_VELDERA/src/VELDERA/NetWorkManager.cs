@@ -87,7 +87,7 @@ namespace VELDERA
                         else
                         {
                             Debug.LogErrorFormat("GetToken code = {0},message = {1}", message.code, message.message);
-                            callBack?.Invoke(true, message.message);
+                            callBack?.Invoke(false, message.message);
                         }
                     }
                 }
@@ -467,12 +467,14 @@ namespace VELDERA
                         else
                         {
                             Debug.LogFormat("UploadStudioModel code = {0},message = {1}", message.code, message.message);
+                            callBack?.Invoke(false);
                             NoticeErrorCode?.Invoke("无法上传编排模型文件");
                         }
                     }
                 }
                 else
                 {
+                    callBack?.Invoke(false);
                     NoticeErrorCode?.Invoke("无法上传编排模型文件");
                 }
             });

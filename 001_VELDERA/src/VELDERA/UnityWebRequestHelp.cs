@@ -56,6 +56,7 @@ namespace VELDERA
             {
                 Debug.LogErrorFormat("NetworkError = {0},HttpError = {1}",www.isNetworkError,www.isHttpError);
             }
+            www.Dispose();
         }
 
         /// <summary>
