@@ -89,6 +89,112 @@ namespace VELDERA.Tests
         }
 
         [Fact]
+        public void BadPortIsToldUndoOfAnAddAfterARestoredDeleteRemovesThatAddAndTheModelPanelKeepsItsPlace()
+        {
+            runner.Open("Editor");
+            runner.Execute("click Btn_Set");
+            runner.Execute("type Input_IP 127.0.0.1");
+            runner.Execute("type Input_Port x" + httpPort);
+            runner.Execute("click Button_SetConfirm");
+            runner.Execute("type Input_UserName admin");
+            runner.Execute("type Input_PassWord admin123");
+            Tap("Btn_Login");
+            Assert.True(Shown("UI/TipInterface") && Get<Text>("Text_Tip").text == "端口号输入有误");
+            Tap("Btn_TipClose");
+            runner.Execute("click Btn_Set");
+            runner.Execute("type Input_Port " + httpPort);
+            runner.Execute("click Button_SetConfirm");
+            Tap("Btn_Login");
+            Assert.True(WaitShown("UI/SelectInterface"));
+            // Remember keeps the name, address and port, not the password.
+            Assert.True(PlayerPrefs.GetString("name") == "admin" && PlayerPrefs.GetString("point") == httpPort.ToString() && !PlayerPrefs.HasKey("password"));
+            Tap("Btn_Choreography");
+            runner.Execute("native recognize");
+            Assert.True(runner.WaitUntil(() => Root.childCount == 1 && Find(Models + "ModelButton(Clone)#2") != null, 10));
+            float panelY = Find(Models).transform.position.y;
+
+            // Add A, add B beside it, delete A, undo the delete, undo the add of B: B goes, the restored A stays.
+            Tap(Models + "ModelButton(Clone)");
+            Assert.True(runner.WaitUntil(() => Root.childCount == 2, 10));
+            runner.Execute("camera at 3 0 0");
+            Tap(Models + "ModelButton(Clone)#2");
+            Assert.True(runner.WaitUntil(() => Find("Root/Sphere(Clone)") != null, 10));
+            runner.Execute("camera at 0 0 0");
+            runner.Execute("touch 540 960");
+            Tap("Btn_Delete");
+            Tap("Btn_DeleteConfirm");
+            Tap("Btn_Revocation");
+            Assert.True(runner.WaitUntil(() => Root.childCount == 3, 10));
+            Tap("Btn_Revocation");
+            Assert.True(runner.WaitUntil(() => Root.childCount == 2, 10));
+            Assert.Null(Find("Root/Sphere(Clone)"));
+            Assert.True(Root.GetChild(1).name == "Cube(Clone)" && Root.GetChild(1).position == new Vector3(0, 0, 1));
+
+            // Entering again sets the model panel where the first entry did.
+            GameObject first = Find(Models + "ModelButton(Clone)");
+            Tap("Btn_ChoreographyReturn");
+            Tap("Btn_ArrangeReturnConfirm");
+            Tap("Btn_Choreography");
+            Assert.True(runner.WaitUntil(() => first == null && Find(Models + "ModelButton(Clone)#8") != null, 10));
+            Assert.Equal(panelY, Find(Models).transform.position.y);
+        }
+
+        [Fact]
+        public void AModelThatFailedToLoadIsFetchedAgainOnTheNextTap()
+        {
+            Server.ServerState state = Server.Program.StateOf(server);
+            string late = Path.Combine(state.StoreDir, "late");
+            Directory.CreateDirectory(late);
+            foreach (int type in new[] { 2, 1 })
+            {
+                string url = "{base}/files/uploads/late/late" + (type == 2 ? ".bundle" : ".zip");
+                state.Data.models.Add(new Server.ModelData { modelId = "2021362000049" + type, modelTitle = "Late", modelType = type, modelUrl = url, androidUrl = url, iosUrl = url, pcUrl = url, updateTime = "2021-06-01 10:00:00", startFileRelativeUrl = "" });
+            }
+            List<string> log = new List<string>();
+            Application.LogCallback keep = (text, stack, type) => log.Add(text);
+            Application.logMessageReceived += keep;
+            try
+            {
+                Enter("admin", "admin123");
+                runner.Execute("native recognize");
+                Assert.True(runner.WaitUntil(() => Find(Models + "ModelButton(Clone)#10") != null, 10));
+
+                // A bundle that is not there yet, then is.
+                Tap(Models + "ModelButton(Clone)#9");
+                Assert.True(runner.WaitUntil(() => log.Contains("AddModel DownLoad Fail Check Ab"), 20));
+                File.WriteAllBytes(Path.Combine(late, "late.bundle"), new System.Net.Http.HttpClient().GetByteArrayAsync("http://127.0.0.1:" + httpPort + "/files/models/20213620000402.bundle").Result);
+                Tap(Models + "ModelButton(Clone)#9");
+                Assert.True(runner.WaitUntil(() => Find("Root/Sphere(Clone)") != null, 10));
+
+                // An OBJ archive that is not there, then holds no model, then holds one under a start path left empty.
+                Tap(Models + "ModelButton(Clone)#10");
+                Assert.True(runner.WaitUntil(() => log.Any(l => l.StartsWith("[ZipUtility.UnzipFile]")), 10));
+                runner.Execute("frames 2");
+                ZipOf(Path.Combine(late, "late.zip"), "readme.txt");
+                Tap(Models + "ModelButton(Clone)#10");
+                Assert.True(runner.WaitUntil(() => log.Any(l => l.StartsWith("Model file not found")), 10));
+                runner.Execute("frames 2");
+                ZipOf(Path.Combine(late, "late.zip"), "late.obj");
+                Tap(Models + "ModelButton(Clone)#10");
+                Assert.True(runner.WaitUntil(() => Find("Root/late(Clone)") != null, 10));
+            }
+            finally
+            {
+                Application.logMessageReceived -= keep;
+            }
+        }
+
+        static void ZipOf(string path, string entry)
+        {
+            File.Delete(path);
+            using (System.IO.Compression.ZipArchive zip = System.IO.Compression.ZipFile.Open(path, System.IO.Compression.ZipArchiveMode.Create))
+            using (StreamWriter w = new StreamWriter(zip.CreateEntry(entry).Open()))
+            {
+                w.Write("o late\nv 0 0 0\n");
+            }
+        }
+
+        [Fact]
         public void UserSwipesTheBarragePanelsAndSharesAFramedPhotoByQrCode()
         {
             Enter("user", "user123");

@@ -111,6 +111,28 @@ namespace VELDERA.Tests
         }
 
         [Fact]
+        public void LoginRemembersTheAddressButNotThePasswordAndTheModelPanelKeepsItsPlace()
+        {
+            runner.Open("PcEditor");
+            Login("admin", "admin123", httpPort);
+            Assert.True(runner.WaitUntil(() => Find("market(Clone)") != null, 10));
+            Assert.True(PlayerPrefs.GetString("name") == "admin" && !PlayerPrefs.HasKey("password"));
+            Assert.True(PlayerPrefs.GetString("ip") == "127.0.0.1" && PlayerPrefs.GetString("point") == httpPort.ToString());
+
+            // The same map chosen twice: its eight model buttons sit where they did the first time.
+            const string Panel = "PcUI/Arrange/DropdownArrange/Panel";
+            runner.Execute("toggle market(Clone) off");
+            runner.Execute("toggle activity(Clone) off");
+            runner.Execute("click activityButton(Clone)");
+            Assert.True(runner.WaitUntil(() => Find(Panel + "/ModelButton(Clone)(Clone)#8") != null, 10));
+            float panelY = Find(Panel).transform.position.y;
+            GameObject first = Find(Panel + "/ModelButton(Clone)(Clone)");
+            runner.Execute("click activityButton(Clone)");
+            Assert.True(runner.WaitUntil(() => first == null && Find(Panel + "/ModelButton(Clone)(Clone)#8") != null, 10));
+            Assert.Equal(panelY, Find(Panel).transform.position.y);
+        }
+
+        [Fact]
         public void BinaryPlyGivesItsPointsAndColoursUnderAScaledRoot()
         {
             string path = Path.Combine(dataDir, "three.ply");
