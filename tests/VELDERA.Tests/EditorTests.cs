@@ -129,6 +129,9 @@ namespace VELDERA.Tests
             Assert.True(runner.WaitUntil(() => Root.childCount == 2, 10));
             Assert.Null(Find("Root/Sphere(Clone)"));
             Assert.True(Root.GetChild(1).name == "Cube(Clone)" && Root.GetChild(1).position == new Vector3(0, 0, 1));
+            // The undo of the add of A then removes the restored A.
+            Tap("Btn_Revocation");
+            Assert.True(runner.WaitUntil(() => Root.childCount == 1, 10));
 
             // Entering again sets the model panel where the first entry did.
             GameObject first = Find(Models + "ModelButton(Clone)");
