@@ -143,6 +143,31 @@ namespace VELDERA.Tests
         }
 
         [Fact]
+        public void AServerThatRefusesThePublicKeyGivesAFailedLogin()
+        {
+            System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            using (System.Net.HttpListener refusing = new System.Net.HttpListener())
+            {
+                refusing.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                refusing.Start();
+                System.Threading.Tasks.Task.Run(() =>
+                {
+                    System.Net.HttpListenerContext call = refusing.GetContext();
+                    byte[] reply = System.Text.Encoding.UTF8.GetBytes("{\"code\":\"500\",\"message\":\"no key\",\"data\":null}");
+                    call.Response.OutputStream.Write(reply, 0, reply.Length);
+                    call.Response.Close();
+                });
+                runner.Open("Editor");
+                Login("admin", "admin123", port);
+                Assert.True(runner.WaitUntil(() => Shown("UI/TipInterface") && Get<Text>("Text_Tip").text == "登录失败", 10));
+                Assert.True(Shown("UI/Login"));
+            }
+        }
+
+        [Fact]
         public void AModelThatFailedToLoadIsFetchedAgainOnTheNextTap()
         {
             Server.ServerState state = Server.Program.StateOf(server);
