@@ -91,7 +91,12 @@ public class LoginPanel :BasePanel
         //选择记住切换事件
         UIAddListenerManager.Find_AddListener(this.transform, "Toggle_Remember", (bool ison) =>
         {
-
+            //取消记住 删除已保存的账号
+            if (!ison)
+            {
+                PlayerPrefs.DeleteKey("userName");
+                PlayerPrefs.DeleteKey("password");
+            }
         });
 
         //展示密码
@@ -173,7 +178,8 @@ public class LoginPanel :BasePanel
         if (Toggle_Remember.isOn)
         {
             PlayerPrefsHelper.PlayerPrefs_Set(Input_UserName.text, "userName");
-            PlayerPrefsHelper.PlayerPrefs_Set(Input_PassWord.text, "password");
+            //密码不保存 删除旧版本保存的密码
+            PlayerPrefs.DeleteKey("password");
             PlayerPrefsHelper.PlayerPrefs_Set(Input_IP.text, "ip");
             PlayerPrefsHelper.PlayerPrefs_Set(Input_Port.text, "point");
 

@@ -25,6 +25,21 @@ namespace VELDERA.Tests
         }
 
         [Fact]
+        public void RememberKeepsTheNameButNotThePassword()
+        {
+            runner.Open("PanelApp");
+            Login("user", "user123");
+            Assert.True(WaitShown("Canvas/SelectPanel"));
+            Assert.True(PlayerPrefs.HasKey("userName"));
+            Assert.False(PlayerPrefs.HasKey("password"));
+
+            EngineLoop.Reset();
+            runner.Open("PanelApp");
+            Assert.Equal("user", Get<InputField>("Input_UserName").text);
+            Assert.NotEqual("user123", Get<InputField>("Input_PassWord").text);
+        }
+
+        [Fact]
         public void WrongPasswordAndDeadPortShowTheirTips()
         {
             runner.Open("PanelApp");
