@@ -28,7 +28,7 @@ public class HttpInterfaceManager : MonoSingleton<HttpInterfaceManager> {
 
     IEnumerator _DownloadTexture(string _url, System.Action<Texture2D> actionResult) {
         UnityWebRequest www = UnityWebRequestTexture.GetTexture(_url);
-        www.certificateHandler = new MyCertificateHandler();
+        www.certificateHandler = new MyCertificateHandler(_url);
         yield return www.SendWebRequest();
         while (!www.isDone) {
             yield return null;

@@ -35,7 +35,7 @@ namespace VELDERA
         IEnumerator _DownloadTexture(string _url, Action<Texture2D> actionResult)
         {
             var www = UnityWebRequestTexture.GetTexture(_url);
-            www.certificateHandler = new MyCertificateHandler();
+            www.certificateHandler = new MyCertificateHandler(_url);
             // Yielding on SendWebRequest already waits for completion; the isDone loop below is an
             // extra guard.
             yield return www.SendWebRequest();
@@ -123,7 +123,7 @@ namespace VELDERA
         private IEnumerator _DownloadFile(string url, string downloadFilePathAndName, Action<bool, string> actionResult)
         {
             UnityWebRequest www = new UnityWebRequest(url);
-            www.certificateHandler = new MyCertificateHandler();
+            www.certificateHandler = new MyCertificateHandler(url);
             // DownloadHandlerFile writes straight to this path and overwrites any existing file
             // there.
             www.downloadHandler = new DownloadHandlerFile(downloadFilePathAndName);
@@ -162,7 +162,7 @@ namespace VELDERA
         {
             using(var request = UnityWebRequest.Get(url))
             {
-                request.certificateHandler = new MyCertificateHandler();
+                request.certificateHandler = new MyCertificateHandler(url);
                 // Custom header the server expects on Get and Post requests.
                 request.SetRequestHeader("RefererForStudio", "PointCloud");
                 yield return request.SendWebRequest();
@@ -194,7 +194,7 @@ namespace VELDERA
         {
             using (var request = new UnityWebRequest(url, "POST"))
             {
-                request.certificateHandler = new MyCertificateHandler();
+                request.certificateHandler = new MyCertificateHandler(url);
                 // With empty data no upload handler is set, so the POST has no body.
                 if (!String.IsNullOrEmpty(data))
                 {
