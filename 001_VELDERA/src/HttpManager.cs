@@ -202,10 +202,10 @@ public class HttpManager : MonoSingleton<HttpManager>
         Debug.Log("start register");
         this.delegateGetBizAndActList = delegateGetBizAndActList;
         Dictionary<string, string> paramDic = new Dictionary<string, string>();
-        // float.ToString uses the current culture, so the decimal separator in the query follows
+        // Formatted with the invariant culture, so the query always has a decimal point whatever
         // the device locale.
-        paramDic.Add("longitude", longitude.ToString());
-        paramDic.Add("latitude", latitude.ToString());
+        paramDic.Add("longitude", longitude.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        paramDic.Add("latitude", latitude.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
         HttpHelper.Instance.doGet(BASE_URL + URLPath.PATH_GetBizAndActList, paramDic, GetBizAndActListEvent);
     }

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
 using BestHTTP;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -101,6 +104,22 @@ namespace VELDERA.Tests
             Activity activity = biz.businessList.Single(b => b.id == "20213620000082").activityList.Single();
             Assert.Equal("20213620000101", activity.id);
             Assert.Equal(new[] { "20213620000201", "20213620000202" }, activity.mapList.Select(m => m.mapId));
+        }
+
+        [Fact]
+        public void CoordinatesGoWithADecimalPointInACommaLocale()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            http.BASE_URL = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try { http.GetBizAndActList(118.794f, 31.981f, (code, list) => { }); }
+            finally { CultureInfo.CurrentCulture = culture; }
+            Assert.True(runner.WaitUntil(() => listener.Pending(), 10), "no request");
+            using (TcpClient client = listener.AcceptTcpClient())
+                Assert.Contains("?longitude=118.794&latitude=31.981 ", new StreamReader(client.GetStream()).ReadLine());
+            listener.Stop();
         }
 
         [Fact]
