@@ -2,6 +2,7 @@ using VELDERA;
 using common;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.XR.ARFoundation;
 
@@ -53,12 +54,12 @@ public class TORTAVIAInterface : IZTEARCallback
             Debug.Log("onRecognitionCallback  設置編排節點");
             RecognitionManager.Instance.UpdateCameraTransform(pose, hitPose);
             GameObject gameObject = RecognitionManager.Instance.Root.gameObject;
-            // The old anchor is removed and a new one added so the anchor is taken at the root's
-            // new pose, not the pose it had before.
+            // The old anchor is removed at once and a new one added so the anchor is taken at the
+            // root's new pose, not the pose it had before.
             ARAnchor component = gameObject.GetComponent<ARAnchor>();
             if (component != null)
             {
-                UnityEngine.Object.Destroy(component);
+                UnityEngine.Object.DestroyImmediate(component);
             }
             gameObject.AddComponent<ARAnchor>();
             // The camera-to-root distance is handed to MainController, which watches it drift to
@@ -309,26 +310,27 @@ public class TORTAVIAInterface : IZTEARCallback
     private Matrix4x4 getMatrixByString(string[] mat)
     {
         Matrix4x4 m44 = Matrix4x4.identity;
-        // Throws if fewer than 16 values are present or one is not a float in the current culture.
-        m44.m00 = float.Parse(mat[0]);
-        m44.m01 = float.Parse(mat[1]);
-        m44.m02 = float.Parse(mat[2]);
-        m44.m03 = float.Parse(mat[3]);
+        // Throws if fewer than 16 values are present or one is not a float. The numbers are read
+        // with a decimal point whatever the device locale.
+        m44.m00 = float.Parse(mat[0], CultureInfo.InvariantCulture);
+        m44.m01 = float.Parse(mat[1], CultureInfo.InvariantCulture);
+        m44.m02 = float.Parse(mat[2], CultureInfo.InvariantCulture);
+        m44.m03 = float.Parse(mat[3], CultureInfo.InvariantCulture);
 
-        m44.m10 = float.Parse(mat[4]);
-        m44.m11 = float.Parse(mat[5]);
-        m44.m12 = float.Parse(mat[6]);
-        m44.m13 = float.Parse(mat[7]);
+        m44.m10 = float.Parse(mat[4], CultureInfo.InvariantCulture);
+        m44.m11 = float.Parse(mat[5], CultureInfo.InvariantCulture);
+        m44.m12 = float.Parse(mat[6], CultureInfo.InvariantCulture);
+        m44.m13 = float.Parse(mat[7], CultureInfo.InvariantCulture);
 
-        m44.m20 = float.Parse(mat[8]);
-        m44.m21 = float.Parse(mat[9]);
-        m44.m22 = float.Parse(mat[10]);
-        m44.m23 = float.Parse(mat[11]);
+        m44.m20 = float.Parse(mat[8], CultureInfo.InvariantCulture);
+        m44.m21 = float.Parse(mat[9], CultureInfo.InvariantCulture);
+        m44.m22 = float.Parse(mat[10], CultureInfo.InvariantCulture);
+        m44.m23 = float.Parse(mat[11], CultureInfo.InvariantCulture);
 
-        m44.m30 = float.Parse(mat[12]);
-        m44.m31 = float.Parse(mat[13]);
-        m44.m32 = float.Parse(mat[14]);
-        m44.m33 = float.Parse(mat[15]);
+        m44.m30 = float.Parse(mat[12], CultureInfo.InvariantCulture);
+        m44.m31 = float.Parse(mat[13], CultureInfo.InvariantCulture);
+        m44.m32 = float.Parse(mat[14], CultureInfo.InvariantCulture);
+        m44.m33 = float.Parse(mat[15], CultureInfo.InvariantCulture);
         return m44;
     }
 }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.XR.ARFoundation;
@@ -36,6 +37,32 @@ namespace VELDERA.Tests
             Assert.False(TORTAVIAInterface.openIdentify);
             runner.Execute("camera move 0 0 1");
             Assert.True(TORTAVIAInterface.openIdentify);
+        }
+
+        [Fact]
+        public void CommaLocaleReadsTheCameraPoseAndAnotherEntryGetsAFreshAnchor()
+        {
+            EnterPhotoPanel();
+            Transform root = RecognitionManager.Instance.Root;
+            runner.Execute("camera at 1.5 0 0");
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try { runner.Execute("native recognize 1 0 0 0 0 1 0 0 0 0 1 2 0 0 0 1"); }
+            finally { CultureInfo.CurrentCulture = culture; }
+            Assert.True(Vector3.Distance(new Vector3(1.5f, 0, -2), root.position) < 1e-4f);
+            ARAnchor first = root.GetComponent<ARAnchor>();
+            Assert.NotNull(first);
+
+            // Back to the select screen and in again: the second pose replaces the root's anchor.
+            runner.Execute("click Canvas/PhotoPanel/TakePhotoPanel/Btn_Return");
+            runner.Execute("click Canvas/TipPanel_TwoBtn1/Btn_Confirm");
+            runner.Execute("click Canvas/SelectPanel/Btn_Login");
+            Assert.True(WaitShown("Canvas/PhotoPanel"));
+            runner.Execute("native recognize 1 0 0 0 0 1 0 0 0 0 1 3 0 0 0 1");
+            runner.Frames(1);
+            Assert.True(Vector3.Distance(new Vector3(1.5f, 0, -3), root.position) < 1e-4f);
+            ARAnchor anchor = root.GetComponent<ARAnchor>();
+            Assert.True(first == null && anchor != null);
         }
 
         [Fact]

@@ -84,6 +84,11 @@ namespace UnityEngine
                 transformComponent = t;
                 return t;
             }
+            if (type.IsDefined(typeof(DisallowMultipleComponent), true) && GetComponent(type) != null)
+            {
+                Debug.LogError("Can't add component '" + type.Name + "' to " + name + " because such a component is already added to the game object!");
+                return null;
+            }
             c = (Component)Activator.CreateInstance(type, true);
             c.Attach(this);
             components.Add(c);

@@ -76,6 +76,7 @@ namespace UnityEngine.XR.ARFoundation
         }
     }
 
+    [DisallowMultipleComponent]
     public class ARAnchor : ARTrackable
     {
         void Awake() { trackableId = TrackableId.NewId(); }
