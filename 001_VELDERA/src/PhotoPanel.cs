@@ -191,8 +191,9 @@ public class PhotoPanel : BasePanel
         {
             NativeInterface.saveImageToLocal();
             // Flips rows of the camera image vertically so the preview shows upright; the result
-            // is a new texture on every shot.
+            // is a new texture on every shot, and the previous shot's preview is destroyed.
             Texture2D tex = VerticalFlipTexture(RecognitionManager.Instance.CameraImageAccess.texture2D);
+            Destroy(shareImagePreview_rawimage.texture);
             shareImagePreview_rawimage.texture = tex;
             tex = null;
         });
@@ -463,6 +464,7 @@ public class PhotoPanel : BasePanel
         Color32[] colors = Encode(textForEncoding, cqrImageDataTex.width, cqrImageDataTex.height);
         cqrImageDataTex.SetPixels32(colors);
         cqrImageDataTex.Apply();
+        Destroy(QRCodeRawImage.texture);
         QRCodeRawImage.texture = cqrImageDataTex;
     }
 

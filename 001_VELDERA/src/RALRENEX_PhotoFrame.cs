@@ -194,7 +194,8 @@ public class RALRENEX_PhotoFrame : MonoSingleton<RALRENEX_PhotoFrame>
         {
             UIInput.Instance.veldeRaInterface.saveImage();
             // The preview comes from re-rendering the camera here. _currentPhotoUrl changes only
-            // through takePhotoComplete.
+            // through takePhotoComplete. The previous shot's preview is done with and destroyed.
+            Destroy(shareImagePreview_rawimage.texture);
             shareImagePreview_rawimage.texture = CaptureCamera(maincamera);
         });
 
@@ -471,7 +472,8 @@ public class RALRENEX_PhotoFrame : MonoSingleton<RALRENEX_PhotoFrame>
             Color32[] color32 = Encode(result, myQR.width, myQR.height);
             myQR.SetPixels32(color32);
         myQR.Apply();
-        //2、将二维码图片赋值给rawimage
+        //2、将二维码图片赋值给rawimage 销毁上一张二维码
+        Destroy(QRCodeRawImage.texture);
         QRCodeRawImage.texture = myQR;
     }
 

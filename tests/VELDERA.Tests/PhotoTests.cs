@@ -55,6 +55,20 @@ namespace VELDERA.Tests
         }
 
         [Fact]
+        public void AnotherShotReleasesThePreviousPreview()
+        {
+            EnterPhotoPanel();
+            runner.Execute("click Btn_TakePhoto");
+            Assert.True(WaitShown(Panel + "PhotoSharePanel"));
+            Texture first = Get<RawImage>("RawImage_shareImagePreview").texture;
+            runner.Execute("click Button_ShareCancel");
+            runner.Execute("click Btn_TakePhoto");
+            Assert.True(WaitShown(Panel + "PhotoSharePanel"));
+            runner.Frames(1);
+            Assert.True(first == null && Get<RawImage>("RawImage_shareImagePreview").texture != null);
+        }
+
+        [Fact]
         public void RecordingRunsUntilOffOrTheLimitThenReturnPops()
         {
             EnterPhotoPanel();
