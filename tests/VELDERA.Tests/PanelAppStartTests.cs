@@ -39,5 +39,15 @@ namespace VELDERA.Tests
             runner.Execute("toggle Btn_Show off");
             Assert.Equal("***", Get<Text>("Canvas/LoginPanel/Input_PassWord/Text").text);
         }
+
+        [Fact]
+        public void DestroyingAPanelRemovesItsObject()
+        {
+            runner.Open("PanelApp");
+            BasePanel login = Get<BasePanel>("Canvas/LoginPanel");
+            UIFramework.UIManager.Instance.DestoryUI(login);
+            runner.Frames(1);
+            Assert.Null(Find("Canvas/LoginPanel"));
+        }
     }
 }

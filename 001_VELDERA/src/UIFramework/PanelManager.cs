@@ -39,7 +39,7 @@ namespace UIFramework
 
             //获得到来的面板
             BasePanel newpanel = common.MonoSingleton<UIManager>.Instance.GetSingleUI(paneltype);
-            // A null panel is not pushed, but the previous top has already exited.
+            // A null panel is not pushed; the previous top, already exited, resumes.
             if (newpanel)
             {
                 //压入新面板
@@ -50,6 +50,8 @@ namespace UIFramework
             else
             {
                 Debug.LogError("未找到BasePanel脚本,请检查panel预制体上是否挂载脚本");
+                if (stackPanel.Count > 0)
+                    stackPanel.Peek().OnResume();
             }
         }
 

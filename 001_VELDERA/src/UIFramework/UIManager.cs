@@ -59,13 +59,14 @@ namespace UIFramework
             }
 
             //2 资源管理器加载 并显示到UI上
-            GameObject panel =
-                GameObject.Instantiate(ResourcesManager_velmera.Load<GameObject>(mainPanel.ToString()), UIparent);
+            GameObject panel = ResourcesManager_velmera.Load<GameObject>(mainPanel.ToString());
 
             if (panel == null)
             {
                 Debug.LogError("请检查PanelType的名字是否有对应的预制体");
+                return null;
             }
+            panel = GameObject.Instantiate(panel, UIparent);
 
             BasePanel panelbase;
             //3 缓存 避免重复加载
@@ -98,7 +99,7 @@ namespace UIFramework
             // Panels whose type is not cached are ignored.
             if (dicUI.ContainsKey(panel.mainPanelType))
             {
-                GameObject.Destroy(dicUI[panel.mainPanelType]);
+                GameObject.Destroy(dicUI[panel.mainPanelType].gameObject);
                 dicUI.Remove(panel.mainPanelType);
             }
         }
