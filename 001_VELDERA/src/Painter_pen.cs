@@ -47,6 +47,11 @@ public class Painter_pen : common.MonoSingleton<Painter_pen>
     private bool isPress= false;
 
     /// <summary>
+    /// 当前线条开始时的颜色、透明度、宽度
+    /// </summary>
+    private float pressColorH, pressAlpha, pressWidth;
+
+    /// <summary>
     /// 全部数据
     /// </summary>
     private LineRendersData dataAll;
@@ -79,9 +84,12 @@ public class Painter_pen : common.MonoSingleton<Painter_pen>
         if (Input.GetMouseButtonDown(0) && !EventSystem.current.IsPointerOverGameObject())
         {
             paintPos = new List<Vector3>();
-            // Colour, alpha and width are captured when the stroke starts; changing them
-            // mid-stroke affects only the saved record.
-            CreateLineRender(PainterManager.Instance.currentColorH, PainterManager.Instance.currentAlpha, PainterManager.Instance.currentWidth, Vector3.zero);
+            // Colour, alpha and width are captured when the stroke starts, for the renderer and
+            // the saved record alike; changing them mid-stroke affects only the next stroke.
+            pressColorH = PainterManager.Instance.currentColorH;
+            pressAlpha = PainterManager.Instance.currentAlpha;
+            pressWidth = PainterManager.Instance.currentWidth;
+            CreateLineRender(pressColorH, pressAlpha, pressWidth, Vector3.zero);
             lastPos = GetMousePosition();
             isPress = true;
         }
@@ -113,9 +121,9 @@ public class Painter_pen : common.MonoSingleton<Painter_pen>
             // Stores the local position of the stroke object, which CreateLineRender set from its
             // localPos argument.
             tmpLineData.lineRenderPos = Utils.Instance.ChangeToMVector3(lineRender.transform.localPosition);
-            tmpLineData.colorH = PainterManager.Instance.currentColorH;
-            tmpLineData.width = PainterManager.Instance.currentWidth;
-            tmpLineData.alpha = PainterManager.Instance.currentAlpha;
+            tmpLineData.colorH = pressColorH;
+            tmpLineData.width = pressWidth;
+            tmpLineData.alpha = pressAlpha;
             var tmpPos = Utils.Instance.ChangeToMVector3_list(paintPos);
             tmpLineData.list_paintPos = tmpPos;
             dataAll.datas.Add(tmpLineData);
