@@ -591,7 +591,7 @@ public class ARNavigation_UIInput : MonoBehaviour
                 // Distance arrives as a string in metres. For example, 1500 is shown as "1.5km"
                 // and 800 as "800米". A value that is not numeric throws and stops filling the
                 // remaining children of this panel.
-                float tempNum = float.Parse(navigationBusinessList.businesses[index].businessDistance);
+                float tempNum = float.Parse(navigationBusinessList.businesses[index].businessDistance, System.Globalization.CultureInfo.InvariantCulture);
                 if (tempNum >= 1000)
                 {
                     float tempNumber = tempNum / 1000;

@@ -126,8 +126,8 @@ public class GetMapPositionHandle : MonoBehaviour,IPointerClickHandler
                     Vector2 Info = new Vector2();
                     // Store coordinates must be numeric strings. Otherwise float.Parse throws and
                     // the click is abandoned.
-                    Info.x = float.Parse(navigationStoreInfo.axisX);
-                    Info.y = float.Parse(navigationStoreInfo.axisY);
+                    Info.x = float.Parse(navigationStoreInfo.axisX, System.Globalization.CultureInfo.InvariantCulture);
+                    Info.y = float.Parse(navigationStoreInfo.axisY, System.Globalization.CultureInfo.InvariantCulture);
                     // A store counts as hit when it lies within minDis, 10 map units, of the tap.
                     if (Mathf.Abs((mapPosition2D - Info).magnitude) <= minDis)
                     {

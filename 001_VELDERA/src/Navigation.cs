@@ -115,8 +115,8 @@ public class Navigation : MonoBehaviour
         string[] res = str.Split(' ');
         if (res.Length > 0)
         {
-            destination.x = float.Parse(res[0]);
-            destination.y = float.Parse(res[1]);
+            destination.x = float.Parse(res[0], System.Globalization.CultureInfo.InvariantCulture);
+            destination.y = float.Parse(res[1], System.Globalization.CultureInfo.InvariantCulture);
 
             float dis = (float)(Mathf.Pow(x - destination.x, 2) + Mathf.Pow(y - destination.y, 2));
             Debug.LogFormat("到终点距离：{0}", dis.ToString());

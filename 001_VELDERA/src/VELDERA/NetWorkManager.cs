@@ -212,9 +212,9 @@ namespace VELDERA
         {
             string url;
             if (switchIP)//使用ip
-                url = string.Format("{0}://{1}:{2}/esurfingar/{3}?longitude={4}&latitude={5}", Enum.GetName(typeof(NetWorkType), netWorkType), IP, Port, "api/getBizAndActList", realPosition.longitude, realPosition.latitude);
+                url = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}://{1}:{2}/esurfingar/{3}?longitude={4}&latitude={5}", Enum.GetName(typeof(NetWorkType), netWorkType), IP, Port, "api/getBizAndActList", realPosition.longitude, realPosition.latitude);
             else//使用域名
-                url = string.Format("{0}/esurfingar/{1}?longitude={2}&latitude={3}", IP, "api/getBizAndActList", realPosition.longitude, realPosition.latitude);
+                url = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}/esurfingar/{1}?longitude={2}&latitude={3}", IP, "api/getBizAndActList", realPosition.longitude, realPosition.latitude);
 
             Debug.LogFormat("getBizAndActList url = {0}", url);
             httpRestful.Get(url, (b, data) =>
@@ -256,9 +256,9 @@ namespace VELDERA
         {
             string url;
             if (switchIP)//使用ip
-                url = string.Format("{0}://{1}:{2}/esurfingar/{3}?longitude={4}&latitude={5}", Enum.GetName(typeof(NetWorkType), netWorkType), IP, Port, "api/getArNvigationMapInfo", realPosition.longitude, realPosition.latitude);
+                url = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}://{1}:{2}/esurfingar/{3}?longitude={4}&latitude={5}", Enum.GetName(typeof(NetWorkType), netWorkType), IP, Port, "api/getArNvigationMapInfo", realPosition.longitude, realPosition.latitude);
             else//使用域名
-                url = string.Format("{0}/esurfingar/{1}?longitude={2}&latitude={3}", IP, "api/getArNvigationMapInfo", realPosition.longitude, realPosition.latitude);
+                url = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}/esurfingar/{1}?longitude={2}&latitude={3}", IP, "api/getArNvigationMapInfo", realPosition.longitude, realPosition.latitude);
 
             Debug.LogFormat("getArNvigationMapInfo url = {0}", url);
             httpRestful.Get(url, (b, data) =>
