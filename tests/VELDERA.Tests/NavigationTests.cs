@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -76,6 +78,30 @@ namespace VELDERA.Tests
             Near(new Vector3(-5.317f, 0f, -14.621f), DrawPath.Instance.GetVector3()[4]);
             Assert.Equal("Tea Shop", Get<InputField>("SearchLocation").text);
             Assert.True(Shown("Canvas/Route"));
+        }
+
+        [Fact]
+        public void ACommaLocaleReadsTheStorePositionsAndTheArrival()
+        {
+            // Tea Shop sits a fraction off its pixel; the server writes "128.4" whatever the device's locale.
+            JObject tea = (JObject)Server.Program.StateOf(server).Data.navigation.stores.First(s => (string)s["business"]["businessName"] == "Tea Shop");
+            tea["axisX"] = "128.4";
+            tea["axisY"] = "96.4";
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                OpenFloorOne();
+                runner.Execute("click ExpandBtn");
+                Assert.True(runner.WaitUntil(() => !Shown("Canvas/transition"), 5));
+                runner.Execute("touch 527 395");
+                Assert.True(runner.WaitUntil(() => Find("LineObject") != null, 10));
+                Assert.Equal("128.4 96.4", DrawPath.DesUPload);
+                runner.Execute("click StartNavigationBtn");
+                runner.Execute("camera at -5.3 0 -14.6");
+                Assert.True(WaitShown("Canvas/DesNoticePanel"));
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         [Fact]
