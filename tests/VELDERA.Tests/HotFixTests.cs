@@ -10,7 +10,7 @@ namespace VELDERA.Tests
     public class HotFixTests : ServerPlayer
     {
         /// <summary>Downloads and loads a model bundle as the arrangement screen does, then places it before the camera.</summary>
-        GameObject Place(string modelId)
+        GameObject Place(string modelId, Action<GameObject> beforeStart = null)
         {
             ArrangeObjectManager arrange = MonoSingleton<ArrangeObjectManager>.Instance;
             string url = "http://127.0.0.1:" + httpPort + "/files/models/" + modelId + ".bundle";
@@ -23,9 +23,18 @@ namespace VELDERA.Tests
             Assert.True(runner.WaitUntil(() => ok != null, 10) && ok == true);
             arrange.CreateObject(config);
             // What the first recognition pose does.
+            GameObject placed = arrange._list_ArrangeObjects[arrange._list_ArrangeObjects.Count - 1].gameObject;
+            beforeStart?.Invoke(placed);
             MonoSingleton<RecognitionManager>.Instance.Root.gameObject.SetActive(true);
             runner.Frames(1);
-            return arrange._list_ArrangeObjects[arrange._list_ArrangeObjects.Count - 1].gameObject;
+            return placed;
+        }
+
+        /// <summary>Taps the screen where the object's centre shows.</summary>
+        void Tap(Transform target)
+        {
+            Vector3 v = Camera.main.WorldToViewportPoint(target.position);
+            runner.Execute(FormattableString.Invariant($"touch {v.x * Screen.width} {v.y * Screen.height}"));
         }
 
         [Fact]
@@ -39,6 +48,18 @@ namespace VELDERA.Tests
             Assert.Equal("", plane.CurrentState);
             runner.Execute("touch 540 960");
             Assert.Equal("feji1201", plane.CurrentState);
+        }
+
+        [Fact]
+        public void APlateWithoutParticlesStillSwitchesTheSceneAndResetsTheProps()
+        {
+            runner.Open("PanelApp");
+            GameObject exhibit = Place("20213620000413", model => UnityEngine.Object.DestroyImmediate(model.transform.Find("ClickScene/Plate2/Particle").gameObject));
+            Tap(exhibit.transform.Find("gu_anim"));
+            Assert.True(exhibit.transform.Find("长城anim").gameObject.activeSelf);
+            Tap(exhibit.transform.Find("ClickScene/Plate2"));
+            Assert.True(exhibit.transform.Find("Scenes/Scene2").gameObject.activeSelf);
+            Assert.False(exhibit.transform.Find("长城anim").gameObject.activeSelf);
         }
 
         [Fact]

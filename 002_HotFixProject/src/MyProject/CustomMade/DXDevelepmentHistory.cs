@@ -159,8 +159,11 @@ namespace HotFix_Project.MyProject.CustomMade
                         // Exactly one scene stays active afterwards.
                         scenes[i].SetActive(i == index);
                     }
-                    sceneSelectParticle[index].Simulate(0);
-                    sceneSelectParticle[index].Play();
+                    if (sceneSelectParticle[index] != null)
+                    {
+                        sceneSelectParticle[index].Simulate(0);
+                        sceneSelectParticle[index].Play();
+                    }
                     // The plate particles fire and the prop state is reset. particle_banbudiantai
                     // is not hidden here, so it stays active after the third telegraph tap.
                     ChangeSceneInit();
