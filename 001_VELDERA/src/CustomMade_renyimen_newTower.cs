@@ -142,6 +142,7 @@ public class CustomMade_renyimen_newTower : MonoBehaviour
                     _isActive_scene = true;
 
                     //动画位置重置并关闭
+                    AAU.DOKill();
                     AAU.transform.localPosition = new Vector3(0 , 0 , 0 );
                     // Snaps AAU to the origin and clears animPlaying so the next tap starts the
                     // slide again.

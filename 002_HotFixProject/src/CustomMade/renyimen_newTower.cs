@@ -150,8 +150,9 @@ namespace HotFix_Project.CustomMade
                         //向里
                         _activeScene.gameObject.SetActive(true);
                         _isActive_scene = true;
-                        // Crossing inward snaps AAU home and stops its animation, keeping
-                        // animPlaying consistent with the next tap.
+                        // Crossing inward stops a running slide, snaps AAU home and stops its
+                        // animation, keeping animPlaying consistent with the next tap.
+                        AAU.DOKill();
                         AAU.transform.localPosition = new Vector3(0, 0, 0);
                         AAU_anim.SetBool("isPlaying", false);
                         animPlaying = false;

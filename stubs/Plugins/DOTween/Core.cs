@@ -96,6 +96,19 @@ namespace DG.Tweening.Core
             }
         }
 
+        /// <summary>Kills the root tweens whose target is the object; the number killed.</summary>
+        internal static int KillByTarget(object target)
+        {
+            int killed = 0;
+            foreach (Tween t in tweens.ToArray())
+            {
+                if (!t.active || !Equals(t.target, target)) continue;
+                Kill(t);
+                killed++;
+            }
+            return killed;
+        }
+
         internal static void Kill(Tween t)
         {
             if (!t.active) return;

@@ -65,6 +65,12 @@ namespace DG.Tweening
             return DOTween.To(PluginsManager.Vector3, () => target.localPosition, x => target.localPosition = x, endValue, duration).SetTarget(target);
         }
 
+        /// <summary>Kills the tweens started on the component, where they stand (no complete); the number killed.</summary>
+        public static int DOKill(this Component target)
+        {
+            return TweenManager.KillByTarget(target);
+        }
+
         /// <summary>Tweens a float property of the material (as SetFloat sets it).</summary>
         public static TweenerCore<float, float, NoOptions> DOFloat(this Material target, float endValue, string property, float duration)
         {
