@@ -102,10 +102,10 @@ public class HotFixClass : MonoBehaviour
         {
             Debug.Log("");
             Type realClass = t.ReflectionType;
-            var _gameObjectField = realClass.GetField("_gameObject", System.Reflection.BindingFlags.Public);
+            var _gameObjectField = realClass.GetField("_gameObject", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
             _gameObjectField?.SetValue(instance, gameObject);
 
-            var _transformField = realClass.GetField("_transform", System.Reflection.BindingFlags.Public);
+            var _transformField = realClass.GetField("_transform", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
             _transformField?.SetValue(instance, transform);
         }
     }

@@ -87,6 +87,7 @@ public class HotFixManager : MonoSingleton<HotFixManager>
         print(dll.Length);
         TextAsset pdb_asset = ab.LoadAsset<TextAsset>("hotfix_project.pdb.bytes");
         byte[] pdb = pdb_asset.bytes;
+        ab.Unload(false);
         fs = new MemoryStream(dll);
         p = new MemoryStream(pdb);
          
@@ -119,6 +120,7 @@ public class HotFixManager : MonoSingleton<HotFixManager>
         while (!www.isDone) System.Threading.Thread.Sleep(100);
         if (!string.IsNullOrEmpty(www.error)) UnityEngine.Debug.LogError(www.error);
         byte[] pdb = www.bytes;
+        www.Dispose();
         fs = new MemoryStream(dll);
         p = new MemoryStream(pdb);
         try

@@ -46,6 +46,7 @@ public class HotFixMgr : MonoSingleton<HotFixMgr>
         print(dllBytes.Length);
         TextAsset pdb = ab.LoadAsset<TextAsset>("hotfix_project.pdb");
         byte[] pdbBytes = pdb.bytes;
+        ab.Unload(false);
 
         fs = new System.IO.MemoryStream(dllBytes);
         p = new System.IO.MemoryStream(pdbBytes);
