@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;//使用list则需导入该命名空间
 using UnityEngine;
+#if UNITY_EDITOR
 using UnityEditor;
+#endif
 /// <summary>
 /// The fish rides on the AR camera. Tapping a speech-bubble button plays the clip at that button's
 /// index while the talk animation runs.
@@ -72,7 +74,7 @@ public class CustomMade_alnetor_fish : MonoBehaviour
     /// </summary>
     void Btn_Click()
     {
-        Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+        Ray ray = ArCamera.GetComponent<Camera>().ScreenPointToRay(Input.mousePosition);
         RaycastHit hit;
         if (Physics.Raycast(ray, out hit, 10f))
         {
@@ -173,6 +175,7 @@ public class CustomMade_alnetor_fish : MonoBehaviour
         return null;
     }
 }
+#if UNITY_EDITOR
 /// <summary>
 /// "Go" fills animationSprites from Resources, e.g. i 7 loads "新建组_00007". The array needs at least
 /// AnimationAmount slots.
@@ -200,3 +203,4 @@ public class ImageAni_Support : Editor
 
 
 }
+#endif
