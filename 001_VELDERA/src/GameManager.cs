@@ -47,10 +47,11 @@ public class GameManager : MonoBehaviour
     }
     void VideoTrigger()
     {
-        // Squared distance avoids a square root. The camera's height is dropped before measuring.
+        // Squared distance avoids a square root. The camera's and the trigger's heights are dropped
+        // before measuring.
         float dis = Vector3.SqrMagnitude(
             new Vector3(mainCamera.transform.position.x, 0, mainCamera.transform.position.z)
-            - videoTrigger.transform.position);
+            - new Vector3(videoTrigger.transform.position.x, 0, videoTrigger.transform.position.z));
         // Compared with the squared threshold, e.g. 1 m gives 1. videoPlaying makes the switch
         // happen only when the boundary is crossed.
         if (dis >= videoTriggerDistance * videoTriggerDistance)

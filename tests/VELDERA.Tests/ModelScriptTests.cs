@@ -49,6 +49,17 @@ namespace VELDERA.Tests
             Assert.True(Shown("Museum/Play_BY"));
         }
 
+        [Fact]
+        public void TheMuseumVideoShowsWithinTheTriggerDistanceWhateverTheTriggerHeight()
+        {
+            runner.Open("ModelScripts");
+            Find("Museum").transform.position = new Vector3(30, 1.5f, 2);
+            CameraAt(30, 0, 1.1f);
+            Assert.True(Shown("Museum/BaiNXW_Grp"));
+            CameraAt(30, 0, 0.9f);
+            Assert.False(Shown("Museum/BaiNXW_Grp"));
+        }
+
         static float[,] Arm(float wristX, float wristY, float elbowY = 50, float shoulderY = 40)
         {
             float[,] p = new float[2, 5];
