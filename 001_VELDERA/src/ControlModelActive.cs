@@ -42,24 +42,27 @@ public class ControlModelActive : MonoBehaviour
     {
         if(dotResult > 0)
         {
+            bool changed = false;
             foreach (var gameobject in gameObjects)
             {
                 if (gameobjectState.TryGetValue(gameobject,out status))
                 {
                     if (status)
                     {
-                        // Returning at the first already-active object means LoadVideo runs only
-                        // on the frame of the change, not on every frame.
-                        return;
+                        // Already-active objects are skipped; LoadVideo runs only on the frame
+                        // of a change, not on every frame.
+                        continue;
                     }
                     gameobject.SetActive(true);
                     gameobjectState[gameobject] = true;
+                    changed = true;
                 }
             }
-            ControPlay.Instance.LoadVideo();
+            if (changed) ControPlay.Instance.LoadVideo();
         }
         else
         {
+            bool changed = false;
             foreach (var gameobject in gameObjects)
             {
                 if (gameobjectState.TryGetValue(gameobject, out status))
@@ -68,16 +71,17 @@ public class ControlModelActive : MonoBehaviour
                     {
                         gameobject.SetActive(false);
                         gameobjectState[gameobject] = false;
+                        changed = true;
                     }
                     else
                     {
-                        // Mirrors the early return above, so StopPlay runs only when objects were
-                        // just hidden.
-                        return;
+                        // Mirrors the skip above, so StopPlay runs only when objects were just
+                        // hidden.
+                        continue;
                     }
                 }
             }
-            ControPlay.Instance.StopPlay();
+            if (changed) ControPlay.Instance.StopPlay();
         }
     }
 }

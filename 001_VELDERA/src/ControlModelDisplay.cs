@@ -24,17 +24,17 @@ public class ControlModelDisplay : MonoBehaviour
     /// <summary>
     /// 播放状态记录
     /// </summary>
-    private static bool status;
+    private bool status;
 
     // Update is called once per frame
     void Update()
     {
-        bool tmp = true;
+        bool tmp = false;
         //判断touch
         if (Input.touchCount > 0)
         {
-            // Only touch input is checked against UI; with no touches, tmp stays true and mouse
-            // clicks never reach the raycast.
+            // Only touch input is checked against UI; with no touches, tmp stays false and mouse
+            // clicks reach the raycast.
             tmp = EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId);
         }
         if (Input.GetMouseButtonDown(0) && !tmp)
@@ -87,8 +87,7 @@ public class ControlModelDisplay : MonoBehaviour
             {
                 particleSystems[i].Stop();
             }
-            // status is static, so all instances share one play state and toggling one flips it
-            // for the others.
+            // Each instance keeps its own play state.
             status = true;
         }
         catch (Exception e)
