@@ -43,16 +43,17 @@ public class OpenCamera : MonoBehaviour
     }
     void OpenWebCam()
     {
-        webCamTexture.Play();
+        if (webCamTexture != null) webCamTexture.Play();
     }
 
     void closeWebCam()
     {
-        webCamTexture.Stop();
+        if (webCamTexture != null) webCamTexture.Stop();
     }
 
     public void Save()
     {
+        if (webCamTexture == null) return;
         ID++;
         int width = webCamTexture.width;
         int height = webCamTexture.height;
@@ -70,7 +71,7 @@ public class OpenCamera : MonoBehaviour
         Debug.Log(bytes.ToString());
         // ID restarts at its inspector value each run, so same-numbered files from earlier runs
         // are overwritten.
-        File.WriteAllBytes(Application.streamingAssetsPath + "/" + ID + ".png", bytes);
+        File.WriteAllBytes(Application.persistentDataPath + "/" + ID + ".png", bytes);
     }
 
     Texture2D verticalFlipPic(Texture2D texture2d)
@@ -85,6 +86,7 @@ public class OpenCamera : MonoBehaviour
         }
 
         tmp_Texture2D.Apply();
+        Destroy(texture2d);
         return tmp_Texture2D;
     }
 
@@ -103,6 +105,7 @@ public class OpenCamera : MonoBehaviour
             }
         }
         tmp_Texture2D.Apply();
+        Destroy(texture2d);
         return tmp_Texture2D;
     }
 }

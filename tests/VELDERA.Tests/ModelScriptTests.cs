@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using UnityEngine.Video;
 using Xunit;
@@ -58,6 +59,16 @@ namespace VELDERA.Tests
             Assert.True(Shown("Museum/BaiNXW_Grp"));
             CameraAt(30, 0, 0.9f);
             Assert.False(Shown("Museum/BaiNXW_Grp"));
+        }
+
+        [Fact]
+        public void CameraSnapshotIsSavedInTheWritableDataFolder()
+        {
+            runner.Open("ModelScreens");
+            runner.Execute("wait 1");
+            runner.Execute("click Btn_Open");
+            runner.Execute("click Btn_Save");
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "1.png")));
         }
 
         static float[,] Arm(float wristX, float wristY, float elbowY = 50, float shoulderY = 40)
