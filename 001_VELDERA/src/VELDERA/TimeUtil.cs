@@ -10,9 +10,9 @@ namespace VELDERA
 
         public string GetTimeStamp()
         {
-            // Seconds since 1970-01-01 from the local clock, rounded by Convert.ToInt64 to a whole
+            // Seconds since 1970-01-01 UTC from the UTC clock, rounded by Convert.ToInt64 to a whole
             // second.
-            return Convert.ToInt64((DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds).ToString();
+            return Convert.ToInt64((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds).ToString();
         }
 
     }

@@ -273,19 +273,34 @@ namespace VELDERA{
 
         /// <summary>
         /// Strings and value types come back as the same value, so references held inside a struct
-        /// stay shared. Other types need a parameterless constructor. A null obj throws at GetType.
-        /// A field whose copy throws is silently left at its default.
+        /// stay shared. Arrays are copied element by element; other types need a parameterless
+        /// constructor. An object met again (a cycle or a shared reference) maps to its one copy.
+        /// A null obj throws at GetType. A field whose copy throws is silently left at its default.
         /// </summary>
-        public T DeepCopy<T>(T obj)
+        public T DeepCopy<T>(T obj, Dictionary<object, object> copies = null)
         {
             //如果是字符串或值类型则直接返回
             if (obj is string || obj.GetType().IsValueType) return obj;
+            if (copies == null) copies = new Dictionary<object, object>();
+            if (copies.TryGetValue(obj, out object copied)) return (T)copied;
 
+            if (obj is Array array)
+            {
+                Array arrayCopy = Array.CreateInstance(array.GetType().GetElementType(), array.Length);
+                copies[obj] = arrayCopy;
+                for (int i = 0; i < array.Length; i++)
+                {
+                    object item = array.GetValue(i);
+                    arrayCopy.SetValue(item == null ? null : DeepCopy(item, copies), i);
+                }
+                return (T)(object)arrayCopy;
+            }
             object retval = Activator.CreateInstance(obj.GetType());
+            copies[obj] = retval;
             System.Reflection.FieldInfo[] fields = obj.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             foreach (System.Reflection.FieldInfo field in fields)
             {
-                try { field.SetValue(retval, DeepCopy(field.GetValue(obj))); }
+                try { field.SetValue(retval, DeepCopy(field.GetValue(obj), copies)); }
                 catch { }
             }
             return (T)retval;
