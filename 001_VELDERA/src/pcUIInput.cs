@@ -6,7 +6,9 @@ using System.IO;
 using System.Collections;
 using System.Collections.Generic;
 using TriLibCore.Samples;
+#if UNITY_EDITOR
 using UnityEditor;
+#endif
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
