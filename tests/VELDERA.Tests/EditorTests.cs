@@ -145,10 +145,7 @@ namespace VELDERA.Tests
         [Fact]
         public void AServerThatRefusesThePublicKeyGivesAFailedLogin()
         {
-            System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
+            int port = FreePort();
             using (System.Net.HttpListener refusing = new System.Net.HttpListener())
             {
                 refusing.Prefixes.Add("http://127.0.0.1:" + port + "/");

@@ -1,5 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -49,10 +47,7 @@ namespace VELDERA.Tests
             Assert.False(Shown("Canvas/LoadingPanel1_Circle"));
             runner.Execute("click Canvas/TipPanel_OneBtn1/Btn_Confirm");
 
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int deadPort = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
+            int deadPort = FreePort();
             Login("admin", "admin123", deadPort);
             Assert.True(WaitShown("Canvas/TipPanel_OneBtn1"));
             Assert.Equal("请求超时,检查网络", Get<Text>("Canvas/TipPanel_OneBtn1/Text_Content").text);

@@ -34,6 +34,16 @@ namespace VELDERA.Tests
             runner.Execute("click Btn_Login");
         }
 
+        /// <summary>A loopback port that nothing listens on.</summary>
+        protected static int FreePort()
+        {
+            System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            return port;
+        }
+
         protected bool WaitShown(string path, float seconds = 10f) { return runner.WaitUntil(() => Shown(path), seconds); }
 
         /// <summary>Opens the panel app and logs in up to the select screen.</summary>
