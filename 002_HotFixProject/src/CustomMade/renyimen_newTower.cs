@@ -91,11 +91,10 @@ namespace HotFix_Project.CustomMade
         }
         private void AnimPlay()
         {
-            bool a = false;
             // Taps that land on UI are ignored, so buttons over the scene don't also trigger AAU.
-            a = EventSystem.current.IsPointerOverGameObject();
+            bool isOverUI = EventSystem.current.IsPointerOverGameObject();
 
-            if (Input.GetMouseButtonDown(0) && !a)
+            if (Input.GetMouseButtonDown(0) && !isOverUI)
             {
                 Ray r = Camera.main.ScreenPointToRay(Input.mousePosition);
                 if (Physics.Raycast(r, out RaycastHit hit))
@@ -128,13 +127,12 @@ namespace HotFix_Project.CustomMade
         private void CrossDoor()
         {
             //镜头方位
-            Vector3 lookDirection = _ARCameraTrans.transform.position + _ARCameraTrans.transform.forward * 0.1f;
+            Vector3 lookPoint = _ARCameraTrans.transform.position + _ARCameraTrans.transform.forward * 0.1f;
             //单位法向量*距离，得到向量坐标。
-            float distanceFromPlaneF = Vector3.Dot(_door.forward, lookDirection - (_door.position));
-            float distanceFromPlaneR = Vector3.Dot(_door.right, lookDirection - _door.position);
+            float distanceFromPlaneF = Vector3.Dot(_door.forward, lookPoint - (_door.position));
+            float distanceFromPlaneR = Vector3.Dot(_door.right, lookPoint - _door.position);
             //获取镜头在门正方形所在平面的左右方向,Forward大于0则点在正面
-            bool isForward = distanceFromPlaneF > 0 ? true : false;
-            bool isRight = distanceFromPlaneR > 0 ? true : false;
+            bool isForward = distanceFromPlaneF > 0;
             //点到面的垂直距离
             bool cameraInforward = Mathf.Abs(distanceFromPlaneF) <= activeDis_Forward;
             bool cameraInRight = Mathf.Abs(distanceFromPlaneR) <= activeDis_Right;

@@ -223,13 +223,12 @@ namespace HotFix_Project.MyProject.CustomMade
         private void CrossDoor()
         {
             //镜头方位
-            Vector3 lookDirection = ARCamera.transform.position + ARCamera.transform.forward * 0.1f;
+            Vector3 lookPoint = ARCamera.transform.position + ARCamera.transform.forward * 0.1f;
             //单位法向量*距离，得到向量坐标。
-            float distanceFromPlaneF = Vector3.Dot(_door.forward, lookDirection - (_door.position));
-            float distanceFromPlaneR = Vector3.Dot(_door.right, lookDirection - _door.position);
+            float distanceFromPlaneF = Vector3.Dot(_door.forward, lookPoint - (_door.position));
+            float distanceFromPlaneR = Vector3.Dot(_door.right, lookPoint - _door.position);
             //获取镜头在门正方形所在平面的左右方向,Forward大于0则点在正面
-            bool isForward = distanceFromPlaneF > 0 ? true : false;
-            float distancePlane = Vector3.SqrMagnitude(new Vector3(lookDirection.x, 0, lookDirection.z) - this._door.position);
+            bool isForward = distanceFromPlaneF > 0;
             //点到面的垂直距离
             bool cameraInforward = Mathf.Abs(distanceFromPlaneF) <= activeDis_Forward;
             bool cameraInRight = Mathf.Abs(distanceFromPlaneR) <= activeDis_Right;
@@ -279,11 +278,7 @@ namespace HotFix_Project.MyProject.CustomMade
         }
         bool IsClickUI()
         {
-            bool r = false;
-
-            r = UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject();
-
-            return r;
+            return UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject();
         }
         //随缩放改变距离
         private void ChangeDisByScale()

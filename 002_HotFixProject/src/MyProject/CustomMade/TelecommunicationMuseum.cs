@@ -80,13 +80,13 @@ namespace HotFix_Project.MyProject.CustomMade
         /// Searches depth-first: direct children first, then recursion into each child in order.
         /// The first match wins, and null means no match.
         /// </summary>
-        public Transform FindChildByName(Transform childTF, string childName)
+        public Transform FindChildByName(Transform parentTF, string childName)
         {
-            Transform child = childTF.Find(childName);//首先一层一层的查询
+            Transform child = parentTF.Find(childName);//首先一层一层的查询
             if (child != null) return child;//已经找到直接退出
-            for (int i = 0; i < childTF.childCount; i++)
+            for (int i = 0; i < parentTF.childCount; i++)
             {
-                child = FindChildByName(childTF.GetChild(i), childName);
+                child = FindChildByName(parentTF.GetChild(i), childName);
                 if (child != null)
                 {
                     return child;//寻找前代的同时检查child是不是null
