@@ -44,7 +44,6 @@ public static class FileGetHelper
     public static T GetJson<T>(string text) where T : class
     {
         // Returns a default-constructed T for empty input; malformed JSON throws.
-        T switchConfig = JsonUtility.FromJson<T>(text);
-        return switchConfig;
+        return JsonUtility.FromJson<T>(text);
     }
 }

@@ -44,7 +44,7 @@ public class HttpManager : MonoSingleton<HttpManager>
     private DelegateExperiencePointPhotoCount delegateExperiencePointPhotoCount;
     private DelegateUploadPhoto delegateUploadPhoto;
     private DelegateGetInfo delegateGetInfo;
-    private DelegateGetPublicKey delegateGetPublic;
+    private DelegateGetPublicKey delegateGetPublicKey;
     private DelegateLogin delegateLogin;
     private DelegateGetBizAndActList delegateGetBizAndActList;
     private DelegateGetDistinguishConfig delegateGetDistinguishConfig;
@@ -84,7 +84,7 @@ public class HttpManager : MonoSingleton<HttpManager>
     public void getPublicKey(DelegateGetPublicKey delegateGetPublicKey)
     {
         Debug.Log("start getPublicKey");
-        delegateGetPublic = delegateGetPublicKey;
+        this.delegateGetPublicKey = delegateGetPublicKey;
         HttpHelper.Instance.doGet(BASE_URL + URLPath.PATH_PUBLIC_KEY, getPublicKeyEvent);
     }
 
@@ -96,7 +96,7 @@ public class HttpManager : MonoSingleton<HttpManager>
         if (null == response) //服务器故障或者网络异常
         {
             Debug.Log(TAG + "getPublicKeyEvent request error ,try again or check network");
-            delegateGetPublic(REQUEST_ERROR, null);
+            delegateGetPublicKey(REQUEST_ERROR, null);
             return;
         }
 
@@ -106,12 +106,12 @@ public class HttpManager : MonoSingleton<HttpManager>
             var baseBean = JsonConvert.DeserializeObject<RspBaseBean<RspPublicKey>>(response.DataAsText);
             // The key is passed only when the code is "0". Otherwise it is null, and login or
             // register must not be called with it.
-            delegateGetPublic(baseBean.code, "0".Equals(baseBean.code) ? baseBean.data : null);
+            delegateGetPublicKey(baseBean.code, "0".Equals(baseBean.code) ? baseBean.data : null);
         }
         else
         {
             Debug.Log(TAG + "public key fail statusCode =" + response.StatusCode);
-            delegateGetPublic(response.StatusCode.ToString(), null);
+            delegateGetPublicKey(response.StatusCode.ToString(), null);
         }
     }
 
@@ -898,8 +898,7 @@ public class HttpManager : MonoSingleton<HttpManager>
         // Encoding.Default depends on the platform, so the bytes sent for non-ASCII text can vary
         // by device. The server receives the Base64 of those bytes, not the raw string.
         byte[] contentBytes = Encoding.Default.GetBytes(fileStr);
-        string fileStrCode = Convert.ToBase64String(contentBytes);
-        reqUploadStudio.fileStr = fileStrCode;
+        reqUploadStudio.fileStr = Convert.ToBase64String(contentBytes);
         string req = JsonConvert.SerializeObject(reqUploadStudio);
         HttpHelper.Instance.doPostWithJsonType(BASE_URL + URLPath.PATH_UPLOAD_STUDIO_CONTENT, req,upLoadStudioContentEvent);
     }
@@ -1328,14 +1327,14 @@ public class HttpManager : MonoSingleton<HttpManager>
     {
         // The path is a fixed location on Android external storage, so this works only on a device
         // where that path is writable.
-        string path2 = "/storage/emulated/0/a.txt";
+        string logPath = "/storage/emulated/0/a.txt";
         // Any earlier log is removed so the file holds only this response.
-        if (File.Exists(path2))
+        if (File.Exists(logPath))
         {
-            File.Delete(path2);
+            File.Delete(logPath);
         }
 
-        FileStream fs = new FileStream(path2, FileMode.Create);
+        FileStream fs = new FileStream(logPath, FileMode.Create);
         // response must be non-null here, because DataAsText is read directly.
         byte[] bytes = Encoding.Default.GetBytes(response.DataAsText);
         fs.Write(bytes, 0, bytes.Length);

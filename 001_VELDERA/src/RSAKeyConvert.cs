@@ -92,9 +92,9 @@ public class RSAKeyConvert
         doc.XmlResolver = null;
         doc.LoadXml(publicKey);
         BigInteger m = new BigInteger(1, Convert.FromBase64String(doc.DocumentElement.GetElementsByTagName("Modulus")[0].InnerText));
-        BigInteger p = new BigInteger(1, Convert.FromBase64String(doc.DocumentElement.GetElementsByTagName("Exponent")[0].InnerText));
+        BigInteger exp = new BigInteger(1, Convert.FromBase64String(doc.DocumentElement.GetElementsByTagName("Exponent")[0].InnerText));
         // false marks these parameters as public key material.
-        RsaKeyParameters pub = new RsaKeyParameters(false, m, p);
+        RsaKeyParameters pub = new RsaKeyParameters(false, m, exp);
         SubjectPublicKeyInfo publicKeyInfo = SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(pub);
         byte[] serializedPublicBytes = publicKeyInfo.ToAsn1Object().GetDerEncoded();   // 生成的字节流是DER格式
         return Convert.ToBase64String(serializedPublicBytes);

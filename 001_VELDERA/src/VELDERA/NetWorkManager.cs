@@ -17,7 +17,7 @@ namespace VELDERA
         private string activityId;//商户配置Id
 
         private string mapId;//商户配置对象唯一表示
-        private string client2;
+        private string serverClientVersion;
 
         public Action<string> NoticeErrorCode;
 
@@ -128,7 +128,7 @@ namespace VELDERA
                     Debug.LogFormat("url = {0}", url.Replace(password, "***"));
                     httpRestful.Get(url, (b, data) =>
                     {
-                        Login2(b, data, callBack);
+                        OnLoginResponse(b, data, callBack);
                     });
                 }
                 else
@@ -139,29 +139,29 @@ namespace VELDERA
             });
         }
 
-        public void Login2(bool b2, string data2, Action<bool, RoleType> callBack2)
+        public void OnLoginResponse(bool success, string data, Action<bool, RoleType> callBack)
         {
-            if (b2)
+            if (success)
             {
-                Debug.LogFormat("login data = {0}", data2);
-                var message = JsonConvert.DeserializeObject<Message>(data2);
+                Debug.LogFormat("login data = {0}", data);
+                var message = JsonConvert.DeserializeObject<Message>(data);
                 if (CheckCode(message))
                 {
                     Debug.LogFormat("message data = {0}", message.data);
                     Role role = JsonConvert.DeserializeObject<Role>(message.data.ToString());
                     roleType = (RoleType)role.role;
-                    callBack2?.Invoke(true, roleType);
+                    callBack?.Invoke(true, roleType);
                 }
                 else
                 {
                     Debug.LogErrorFormat("Login code = {0},message = {1}", message.code, message.message);
-                    callBack2?.Invoke(false, RoleType.Administrators);
+                    callBack?.Invoke(false, RoleType.Administrators);
                     NoticeErrorCode?.Invoke("登录失败");
                 }
             }
             else
             {
-                callBack2?.Invoke(false, RoleType.Administrators);
+                callBack?.Invoke(false, RoleType.Administrators);
                 NoticeErrorCode?.Invoke("登录失败");
             }
         }
@@ -310,10 +310,10 @@ namespace VELDERA
                     {
                         if (CheckCode(message))
                         {
-                            List<NavigationStoreInfo> navigationBusinessList = JsonConvert.DeserializeObject<List<NavigationStoreInfo>>(message.data.ToString());
-                            if (navigationBusinessList != null)
+                            List<NavigationStoreInfo> storeInfoList = JsonConvert.DeserializeObject<List<NavigationStoreInfo>>(message.data.ToString());
+                            if (storeInfoList != null)
                             {
-                                callback?.Invoke(navigationBusinessList);
+                                callback?.Invoke(storeInfoList);
                             }
                         }
                         else
@@ -508,28 +508,28 @@ namespace VELDERA
                     }
                 });
             }
-            LoadSceneLayoutConfig2(mapconfig, settingConfig);
+            LoadSettingsConfig(mapconfig, settingConfig);
         }
 
         /// <summary>
         /// 加载编排数据
         /// </summary>
-        /// <param name="mapconfig2"></param>
-        /// <param name="settingConfig2"></param>
-        public void LoadSceneLayoutConfig2(ServerMapConfig mapconfig2, Action<List<Settings>> settingConfig2)
+        /// <param name="mapconfig"></param>
+        /// <param name="settingConfig"></param>
+        public void LoadSettingsConfig(ServerMapConfig mapconfig, Action<List<Settings>> settingConfig)
         {
-            if (!string.IsNullOrEmpty(mapconfig2.settingsUrl))
+            if (!string.IsNullOrEmpty(mapconfig.settingsUrl))
             {
                 string localStorePath = Path.Combine(Application.persistentDataPath, "settingLastOpen.json");
-                httpRestful.DownloadFile(mapconfig2.settingsUrl, localStorePath, (b, path) =>
+                httpRestful.DownloadFile(mapconfig.settingsUrl, localStorePath, (b, path) =>
                 {
                     if (b)
                     {
                         var data = FileHelper.ReadFile(path);
                         if (!string.IsNullOrEmpty(data))
                         {
-                            List<Settings> sceneLayoutConfig2 = JsonConvert.DeserializeObject<List<Settings>>(data);
-                            settingConfig2?.Invoke(sceneLayoutConfig2);
+                            List<Settings> settings = JsonConvert.DeserializeObject<List<Settings>>(data);
+                            settingConfig?.Invoke(settings);
                         }
                     }
                     else
@@ -611,8 +611,8 @@ namespace VELDERA
                         if (CheckCode(message))
                         {
                             client serverClient = JsonConvert.DeserializeObject<client>(message.data.ToString());
-                            client2 = serverClient.clientVersion;
-                            callBack?.Invoke(true, client2);
+                            serverClientVersion = serverClient.clientVersion;
+                            callBack?.Invoke(true, serverClientVersion);
                             Debug.Log("clientVersionFunction:" + paramsData);
                         }
                         else

@@ -79,8 +79,7 @@ namespace VELDERA{
         /// </summary>
         public Vector3 ChangeToVector3(MVector3 mVector3)
         {
-            Vector3 vector3 = new Vector3(mVector3.x, mVector3.y, mVector3.z);
-            return vector3;
+            return new Vector3(mVector3.x, mVector3.y, mVector3.z);
         }
 
         public MVector3 ChangeToMVector3(Vector3 vector3)
@@ -118,18 +117,17 @@ namespace VELDERA{
 
         public Quaternion ChangeToQuaternion(MQuaternion q)
         {
-            Quaternion quaternion = new Quaternion(q.x, q.y, q.z, q.w);
-            return quaternion;
+            return new Quaternion(q.x, q.y, q.z, q.w);
         }
 
         public MQuaternion ChangeToMQuaternion(Quaternion q)
         {
-            MQuaternion MQuaternion = new MQuaternion();
-            MQuaternion.x = q.x;
-            MQuaternion.y = q.y;
-            MQuaternion.z = q.z;
-            MQuaternion.w = q.w;
-            return MQuaternion;
+            MQuaternion mQuaternion = new MQuaternion();
+            mQuaternion.x = q.x;
+            mQuaternion.y = q.y;
+            mQuaternion.z = q.z;
+            mQuaternion.w = q.w;
+            return mQuaternion;
         }
         /// <summary>
         /// Expects hex tokens separated by single spaces, so "0A FF" gives {10, 255}. A token above
@@ -143,8 +141,7 @@ namespace VELDERA{
             {
                 bytearray.Add(Convert.ToByte(s, 16));
             }
-            byte[] mybytearray = bytearray.ToArray();
-            return mybytearray;
+            return bytearray.ToArray();
         }
 
         /// <summary>
@@ -155,10 +152,10 @@ namespace VELDERA{
         {
             byte* bytePrt = (byte*)&data;
 
-            byte[] si = new byte[4];
-            for (int i = 0; i < 4; i++) si[i] = *bytePrt++;
+            byte[] bytes = new byte[4];
+            for (int i = 0; i < 4; i++) bytes[i] = *bytePrt++;
 
-            return si;
+            return bytes;
         }
 
         /// <summary>
@@ -167,18 +164,18 @@ namespace VELDERA{
         /// </summary>
         public unsafe float ToFloat(byte[] data)
         {
-            float num = 0;
+            float result = 0;
 
             fixed (byte* b = data)
             {
-                byte* num2 = (byte*)&num;
+                byte* resultBytes = (byte*)&result;
                 for (byte j = 0; j < data.Length; j++)
                 {
-                    num2[j] = b[j];
+                    resultBytes[j] = b[j];
                 }
             }
 
-            return num;
+            return result;
         }
 
 
@@ -194,10 +191,10 @@ namespace VELDERA{
             int offset = 0;
             for (int i = 0; i < length; i++)
             {
-                float num = srcFloat[i];
-                byte* bytePrt = (byte*)&num;
+                float value = srcFloat[i];
+                byte* bytePrt = (byte*)&value;
                 offset = i * bytesInSingle;
-                for (int j = 0; j < 4; j++)
+                for (int j = 0; j < bytesInSingle; j++)
                 {
                     dstByte[offset] = *bytePrt++;
                     offset++;
@@ -217,19 +214,19 @@ namespace VELDERA{
             float[] dstFloat = new float[dstArrayL];
             for (int i = 0; i < dstArrayL; i++)
             {
-                float num = 0;
-                byte* bytePrt = (byte*)&num;
+                float value = 0;
+                byte* bytePrt = (byte*)&value;
                 fixed (byte* b = srcByte)
                 {
-                    byte* num2 = b;
-                    num2 += i * bytesInSingle;
+                    byte* src = b;
+                    src += i * bytesInSingle;
                     for (int j = 0; j < bytesInSingle; j++)
                     {
 
-                        bytePrt[j] = num2[j];
+                        bytePrt[j] = src[j];
                     }
 
-                    dstFloat[i] = num;
+                    dstFloat[i] = value;
 
                 }
             }
@@ -250,19 +247,19 @@ namespace VELDERA{
             float?[] dstFloat = new float?[dstArrayL];
             for (int i = 0; i < dstArrayL; i++)
             {
-                float num = 0;
-                byte* bytePrt = (byte*)&num;
+                float value = 0;
+                byte* bytePrt = (byte*)&value;
                 fixed (byte* b = srcByte)
                 {
-                    byte* num2 = b;
-                    num2 += i * bytesInSingle;
+                    byte* src = b;
+                    src += i * bytesInSingle;
                     for (int j = 0; j < bytesInSingle; j++)
                     {
 
-                        bytePrt[j] = num2[j];
+                        bytePrt[j] = src[j];
                     }
 
-                    dstFloat[i] = num;
+                    dstFloat[i] = value;
 
                 }
             }
