@@ -381,19 +381,19 @@ public class ARNavigation_UIInput : MonoBehaviour
             {
                 passWorld.GetComponent<InputField>().contentType = InputField.ContentType.Password;
                 int count = passWorld.GetComponent<InputField>().text.Length;
-                string tempNum = null;
+                string maskedPassword = null;
                 for (int i = 0; i < count; i++)
                 {
-                    tempNum += "*";
+                    maskedPassword += "*";
                 }
-                Debug.Log(tempNum);
-                passWordText.text = tempNum;
+                Debug.Log(maskedPassword);
+                passWordText.text = maskedPassword;
                 passWorldShow = true;
             }
         });
         enter.onClick.AddListener(() =>
         {
-            www();
+            CheckNetwork();
             #region 判定输入部分
 
             TipLogin();
@@ -405,9 +405,9 @@ public class ARNavigation_UIInput : MonoBehaviour
             var ipText = ipInput.GetComponent<InputField>().text;
             // An empty or non-numeric port stops the login here; TipLogin above has shown the tip
             // for an empty one.
-            if (!int.TryParse(portInput.GetComponent<InputField>().text, out int pointText)) return;
+            if (!int.TryParse(portInput.GetComponent<InputField>().text, out int port)) return;
 
-            monoBehaviour.Login(ipText, pointText, userNameText, passWorldText, (b, roleType) =>
+            monoBehaviour.Login(ipText, port, userNameText, passWorldText, (b, roleType) =>
             {
                 // successfully is cleared by enterButton, so any later login callback is ignored
                 // once the lobby has been entered.
@@ -424,7 +424,7 @@ public class ARNavigation_UIInput : MonoBehaviour
                             PlayerPrefs.DeleteAll();
                             PlayerPrefs.SetString("name", userNameText);
                             PlayerPrefs.SetString("ip", ipText);
-                            PlayerPrefs.SetString("point", pointText.ToString());
+                            PlayerPrefs.SetString("point", port.ToString());
                             PlayerPrefs.Save();
                             enterButton();
                         }
@@ -463,7 +463,7 @@ public class ARNavigation_UIInput : MonoBehaviour
     /// <summary>
     /// 检测网络状态
     /// </summary>
-    public void www()
+    public void CheckNetwork()
     {
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
@@ -491,12 +491,12 @@ public class ARNavigation_UIInput : MonoBehaviour
     #region  获取导航大厅业务和活动列表
     public void GetNavigationBizAndActList()
     {
-        // N carries longitude and E carries latitude, so the call gets (longitude, latitude).
+        // The call gets (longitude, latitude).
         // Until GPS succeeds, these are the fixed defaults set on the fields.
-        monoBehaviour.GetNavigationBizAndActList(N, E, (NavigationBusinessList callBack) =>
+        monoBehaviour.GetNavigationBizAndActList(longitude, latitude, (NavigationBusinessList businessList) =>
         {
             // A null business list would throw here, because only Count is checked.
-            if (callBack.businesses.Count <= 0)
+            if (businessList.businesses.Count <= 0)
             {
                 TipButton("商户信息为空");
             }
@@ -504,7 +504,7 @@ public class ARNavigation_UIInput : MonoBehaviour
             {
                 // The algorithm URL from the lobby response is kept for both localisation and path
                 // planning. It is replaced each time the list is fetched.
-                currentLocUrl = callBack.algorithmUrl;
+                currentLocUrl = businessList.algorithmUrl;
               
                 BusniessInfoPanel.SetActive(true);
                 try
@@ -516,9 +516,9 @@ public class ARNavigation_UIInput : MonoBehaviour
                     {
                         DestroyImmediate(item.gameObject);
                     }
-                    business = callBack; //更新
-                    print(callBack.businesses.Count);
-                    for (int i = 0; i < callBack.businesses.Count; i++)
+                    business = businessList; //更新
+                    print(businessList.businesses.Count);
+                    for (int i = 0; i < businessList.businesses.Count; i++)
                     {
                         // The index is copied so that each panel's click handler binds to its own
                         // business rather than to the final loop value.
@@ -530,7 +530,7 @@ public class ARNavigation_UIInput : MonoBehaviour
                         //设置w和h的比例尺
                         go.transform.localScale = Vector3.one;
                         //设置数据
-                        SetBusinessPanelInfo(go, callBack, index);
+                        SetBusinessPanelInfo(go, businessList, index);
                     }
                 }
                 catch (Exception e)
@@ -543,9 +543,9 @@ public class ARNavigation_UIInput : MonoBehaviour
     #endregion  获取导航大厅业务和活动列表
 
     #region 传递数据给town 中的SetContent
-    public void SetBusinessPanelInfo(GameObject m_GameObject, NavigationBusinessList navigationBusinessList, int index)
+    public void SetBusinessPanelInfo(GameObject panel, NavigationBusinessList navigationBusinessList, int index)
     {
-        foreach (RectTransform rectTransform in m_GameObject.GetComponentsInChildren<RectTransform>())
+        foreach (RectTransform rectTransform in panel.GetComponentsInChildren<RectTransform>())
         {
             //设置业务名称
             if (rectTransform.tag == "BusniessName")
@@ -591,15 +591,15 @@ public class ARNavigation_UIInput : MonoBehaviour
                 // Distance arrives as a string in metres. For example, 1500 is shown as "1.5km"
                 // and 800 as "800米". A value that is not numeric throws and stops filling the
                 // remaining children of this panel.
-                float tempNum = float.Parse(navigationBusinessList.businesses[index].businessDistance, System.Globalization.CultureInfo.InvariantCulture);
-                if (tempNum >= 1000)
+                float distance = float.Parse(navigationBusinessList.businesses[index].businessDistance, System.Globalization.CultureInfo.InvariantCulture);
+                if (distance >= 1000)
                 {
-                    float tempNumber = tempNum / 1000;
-                    rectTransform.GetComponent<Text>().text = tempNumber.ToString() + "km";
+                    float distanceKm = distance / 1000;
+                    rectTransform.GetComponent<Text>().text = distanceKm.ToString() + "km";
                 }
                 else
                 {
-                    rectTransform.GetComponent<Text>().text = tempNum.ToString() + "米";
+                    rectTransform.GetComponent<Text>().text = distance.ToString() + "米";
                 }
             }
         }
@@ -837,15 +837,15 @@ public class ARNavigation_UIInput : MonoBehaviour
     /// Inserts or overwrites the cache entry for mapUrl, then writes the whole dictionary back to
     /// the index file. Duplicate URLs are never stored twice.
     /// </summary>
-    private void UnpdateLocalCache(string mapUrl,string filtoRead)
+    private void UnpdateLocalCache(string mapUrl,string imagePath)
     {
         if (cacheMaps.ContainsKey(mapUrl))
         {
-            cacheMaps[mapUrl] = filtoRead;
+            cacheMaps[mapUrl] = imagePath;
         }
         else
         {
-            cacheMaps.Add(mapUrl, filtoRead);
+            cacheMaps.Add(mapUrl, imagePath);
         }
         var filetoWrite = JsonConvert.SerializeObject(cacheMaps);
         FileHelper.WriteFile(Path.Combine(Application.persistentDataPath, cacheMapsName), filetoWrite, false);
@@ -926,9 +926,9 @@ public class ARNavigation_UIInput : MonoBehaviour
                             element.gameObject.GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
                         }
                     }
-                    monoBehaviour.GetBusinessResourceByMapId(floors[index].mapId, (callback) =>
+                    monoBehaviour.GetBusinessResourceByMapId(floors[index].mapId, (stores) =>
                     {
-                        storeInfos = callback;
+                        storeInfos = stores;
                         // This assumes the callback list is non-empty. An empty store list throws
                         // here inside the callback, after storeInfos has already been replaced.
                         Debug.Log(storeInfos[0].business.businessName);
@@ -951,9 +951,9 @@ public class ARNavigation_UIInput : MonoBehaviour
                     });
 
                     //第一次加载商户信息  
-                    monoBehaviour.GetBusinessResourceByMapId(floors[index].mapId, (callback) =>
+                    monoBehaviour.GetBusinessResourceByMapId(floors[index].mapId, (stores) =>
                     {
-                        storeInfos = callback;
+                        storeInfos = stores;
 
                         //第一次切换颜色
                         foreach (Transform element in Floors1.transform)
@@ -1002,45 +1002,43 @@ public class ARNavigation_UIInput : MonoBehaviour
     {
         // The rewritten URL, not the incoming one, is used both as the cache key and as the
         // download source. Cached entries must therefore be looked up by the rewritten form.
-        string filetoRead = mapUrl;
+        string rewrittenUrl = mapUrl;
         // Known internal map hosts are swapped for another host before any cache lookup. Each
         // replacement only touches URLs that contain that exact host and port.
         if (mapUrl.Contains("192.168.50.89:5090"))
         {
-            filetoRead = mapUrl.Replace("192.168.50.89:5090", "203.0.113.10:21823");
+            rewrittenUrl = mapUrl.Replace("192.168.50.89:5090", "203.0.113.10:21823");
         }
         if (mapUrl.Contains("192.168.50.175:5090"))
         {
-            filetoRead = mapUrl.Replace("192.168.50.175:5090", "203.0.113.10:21825");
+            rewrittenUrl = mapUrl.Replace("192.168.50.175:5090", "203.0.113.10:21825");
         }
-        Debug.LogFormat("更替后的URL：{0}", filetoRead);
+        Debug.LogFormat("更替后的URL：{0}", rewrittenUrl);
         // A null or empty URL falls through without calling callBack, so LoadMapCallBack never
         // gets an answer for it.
-        if (!String.IsNullOrEmpty(filetoRead))
+        if (!String.IsNullOrEmpty(rewrittenUrl))
         {
-            if (cacheMaps.ContainsKey(filetoRead))
+            if (cacheMaps.ContainsKey(rewrittenUrl))
             {
-                string tempIndex = null;
-                tempIndex =
-                    cacheMaps.TryGetValue(filetoRead, out tempIndex) ? tempIndex : null;
+                cacheMaps.TryGetValue(rewrittenUrl, out string cachedPath);
                 // The index file can outlive the images it points to. A stale path is treated as a
                 // cache miss, and the map is downloaded again.
-                if (File.Exists(tempIndex))
+                if (File.Exists(cachedPath))
                 {
                     isStartLoadMap = true;
-                    LoadImageByIO(tempIndex, callBack);
+                    LoadImageByIO(cachedPath, callBack);
 
                 }
                 else
                 {
-                    UnZipMap(filetoRead, callBack);
+                    UnZipMap(rewrittenUrl, callBack);
 
                 }
             }
             else
             {
                 isStartLoadMap = true;
-                UnZipMap(filetoRead, callBack);
+                UnZipMap(rewrittenUrl, callBack);
             }
         }
     }
@@ -1049,24 +1047,24 @@ public class ARNavigation_UIInput : MonoBehaviour
     {
         Debug.LogFormat("UnZipMap url = {0}", mapUrl);
         ResourceManager.Instance.DownLoadZIPFromServer(mapUrl, mapCachePath,
-            (b, f, l) =>
+            (b, message, files) =>
             {
                 if (b)
                 {
                     // Every .png or .jpg in the archive is loaded and cached under the same URL.
                     // If there are several, the last one ends up as both the shown map and the
                     // cached entry, and callBack fires once per image.
-                    foreach (string item in l)
+                    foreach (string item in files)
                     {
-                        var tempIndex = Path.Combine(mapCachePath, item);
-                        if (Path.GetExtension(tempIndex).ToLower() == ".png" ||
-                            Path.GetExtension(tempIndex).ToLower() == ".jpg")
+                        var imagePath = Path.Combine(mapCachePath, item);
+                        if (Path.GetExtension(imagePath).ToLower() == ".png" ||
+                            Path.GetExtension(imagePath).ToLower() == ".jpg")
                         {
-                            LoadImageByIO(tempIndex, callBack);
+                            LoadImageByIO(imagePath, callBack);
 
                             // The index is rewritten to disk after each image, so a crash partway
                             // through still leaves a valid JSON file.
-                            UnpdateLocalCache(mapUrl, tempIndex);
+                            UnpdateLocalCache(mapUrl, imagePath);
 
                         }
                     }
@@ -1344,8 +1342,8 @@ public class ARNavigation_UIInput : MonoBehaviour
 
     #region GPS定位
 
-    private float N = 118.794f;
-    private float E = 31.981f;
+    private float longitude = 118.794f;
+    private float latitude = 31.981f;
     private bool posGPS = false;
     #endregion GPS定位
     private void OnApplicationFocus(bool focus)
@@ -1415,8 +1413,8 @@ public class ARNavigation_UIInput : MonoBehaviour
         {
             TipButton("定位服务初始化超时");
             //重置坐标
-            N = 118.794f;
-            E = 31.981f;
+            longitude = 118.794f;
+            latitude = 31.981f;
             posGPS = false;
             yield break;
         }
@@ -1428,8 +1426,8 @@ public class ARNavigation_UIInput : MonoBehaviour
         }
 
         //定位成功
-        N = Input.location.lastData.longitude;
-        E = Input.location.lastData.latitude;
+        longitude = Input.location.lastData.longitude;
+        latitude = Input.location.lastData.latitude;
         posGPS = true;
     }
 

@@ -159,9 +159,9 @@ public class AppController : MonoBehaviour
                 points.Add(new Vector2(sx, sz));
                 for (int i = 0; i < r.route.Count; i++)
                 {
-                    float xx = (float)r.route[i][0];
-                    float yy = (float)r.route[i][1];
-                    points.Add(new Vector2(xx, yy));
+                    float nodeX = (float)r.route[i][0];
+                    float nodeY = (float)r.route[i][1];
+                    points.Add(new Vector2(nodeX, nodeY));
                 }
                 if (points.Count < 2) yield break;
 
@@ -216,9 +216,9 @@ public class AppController : MonoBehaviour
         arcamera.targetTexture = null;
         RenderTexture.active = null;
         Destroy(renderTexture);
-        byte[] oldBt = newTex.EncodeToPNG();
+        byte[] pngBytes = newTex.EncodeToPNG();
         Destroy(newTex);
-        return Convert.ToBase64String(oldBt);
+        return Convert.ToBase64String(pngBytes);
     }
 
     private Texture2D ScaleTexture(Texture2D source, int targetWidth, int targetHeight)
@@ -231,7 +231,7 @@ public class AppController : MonoBehaviour
         {
             // Walks the target row by row: px % width is the column and px / width the row, each
             // scaled to 0..1 UV for bilinear sampling.
-            rpixels[px] = source.GetPixelBilinear(incX * ((float)px % targetWidth), incY * ((float)Mathf.Floor(px / targetWidth)));
+            rpixels[px] = source.GetPixelBilinear(incX * ((float)px % targetWidth), incY * Mathf.Floor(px / targetWidth));
         }
         result.SetPixels(rpixels, 0);
         result.Apply();

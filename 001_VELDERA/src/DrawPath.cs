@@ -58,10 +58,10 @@ public class DrawPath : MonoBehaviour
         isUpdatePath = status;
     }
 
-    public void SetWidthAndHeight(float value1, float value2)
+    public void SetWidthAndHeight(float width, float height)
     {
-        this.Width = value1;
-        this.Height = value2;
+        this.Width = width;
+        this.Height = height;
     }
 
     public bool getValues()
@@ -136,8 +136,7 @@ public class DrawPath : MonoBehaviour
             }
             // On finish, the start marker is moved 100 units off the plane along x to take it out
             // of view.
-            Vector3 controller_start_pos = new Vector3(-100, 0, 0);
-            startPoint.transform.position = controller_start_pos + planePoistion;
+            startPoint.transform.position = new Vector3(-100, 0, 0) + planePoistion;
         }
     }
 
@@ -159,8 +158,7 @@ public class DrawPath : MonoBehaviour
         form.AddField("Des", DesUPload);
 
         Vector2 pos = InitialPosition.Instance.GetStatPoint();
-        string temstr = pos.x + " " + pos.y;
-        form.AddField("StartPos", temstr);
+        form.AddField("StartPos", pos.x + " " + pos.y);
         using (UnityWebRequest www = UnityWebRequest.Post(url + "/api/loc", form))
         {
             www.downloadHandler = new DownloadHandlerBuffer();
@@ -203,18 +201,18 @@ public class DrawPath : MonoBehaviour
                 pathPlane.Clear();
                 for (int i = 0; i < r.route.Count; i++)
                 {
-                    float xx = (float)r.route[i][0];
-                    float yy = (float)r.route[i][1];
-                    float deltax = xx - InitialPosition.Instance.GetStatPoint().x;
-                    float deltay = yy - InitialPosition.Instance.GetStatPoint().y;
+                    float nodeX = (float)r.route[i][0];
+                    float nodeY = (float)r.route[i][1];
+                    float deltax = nodeX - InitialPosition.Instance.GetStatPoint().x;
+                    float deltay = nodeY - InitialPosition.Instance.GetStatPoint().y;
                     float rx = (deltax * Mathf.Cos(theta) + deltay * Mathf.Sin(theta)) * pixeltoreal;
                     float ry = (deltay * Mathf.Cos(theta) - deltax * Mathf.Sin(theta)) * pixeltoreal;
 
                     arrowpath.Add(new Vector3(rx, 0, ry)); //将所有节点保存到arrowpath列表中，用于更新铺在纸面path
-                    float xxx = (xx / Width * 10 - 5) * -1;
-                    float yyy = (yy / Height * 10 - 5) * -1;
-                    Debug.Log(xxx + " " + yyy);
-                    pathPlane.Add(new Vector2(xxx, yyy));//将所有节点保存到pathPlane列表中，用于更新铺在纸面path
+                    float planeX = (nodeX / Width * 10 - 5) * -1;
+                    float planeY = (nodeY / Height * 10 - 5) * -1;
+                    Debug.Log(planeX + " " + planeY);
+                    pathPlane.Add(new Vector2(planeX, planeY));//将所有节点保存到pathPlane列表中，用于更新铺在纸面path
                 }
                 startPoint.transform.localPosition = start;
 
@@ -226,8 +224,7 @@ public class DrawPath : MonoBehaviour
                     float x = planePoistion.x - p.x;
                     float y = planePoistion.y;
                     float z = planePoistion.z - p.y;
-                    Vector3 temp = new Vector3(x, y, z);
-                    points.Add(temp);
+                    points.Add(new Vector3(x, y, z));
                 }
                 // A line is replaced only when an object named LineObject can be found; otherwise
                 // the existing renderer keeps its old points.
@@ -285,9 +282,9 @@ public class DrawPath : MonoBehaviour
         arcamera.targetTexture = null;
         RenderTexture.active = null;
         Destroy(renderTexture);
-        byte[] oldBt = newTex.EncodeToPNG();
+        byte[] pngBytes = newTex.EncodeToPNG();
         Destroy(newTex);
-        return Convert.ToBase64String(oldBt);
+        return Convert.ToBase64String(pngBytes);
     }
 
     [Serializable]

@@ -80,8 +80,8 @@ public class GesturesAlgorithm : MonoBehaviour
             return false;
         }
         
-        bool headLeft = checkRWave(wristX, wristY, eblowX, eblowY, shoulderX, shoulderY);
-        if (headLeft)
+        bool gestureDetected = checkRWave(wristX, wristY, eblowX, eblowY, shoulderX, shoulderY);
+        if (gestureDetected)
         {
             return true;
         }

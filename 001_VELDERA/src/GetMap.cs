@@ -39,18 +39,18 @@ public class GetMap : MonoBehaviour
     }
 
     /// <summary>
-    /// mapId is used as the full request URL; the callback gets the decoded map texture, or false
+    /// mapUrl is the full request URL; the callback gets the decoded map texture, or false
     /// and null when the request fails or the reply is not an image.
     /// </summary>
-    public void GetNavigationMap(string mapId, Action<bool, Texture2D> callBack)
+    public void GetNavigationMap(string mapUrl, Action<bool, Texture2D> callBack)
     {
-        StartCoroutine(UPloadmap(mapId, callBack));
+        StartCoroutine(UPloadmap(mapUrl, callBack));
     }
 
-    IEnumerator UPloadmap(string mapId, Action<bool, Texture2D> callBack)
+    IEnumerator UPloadmap(string mapUrl, Action<bool, Texture2D> callBack)
     {
         WWWForm form = new WWWForm();
-        using (UnityWebRequest www = UnityWebRequest.Post(mapId, form))
+        using (UnityWebRequest www = UnityWebRequest.Post(mapUrl, form))
         {
             www.downloadHandler = new DownloadHandlerBuffer();
             yield return www.SendWebRequest();
@@ -66,17 +66,17 @@ public class GetMap : MonoBehaviour
                 byte[] map = www.downloadHandler.data;
                 // The start size is replaced by LoadImage, which resizes the texture to the image
                 // it decodes.
-                Texture2D MMap = new Texture2D(957, 947);
-                if (!MMap.LoadImage(map))
+                Texture2D mapTexture = new Texture2D(957, 947);
+                if (!mapTexture.LoadImage(map))
                 {
                     callBack?.Invoke(false, null);
                     yield break;
                 }
                 // Width and Height are set from the loaded image, but the pixel-to-plane mapping
                 // in DrawPath reads its own fields, which Start sets to 512.
-                Width = MMap.width;
-                Height = MMap.height;
-                callBack?.Invoke(true, MMap);
+                Width = mapTexture.width;
+                Height = mapTexture.height;
+                callBack?.Invoke(true, mapTexture);
                 Debug.Log("Form upload GetMap");
             }
         }

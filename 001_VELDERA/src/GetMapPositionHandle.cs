@@ -123,16 +123,16 @@ public class GetMapPositionHandle : MonoBehaviour,IPointerClickHandler
             {
                 foreach (VELDERA.NavigationStoreInfo navigationStoreInfo in navigationStoreInfos)
                 {
-                    Vector2 Info = new Vector2();
+                    Vector2 storePos = new Vector2();
                     // Store coordinates must be numeric strings. Otherwise float.Parse throws and
                     // the click is abandoned.
-                    Info.x = float.Parse(navigationStoreInfo.axisX, System.Globalization.CultureInfo.InvariantCulture);
-                    Info.y = float.Parse(navigationStoreInfo.axisY, System.Globalization.CultureInfo.InvariantCulture);
+                    storePos.x = float.Parse(navigationStoreInfo.axisX, System.Globalization.CultureInfo.InvariantCulture);
+                    storePos.y = float.Parse(navigationStoreInfo.axisY, System.Globalization.CultureInfo.InvariantCulture);
                     // A store counts as hit when it lies within minDis, 10 map units, of the tap.
-                    if (Mathf.Abs((mapPosition2D - Info).magnitude) <= minDis)
+                    if (Mathf.Abs((mapPosition2D - storePos).magnitude) <= minDis)
                     {
                         // Of two in-range stores that share a businessName, the later one is kept.
-                        searchList[navigationStoreInfo.business.businessName] = Info;
+                        searchList[navigationStoreInfo.business.businessName] = storePos;
                     }
                 }
             }

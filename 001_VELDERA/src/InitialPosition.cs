@@ -196,9 +196,9 @@ public class InitialPosition : MonoBehaviour
         RenderTexture.active = null;
         Destroy(renderTexture);
 
-        byte[] oldBt = newTex.EncodeToPNG();
+        byte[] pngBytes = newTex.EncodeToPNG();
         Destroy(newTex);
-        return Convert.ToBase64String(oldBt);
+        return Convert.ToBase64String(pngBytes);
     }
 
     [Serializable]

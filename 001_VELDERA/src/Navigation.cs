@@ -110,15 +110,14 @@ public class Navigation : MonoBehaviour
         Vector2 destination = Vector2.one;
         Debug.LogFormat("当前坐标{0}", x.ToString() + " " + y.ToString());
         Debug.LogFormat("终点坐标：{0}", DrawPath.DesUPload);
-        string str = DrawPath.DesUPload;
         // DesUPload must hold two numbers separated by a single space, because res[1] is read.
-        string[] res = str.Split(' ');
+        string[] res = DrawPath.DesUPload.Split(' ');
         if (res.Length > 0)
         {
             destination.x = float.Parse(res[0], System.Globalization.CultureInfo.InvariantCulture);
             destination.y = float.Parse(res[1], System.Globalization.CultureInfo.InvariantCulture);
 
-            float dis = (float)(Mathf.Pow(x - destination.x, 2) + Mathf.Pow(y - destination.y, 2));
+            float dis = Mathf.Pow(x - destination.x, 2) + Mathf.Pow(y - destination.y, 2);
             Debug.LogFormat("到终点距离：{0}", dis.ToString());
             //获得(x, y)到终点之间的距离，如果小于一定距离直接...
             if (Math.Sqrt(dis) < 100)
@@ -223,11 +222,11 @@ public class Navigation : MonoBehaviour
     {
         Texture2D result = new Texture2D(targetWidth, targetHeight, source.format, true);
         Color[] rpixels = result.GetPixels(0);
-        float incX = (1.0f / (float)targetWidth);
-        float incY = (1.0f / (float)targetHeight);
+        float incX = (1.0f / targetWidth);
+        float incY = (1.0f / targetHeight);
         for (int i = 0; i < rpixels.Length; i++)
         {
-            rpixels[i] = source.GetPixelBilinear(incX * ((float)i % targetWidth), incY * ((float)Mathf.Floor(i / targetWidth)));
+            rpixels[i] = source.GetPixelBilinear(incX * ((float)i % targetWidth), incY * Mathf.Floor(i / targetWidth));
         }
         result.SetPixels(rpixels, 0);
         result.Apply();

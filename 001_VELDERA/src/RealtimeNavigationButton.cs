@@ -23,10 +23,10 @@ public class RealtimeNavigationButton : MonoBehaviour
         btn.onClick.AddListener(OnClick);
 
         InputField StartIn = StartInput.GetComponent<InputField>();
-        StartIn.onEndEdit.AddListener(GetEnds);
+        StartIn.onEndEdit.AddListener(OnStartEndEdit);
 
         InputField DesIn = DestiantionInput.GetComponent<InputField>();
-        DesIn.onEndEdit.AddListener(GetEndd);
+        DesIn.onEndEdit.AddListener(OnDestinationEndEdit);
     }
 
     // Update is called once per frame
@@ -49,12 +49,12 @@ public class RealtimeNavigationButton : MonoBehaviour
     /// <summary>
     /// Input text is kept only once editing ends; DrawPath copies it when navigation starts.
     /// </summary>
-    void GetEnds(string value)
+    void OnStartEndEdit(string value)
     {
         StartText = value;
     }
 
-    void GetEndd(string value)
+    void OnDestinationEndEdit(string value)
     {
         DestinationText = value;
     }

@@ -65,12 +65,12 @@ public class arplanetest : MonoBehaviour
                     if (i != DrawPath.Instance.GetVector3().Count - 1)
                     {
                         // 2. 起始point与结束point计算二维平面上的夹角
-                        float radin = Mathf.Atan2(DrawPath.Instance.GetVector3()[i + 1].z - DrawPath.Instance.GetVector3()[i].z, DrawPath.Instance.GetVector3()[i + 1].x - DrawPath.Instance.GetVector3()[i].x) / Mathf.PI * 180;
-                        Debug.Log(radin);
+                        float angleDeg = Mathf.Atan2(DrawPath.Instance.GetVector3()[i + 1].z - DrawPath.Instance.GetVector3()[i].z, DrawPath.Instance.GetVector3()[i + 1].x - DrawPath.Instance.GetVector3()[i].x) / Mathf.PI * 180;
+                        Debug.Log(angleDeg);
                         // Atan2 measures the angle from +X toward +Z, but Unity's Y rotation turns
                         // the other way, hence the negation. A step of (0,0,1) gives 90, so the
                         // rotation is -90 about Y.
-                        Quaternion rotation = Quaternion.Euler(0, -radin, 0);
+                        Quaternion rotation = Quaternion.Euler(0, -angleDeg, 0);
 
                         Vector3 tempVector = DrawPath.Instance.GetVector3()[i];
 
@@ -103,9 +103,9 @@ public class arplanetest : MonoBehaviour
         // When a lower floor is found, all existing markers drop to that height.
         if (planeUpdate)
         {
-            foreach (GameObject gameObject in gameObjects)
+            foreach (GameObject marker in gameObjects)
             {
-                gameObject.transform.position = new Vector3(gameObject.transform.position.x, starty, gameObject.transform.position.z);
+                marker.transform.position = new Vector3(marker.transform.position.x, starty, marker.transform.position.z);
             }
 
             planeUpdate = false;

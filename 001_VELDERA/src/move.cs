@@ -19,11 +19,11 @@ public class move : MonoBehaviour
     /// <summary>
     /// Places the model at the origin facing the destination, then glides it there over 5 seconds.
     /// </summary>
-    public void moveto(GameObject model1, Vector3 origin1, Vector3 destiation1, bool setactive1)
+    public void moveto(GameObject model, Vector3 origin, Vector3 destination, bool setActive)
     {
-        model1.transform.position = origin1;
-        model1.transform.LookAt(new Vector3(destiation1.x, destiation1.y, destiation1.z));
-        StartCoroutine(MoveTo(model1.transform, origin1, destiation1, 5f, setactive1)); //5s移动一次
+        model.transform.position = origin;
+        model.transform.LookAt(destination);
+        StartCoroutine(MoveTo(model.transform, origin, destination, 5f, setActive)); //5s移动一次
     }
 
     IEnumerator MoveTo(Transform tr, Vector3 startPos, Vector3 pos, float time, bool setactive)    //transform,基点,终点,时间3/5s
