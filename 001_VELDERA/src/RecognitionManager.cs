@@ -29,7 +29,7 @@ public class RecognitionManager : common.MonoSingleton<RecognitionManager>
                 _root.position = Vector3.zero;
                 _root.rotation = Quaternion.identity;
                 _root.localScale = Vector3.one;
-                Debug.Log("root位置:" + _root.transform.position);
+                Debug.Log("root位置:" + _root.position);
                 _root.gameObject.SetActive(false);
             }
             return _root;
@@ -57,10 +57,10 @@ public class RecognitionManager : common.MonoSingleton<RecognitionManager>
         {
             if (common.MonoSingleton<GameManagerRebuild>.Instance.ARCamera != null)
             {
-                CameraImageAccess camera;
-                if(common.MonoSingleton<GameManagerRebuild>.Instance.ARCamera.TryGetComponent<CameraImageAccess>(out camera))
+                CameraImageAccess imageAccess;
+                if(common.MonoSingleton<GameManagerRebuild>.Instance.ARCamera.TryGetComponent<CameraImageAccess>(out imageAccess))
                 {
-                    CameraImageAccess = camera;
+                    CameraImageAccess = imageAccess;
                 }
                 else
                     Debug.LogError("ARCamera上未找到CameraImageAccess脚本,会造成程序错误!!!!!!!!!!!!!!!!!!!!!!!!");
@@ -119,7 +119,7 @@ public class RecognitionManager : common.MonoSingleton<RecognitionManager>
         }
 
         //摄像机位置转换
-        Matrix4x4 matrixOld = matrix.inverse;
+        Matrix4x4 inverseMatrix = matrix.inverse;
         // The translation is read from the original pose, while the direction vectors below use
         // its inverse.
         Vector3 worldPosition = Utils.Instance.ExtractTranslationFromMatrix(ref matrix);
@@ -130,11 +130,11 @@ public class RecognitionManager : common.MonoSingleton<RecognitionManager>
 
         // Points from the camera back to the point-cloud origin; if the camera sits exactly at the
         // origin this normalizes to zero and the placed position collapses to zero.
-        Vector3 v4 = Vector3.Normalize(Vector3.zero - worldPosition);
+        Vector3 toOrigin = Vector3.Normalize(Vector3.zero - worldPosition);
         float dis = Vector3.Distance(Vector3.zero,worldPosition);
-        Vector3 worldForwd = matrixOld * v4;
-        Vector3 worldfup = matrixOld * camerForword;
-        Vector3 worldfupOrgin = matrixOld * camerUpward;
+        Vector3 worldForwd = inverseMatrix * toOrigin;
+        Vector3 rootForward = inverseMatrix * camerForword;
+        Vector3 rootUp = inverseMatrix * camerUpward;
 
         // Rebuilds the origin's offset at the original distance along the inverse-rotated
         // direction, e.g. a camera 2 units from the origin gives a vector of length 2.
@@ -143,12 +143,12 @@ public class RecognitionManager : common.MonoSingleton<RecognitionManager>
         // W is 1 so that oldMat applies its translation as well as its rotation.
         Vector4 worldPostion4 = new Vector4(V_pos.x, V_pos.y, V_pos.z, 1);
         Root.position = (Vector3)(oldMat * worldPostion4);
-        Debug.Log("摄像机在换算到unity空间下的位置:"+ worldPostion4 + "______" + Root.transform.localPosition);
+        Debug.Log("摄像机在换算到unity空间下的位置:"+ worldPostion4 + "______" + Root.localPosition);
 
 
         // The forward and up axes pass through oldMat without a translation term, so only its
         // rotation and scale affect the orientation.
-        Root.localRotation = Quaternion.LookRotation(oldMat * worldfup,oldMat*worldfupOrgin);
+        Root.localRotation = Quaternion.LookRotation(oldMat * rootForward,oldMat*rootUp);
     }
 
     /// <summary>

@@ -231,7 +231,7 @@ public class UIInput : MonoBehaviour
         NetWorkManager.Instance.Init(this);
         if (!switchIP)
         {
-            StartCoroutine(Login2());
+            StartCoroutine(DelayedLogin());
         }
         LodinInterfaceEvent();
         ChoiceActivity();
@@ -304,12 +304,12 @@ public class UIInput : MonoBehaviour
         string userNameText = "test";
         string passWorldText = "YOUR_PASSWORD";
         string ipText = "https://ar-server.example";
-        int pointText = 443;
+        int port = 443;
         NetWorkManager.switchIP = false;
         Debug.Log("Login");
         if (successfully)
         {
-            monoBehaviour.Login(ipText, pointText, userNameText, passWorldText, (bool b, RoleType roleType) =>
+            monoBehaviour.Login(ipText, port, userNameText, passWorldText, (bool b, RoleType roleType) =>
             {
                 if (b)
                 {
@@ -320,7 +320,7 @@ public class UIInput : MonoBehaviour
                         PlayerPrefs.DeleteAll();
                         PlayerPrefs.SetString("name", userNameText);
                         PlayerPrefs.SetString("ip", ipText);
-                        PlayerPrefs.SetString("point", pointText.ToString());
+                        PlayerPrefs.SetString("point", port.ToString());
                         PlayerPrefs.Save();
                     }
                     enterButton();
@@ -500,14 +500,14 @@ public class UIInput : MonoBehaviour
             else
             {
                 passWorld.GetComponent<InputField>().contentType = InputField.ContentType.Password;
-                int i = passWorld.GetComponent<InputField>().text.Length;
-                string str = null;
-                for (int j = 0; j < i; j++)
+                int count = passWorld.GetComponent<InputField>().text.Length;
+                string maskedText = null;
+                for (int i = 0; i < count; i++)
                 {
-                    str += "*";
+                    maskedText += "*";
                 }
-                Debug.Log(str);
-                passWordText.text = str;
+                Debug.Log(maskedText);
+                passWordText.text = maskedText;
                 passWorldShow = true;
             }
 
@@ -522,11 +522,11 @@ public class UIInput : MonoBehaviour
                 return;
             }
             string ipText;
-            int pointText;
+            int port;
             if (switchIP)
             {
                 ipText = ipInput.GetComponent<InputField>().text;
-                if (!int.TryParse(portInput.GetComponent<InputField>().text, out pointText))
+                if (!int.TryParse(portInput.GetComponent<InputField>().text, out port))
                 {
                     TipButton("端口号输入有误");
                     return;
@@ -536,13 +536,13 @@ public class UIInput : MonoBehaviour
             else
             {
                 ipText = "https://ar-server.example";
-                pointText = 443;
+                port = 443;
                 NetWorkManager.switchIP = false;
             }
 
             if (successfully)
             {
-                monoBehaviour.Login(ipText, pointText, userNameText, passWorldText, (bool b, RoleType roleType) =>
+                monoBehaviour.Login(ipText, port, userNameText, passWorldText, (bool b, RoleType roleType) =>
                 {
                     if (b)
                     {
@@ -553,7 +553,7 @@ public class UIInput : MonoBehaviour
                             PlayerPrefs.DeleteAll();
                             PlayerPrefs.SetString("name", userNameText);
                             PlayerPrefs.SetString("ip", ipText);
-                            PlayerPrefs.SetString("point", pointText.ToString());
+                            PlayerPrefs.SetString("point", port.ToString());
                             PlayerPrefs.Save();
                         }
                         enterButton();
@@ -565,17 +565,17 @@ public class UIInput : MonoBehaviour
 
     public void Versuon(string ip, int point)
     {
-        monoBehaviour.ReleaseVersuon(ip, point.ToString(), "V4.00.02P1", (bool b, string roleType) =>
+        monoBehaviour.ReleaseVersuon(ip, point.ToString(), "V4.00.02P1", (bool b, string message) =>
         {
             Debug.Log("uiinput:");
             if (b)
             {
-                Debug.Log("uiinput:" + roleType);
+                Debug.Log("uiinput:" + message);
             }
             else
             {
-                Debug.Log("uiinput2:" + roleType);
-                TipButton(roleType);
+                Debug.Log("uiinput2:" + message);
+                TipButton(message);
             }
 
         });
@@ -808,8 +808,8 @@ public class UIInput : MonoBehaviour
                 child.transform.parent = panel.transform;
                 child.transform.localScale = Vector3.one;
                 child.onClick.RemoveAllListeners();
-                bool isNull = callBack.resourceModelList[i].thumbnailUrl != null && callBack.resourceModelList[i].thumbnailUrl != "";
-                if (isNull)
+                bool hasThumbnailUrl = callBack.resourceModelList[i].thumbnailUrl != null && callBack.resourceModelList[i].thumbnailUrl != "";
+                if (hasThumbnailUrl)
                 {
                     monoBehaviour.LoadSpriteFromServer(callBack.resourceModelList[i].thumbnailUrl, child.transform.GetChild(0).GetComponent<Image>());
                 }
@@ -867,12 +867,12 @@ public class UIInput : MonoBehaviour
             }
         }
     }
-    public void panelscale(ResourceModelList callBack1)
+    public void panelscale(ResourceModelList modelList)
     {
-        if (callBack1.resourceModelList.Count > 5)
+        if (modelList.resourceModelList.Count > 5)
         {
-            panel.GetComponent<RectTransform>().sizeDelta = new Vector2(panel.GetComponent<RectTransform>().sizeDelta.x, callBack1.resourceModelList.Count * 175);
-            panel.GetComponent<RectTransform>().position = new Vector2(panel.GetComponent<RectTransform>().position.x, 439.8543f - callBack1.resourceModelList.Count * 175 / 2);
+            panel.GetComponent<RectTransform>().sizeDelta = new Vector2(panel.GetComponent<RectTransform>().sizeDelta.x, modelList.resourceModelList.Count * 175);
+            panel.GetComponent<RectTransform>().position = new Vector2(panel.GetComponent<RectTransform>().position.x, 439.8543f - modelList.resourceModelList.Count * 175 / 2);
         }
         else
         {
@@ -885,9 +885,9 @@ public class UIInput : MonoBehaviour
     /// <summary> 
     /// 活动选择界面 返回确认事件
     /// </summary>
-    public void loginReturnComfirm2(bool b2)
+    public void loginReturnComfirm2(bool success)
     {
-        if (b2)
+        if (success)
         {
             NameIp();
             _reqGetBusiness = null;
@@ -1119,9 +1119,9 @@ public class UIInput : MonoBehaviour
         uploading.onClick.AddListener(() =>
         {
             string phoneText = mobilePhoneSavedInput.GetComponent<InputField>().text;
-            bool phoneNumber = CheckPhoneIsAble(phoneText);
+            bool isPhoneValid = CheckPhoneIsAble(phoneText);
             int port;
-            if (phoneNumber && int.TryParse(portInput.GetComponent<InputField>().text, out port))
+            if (isPhoneValid && int.TryParse(portInput.GetComponent<InputField>().text, out port))
             {
                 string adres = "https://" + ipInput.GetComponent<InputField>().text + ":" + port;
                 veldeRaInterface.sendImageToServer(adres, phoneText);
@@ -1130,7 +1130,7 @@ public class UIInput : MonoBehaviour
             }
             else
             {
-                TipButton(phoneNumber ? "端口号输入有误" : "手机号输入有误");
+                TipButton(isPhoneValid ? "端口号输入有误" : "手机号输入有误");
             }
         });
 
@@ -1273,7 +1273,7 @@ public class UIInput : MonoBehaviour
 
 
     }
-    IEnumerator Login2()
+    IEnumerator DelayedLogin()
     {
 
         yield return new WaitForSeconds(1f);

@@ -73,8 +73,8 @@ public class pcUIInput : MonoBehaviour
     public Button show;//显示密码
     private bool passWorldShow = true;
     private bool setImageBool = false;
-    private float N = 0;
-    private float E = 0;
+    private float longitude = 0;
+    private float latitude = 0;
 
     //一级界面
     [Header("一级界面")] public GameObject arrange;
@@ -329,8 +329,8 @@ public class pcUIInput : MonoBehaviour
         //登录界面进入按钮
         enter.onClick.AddListener(() =>
         {
-            N = 118.794f;
-            E = 31.981f;
+            longitude = 118.794f;
+            latitude = 31.981f;
             TipLogin();
             string userNameText = userName.GetComponent<InputField>().text;
             string passWorldText = passWorld.GetComponent<InputField>().text;
@@ -375,7 +375,7 @@ public class pcUIInput : MonoBehaviour
     /// </summary>
     public void enterButton()
     {
-        monoBehaviour.GetBizAndActList(N, E, (callBack) =>
+        monoBehaviour.GetBizAndActList(longitude, latitude, (callBack) =>
         {
             if (callBack.businessList != null)
             {
@@ -576,15 +576,15 @@ public class pcUIInput : MonoBehaviour
         });
     }
 
-    private void UnpdateLocalCache(string plyUrl,string filtoRead)
+    private void UnpdateLocalCache(string plyUrl,string imagePath)
     {
         if (cacheMaps.ContainsKey(plyUrl))
         {
-            cacheMaps[plyUrl] = filtoRead;
+            cacheMaps[plyUrl] = imagePath;
         }
         else
         {
-            cacheMaps.Add(plyUrl,filtoRead);
+            cacheMaps.Add(plyUrl,imagePath);
         }
 
         string saveCacheJson = Newtonsoft.Json.JsonConvert.SerializeObject(cacheMaps);
@@ -647,11 +647,11 @@ public class pcUIInput : MonoBehaviour
 
     private void UnZipMap(string plyUrl, List<Settings> setting)
     {
-        ResourceManager.Instance.DownLoadZIPFromServer(plyUrl, mapCachePath, (b, f, l) =>
+        ResourceManager.Instance.DownLoadZIPFromServer(plyUrl, mapCachePath, (b, message, files) =>
         {
             if (b)
             {
-                foreach (string path in l)
+                foreach (string path in files)
                 {
                     string filename = Path.Combine(mapCachePath, path);
                     if (Path.GetExtension(filename).ToLower() == ".ply")
@@ -673,22 +673,22 @@ public class pcUIInput : MonoBehaviour
     /// <summary>
     /// 加载场景名称
     /// </summary>
-    /// <param name="business1"></param>
-    public void Activity(ReqGetBusinessList business1)
+    /// <param name="business"></param>
+    public void Activity(ReqGetBusinessList business)
     {
-        if (business1.businessList != null)
+        if (business.businessList != null)
         {
             panlHeight = 0;
-            for (int i = 0; i < business1.businessList.Count; i++)
+            for (int i = 0; i < business.businessList.Count; i++)
             {
-                int copy1 = i;
+                int businessIndex = i;
                 GameObject marketobj = Instantiate(market);
                 marketobj.transform.parent = BG.transform;
                 marketobj.transform.localScale = Vector3.one;
-                marketobj.transform.GetChild(1).GetComponent<Text>().text = business1.businessList[i].businessName;
+                marketobj.transform.GetChild(1).GetComponent<Text>().text = business.businessList[i].businessName;
                 panlHeight += 103;
 
-                if (business1.businessList[i].activityList != null)
+                if (business.businessList[i].activityList != null)
                 {
                     panlHeight += 103;
                     GameObject activityParentobj = Instantiate(activityParent);
@@ -698,9 +698,9 @@ public class pcUIInput : MonoBehaviour
                         panel.GetComponent<RectTransform>().sizeDelta.x,
                         _reqGetBusiness.businessList[i].activityList.Count * 88);
                     activityParentobj.SetActive(false);
-                    marketobj.GetComponent<Toggle>().onValueChanged.AddListener((bool1) =>
+                    marketobj.GetComponent<Toggle>().onValueChanged.AddListener((isOn) =>
                     {
-                        if (bool1 == true)
+                        if (isOn == true)
                         {
                             activityParentobj.SetActive(false);
                             BG.GetComponent<RectTransform>().sizeDelta = new Vector2(
@@ -717,45 +717,45 @@ public class pcUIInput : MonoBehaviour
                                 88);
                         }
                     });
-                    for (int j = 0; j < business1.businessList[i].activityList.Count; j++)
+                    for (int j = 0; j < business.businessList[i].activityList.Count; j++)
                     {
-                        int copy2 = j;
+                        int activityIndex = j;
                         GameObject activityButtonObj = Instantiate(activity);
                         activityButtonObj.transform.parent = activityParentobj.transform;
                         activityButtonObj.transform.localScale = Vector3.one;
                         activityButtonObj.transform.GetChild(1).GetComponent<Text>().text =
-                            business1.businessList[i].activityList[j].activityName;
-                        if (business1.businessList[i].activityList[j].mapList != null)
+                            business.businessList[i].activityList[j].activityName;
+                        if (business.businessList[i].activityList[j].mapList != null)
                         {
-                            GameObject activityParentobj1 = Instantiate(activityParent);
-                            activityParentobj1.transform.parent = activityParentobj.transform;
-                            activityParentobj1.transform.localScale = Vector3.one;
-                            activityParentobj1.GetComponent<RectTransform>().sizeDelta = new Vector2(
+                            GameObject mapListParent = Instantiate(activityParent);
+                            mapListParent.transform.parent = activityParentobj.transform;
+                            mapListParent.transform.localScale = Vector3.one;
+                            mapListParent.GetComponent<RectTransform>().sizeDelta = new Vector2(
                                 panel.GetComponent<RectTransform>().sizeDelta.x,
                                 _reqGetBusiness.businessList[i].activityList[j].mapList.Count * 50);
-                            activityParentobj1.SetActive(false);
-                            activityButtonObj.GetComponent<Toggle>().onValueChanged.AddListener((bool bool1) =>
+                            mapListParent.SetActive(false);
+                            activityButtonObj.GetComponent<Toggle>().onValueChanged.AddListener((bool isOn) =>
                             {
-                                ToggleBool(bool1, activityParentobj1, activityButtonObj);
+                                ToggleBool(isOn, mapListParent, activityButtonObj);
                             });
-                            for (int k = 0; k < business1.businessList[i].activityList[j].mapList.Count; k++)
+                            for (int k = 0; k < business.businessList[i].activityList[j].mapList.Count; k++)
                             {
-                                int copy3 = k;
+                                int mapIndex = k;
                                 Button activityObj = Instantiate(activityButton);
-                                activityObj.transform.parent = activityParentobj1.transform;
+                                activityObj.transform.parent = mapListParent.transform;
                                 activityObj.transform.localScale = Vector3.one;
 
                                 activityObj.transform.GetChild(0).GetComponent<Text>().text =
-                                    business1.businessList[i].activityList[j].mapList[k].mapName;
+                                    business.businessList[i].activityList[j].mapList[k].mapName;
                                 activityObj.onClick.AddListener(() =>
                                 {
                                     progressSlider.gameObject.SetActive(false);
                                     progressText.gameObject.SetActive(false);
                                     point();
                                     monoBehaviour.ResetSceneLayoutConfig();
-                                    monoBehaviourButton(business1.businessList[copy1].id,
-                                        business1.businessList[copy1].activityList[copy2].id,
-                                        business1.businessList[copy1].activityList[copy2].mapList[copy3].mapId);
+                                    monoBehaviourButton(business.businessList[businessIndex].id,
+                                        business.businessList[businessIndex].activityList[activityIndex].id,
+                                        business.businessList[businessIndex].activityList[activityIndex].mapList[mapIndex].mapId);
                                 });
                             }
                         }
@@ -774,25 +774,25 @@ public class pcUIInput : MonoBehaviour
     /// <summary>
     /// 按钮下的gameobject显示事件
     /// </summary>
-    /// <param name="bool2"></param>
-    /// <param name="activityParentobj2"></param>
-    public void ToggleBool(bool bool2, GameObject activityParentobj2, GameObject activityParentobj0)
+    /// <param name="isOn"></param>
+    /// <param name="mapListParent"></param>
+    public void ToggleBool(bool isOn, GameObject mapListParent, GameObject activityButtonObj)
     {
-        if (bool2 == true)
+        if (isOn == true)
         {
-            activityParentobj2.SetActive(false);
-            activityParentobj0.GetComponent<RectTransform>().sizeDelta = new Vector2(
+            mapListParent.SetActive(false);
+            activityButtonObj.GetComponent<RectTransform>().sizeDelta = new Vector2(
                 panel.GetComponent<RectTransform>().sizeDelta.x,
-                activityParentobj0.GetComponent<RectTransform>().sizeDelta.y -
-                activityParentobj2.transform.childCount * 50);
+                activityButtonObj.GetComponent<RectTransform>().sizeDelta.y -
+                mapListParent.transform.childCount * 50);
         }
         else
         {
-            activityParentobj2.SetActive(true);
-            activityParentobj0.GetComponent<RectTransform>().sizeDelta = new Vector2(
+            mapListParent.SetActive(true);
+            activityButtonObj.GetComponent<RectTransform>().sizeDelta = new Vector2(
                 panel.GetComponent<RectTransform>().sizeDelta.x,
-                activityParentobj0.GetComponent<RectTransform>().sizeDelta.y +
-                activityParentobj2.transform.childCount * 50);
+                activityButtonObj.GetComponent<RectTransform>().sizeDelta.y +
+                mapListParent.transform.childCount * 50);
         }
     }
 

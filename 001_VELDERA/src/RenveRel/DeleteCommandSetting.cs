@@ -45,7 +45,6 @@ public class DeleteCommandSetting : IBackableCommand
                 // Reuses the deleted entry, so the add command that made it still finds its model.
                 VirtualObject vo = m_VirtualObject;
                 vo.gameObject = go;
-                vo.config = m_VirtualObject.config;
                 // Scale is set after reparenting to Root, so it is relative to Root.
                 go.transform.parent = GameObject.Find("Root").transform;
                 if (m_VirtualObject.config.modelType != ModelType.UnityAB)

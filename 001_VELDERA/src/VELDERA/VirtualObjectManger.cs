@@ -71,18 +71,18 @@ namespace VELDERA
             }
 
             //摄像机位置转换
-            Matrix4x4 matrixOld = matrix.inverse;
+            Matrix4x4 inverseMatrix = matrix.inverse;
             Vector3 worldPosition = Utils.Instance.ExtractTranslationFromMatrix(ref matrix);
             Debug.Log("摄像机在点云空间下的位置:" + worldPosition);
 
             Vector3 camerForword = Vector3.forward;
             Vector3 camerUpward = Vector3.up;
 
-            Vector3 v4 = Vector3.Normalize(Vector3.zero - worldPosition);
+            Vector3 toOrigin = Vector3.Normalize(Vector3.zero - worldPosition);
             float dis = Vector3.Distance(Vector3.zero, worldPosition);
-            Vector3 worldForwd = matrixOld * v4;
-            Vector3 worldfup = matrixOld * camerForword;
-            Vector3 worldfupOrgin = matrixOld * camerUpward;
+            Vector3 worldForwd = inverseMatrix * toOrigin;
+            Vector3 rootForward = inverseMatrix * camerForword;
+            Vector3 rootUp = inverseMatrix * camerUpward;
 
             Vector3 V_pos = worldForwd * dis;
 
@@ -90,7 +90,7 @@ namespace VELDERA
             Root.position = (Vector3)(oldMat * worldPostion4);
             Debug.Log("摄像机在换算到unity空间下的位置:" + worldPostion4 + "______" + Root.transform.localPosition);
 
-            Root.localRotation = Quaternion.LookRotation(oldMat * worldfup, oldMat * worldfupOrgin);
+            Root.localRotation = Quaternion.LookRotation(oldMat * rootForward, oldMat * rootUp);
         }
 
         /// <summary>
