@@ -67,9 +67,8 @@ public class ABLoad_Recognition : MonoSingleton<ABLoad_Recognition>
     }
     private void CreateObject_SceneLayoutConfig(ModelConfig modelConfig, SceneLayoutConfig sceneLayoutConfig) {
         for (int i = 0; i < sceneLayoutConfig.list.Count; i++) {
-            int index = i;
-            if (sceneLayoutConfig.list[index].config.modelId == modelConfig.modelId) {
-                CreateObject(sceneLayoutConfig, index);
+            if (sceneLayoutConfig.list[i].config.modelId == modelConfig.modelId) {
+                CreateObject(sceneLayoutConfig, i);
             }
         }
     }

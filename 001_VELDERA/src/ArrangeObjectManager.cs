@@ -81,11 +81,10 @@ public class ArrangeObjectManager : MonoSingleton<ArrangeObjectManager> {
     }
     public void DeleteVirtualObject(GameObject gameObject) {
         for (int i = _list_ArrangeObjects.Count - 1; i >= 0; i--) {
-            int index = i;
-            GameObject go = _list_ArrangeObjects[index].gameObject;
+            GameObject go = _list_ArrangeObjects[i].gameObject;
             if (go == gameObject) {
                 Debug.Log("当前物体在列表中");
-                _list_ArrangeObjects.RemoveAt(index);
+                _list_ArrangeObjects.RemoveAt(i);
                 MonoSingleton<GameObjectPool>.Instance.CollectObject(gameObject);
                 break;
             }
@@ -220,9 +219,9 @@ public class ArrangeObjectManager : MonoSingleton<ArrangeObjectManager> {
                 //检查文件
                 //从本地读取资源
                 if (cacheModels.TryGetValue(config.modelId, out ModelConfig result))
-                    IEnumeratorHelper.StartThrowingCoroutine(this, AssetBundleLoad(GetModelPlatformUrl(result), config, loadABstart, loadABSuccess), (Exception) => {
-                        if (Exception != null) {
-                            print(Exception);
+                    IEnumeratorHelper.StartThrowingCoroutine(this, AssetBundleLoad(GetModelPlatformUrl(result), config, loadABstart, loadABSuccess), (exception) => {
+                        if (exception != null) {
+                            print(exception);
                             print("模型AB包解压错误,重试或检查格式");
                             loadABSuccess?.Invoke(false);
                         }
@@ -252,7 +251,7 @@ public class ArrangeObjectManager : MonoSingleton<ArrangeObjectManager> {
             path_Ab + config.modelId,
 
             delegate (float progress) {
-                progressTest((float)progress);
+                progressTest(progress);
             },
 
             delegate (string code) {
@@ -407,21 +406,21 @@ public class ArrangeObjectManager : MonoSingleton<ArrangeObjectManager> {
         }
     }
     public string GetModelPlatformUrl(ModelConfig config) {
-        string str="";
+        string url="";
         switch (config.modelType) {
             case ModelType.FbxModel:
-                str = config.modelUrl;
+                url = config.modelUrl;
                 break;
             case ModelType.ObjModel:
-                str = config.modelUrl;
+                url = config.modelUrl;
                 break;
             case ModelType.UnityAB:
-                str = config.androidUrl;
+                url = config.androidUrl;
                 break;
             case ModelType.Barrage:
-                str = config.modelUrl;
+                url = config.modelUrl;
                 break;
         }
-        return str;
+        return url;
     }
 }

@@ -53,15 +53,15 @@ public class LoadingPanelManager : MonoSingleton<LoadingPanelManager>
         Dic_LoadingPanel[loadingPanelType].SetActive(true);
         Dic_LoadingPanel[loadingPanelType].transform.SetAsLastSibling();
 
-        var transform = TransformHelper.FindChildByName(Dic_LoadingPanel[loadingPanelType].transform, "LoadingContent");
+        var loadingContent = TransformHelper.FindChildByName(Dic_LoadingPanel[loadingPanelType].transform, "LoadingContent");
         // A missing LoadingContent child only logs. The panel itself is still shown.
-        if (transform == null)
+        if (loadingContent == null)
         {
             print("loading界面未找到 LoadingContent 物体  无法设置文本内容");
             return;
         }
 
-        if (transform.TryGetComponent(out Text LoadingText))
+        if (loadingContent.TryGetComponent(out Text LoadingText))
         {
             // Empty content hides the text. Otherwise the text starts empty and types out the
             // content plus "..." over 1 second.

@@ -21,12 +21,12 @@ public class MainController : common.MonoSingleton<MainController>
 
     private void Start()
     {
-        TORTAVIAInterface main = new TORTAVIAInterface();
-        main.layoutInterface = layoutInterface;
-        main.moveScript = moveScript;
-        main.originObject = originObject;
-        main.showGameObject = showGameObject;
-        veldeRaInterface.setCallback(main);
+        TORTAVIAInterface callback = new TORTAVIAInterface();
+        callback.layoutInterface = layoutInterface;
+        callback.moveScript = moveScript;
+        callback.originObject = originObject;
+        callback.showGameObject = showGameObject;
+        veldeRaInterface.setCallback(callback);
         if (layoutInterface != null) layoutInterface.OnGetDistinguishConfig += OnGetDistinguishConfig;
     }
 

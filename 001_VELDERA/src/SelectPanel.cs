@@ -171,14 +171,14 @@ public class SelectPanel : BasePanel
     /// 获取商户列表事件
     /// </summary>
     /// <param name="code"></param>
-    /// <param name="rspLoginBean"></param>
-    private void GetBizAndActListEvent(string code, ReqGetBusinessList rspLoginBean)
+    /// <param name="rspGetBusinessList"></param>
+    private void GetBizAndActListEvent(string code, ReqGetBusinessList rspGetBusinessList)
     {
         // The server reports success as the string "0". Any other code only clears cookies and
         // logs, and the dropdowns keep their current options.
         if ("0".Equals(code))
         {
-            GetBizAndActListSuccess(rspLoginBean);
+            GetBizAndActListSuccess(rspGetBusinessList);
         }
         else
         {
@@ -191,11 +191,11 @@ public class SelectPanel : BasePanel
     /// <summary>
     /// 请求成功
     /// </summary>
-    /// <param name="rspLoginBean"></param>
-    private void GetBizAndActListSuccess(ReqGetBusinessList rspLoginBean)
+    /// <param name="rspGetBusinessList"></param>
+    private void GetBizAndActListSuccess(ReqGetBusinessList rspGetBusinessList)
     {
         // 初始化下拉框
-        Init_AllDropdown(rspLoginBean);
+        Init_AllDropdown(rspGetBusinessList);
     }
 
     /// <summary>
@@ -249,12 +249,12 @@ public class SelectPanel : BasePanel
         if ("200".Equals(code) || "304".Equals(code))
         {
             // 请求下载
-            string templateAB = FileHelper.ReadFile(MonoSingleton<CacheManager>.Instance.studioFileStoragePath);
+            string layoutJson = FileHelper.ReadFile(MonoSingleton<CacheManager>.Instance.studioFileStoragePath);
             // An empty or missing local file is failure code 3.
-            if (!string.IsNullOrEmpty(templateAB))
+            if (!string.IsNullOrEmpty(layoutJson))
             {
-                print(templateAB);
-                SceneLayoutConfig sceneLayoutConfig = JsonConvert.DeserializeObject<SceneLayoutConfig>(templateAB);
+                print(layoutJson);
+                SceneLayoutConfig sceneLayoutConfig = JsonConvert.DeserializeObject<SceneLayoutConfig>(layoutJson);
                 DownLoadFileSuccess(sceneLayoutConfig);
             }
             else
@@ -277,11 +277,11 @@ public class SelectPanel : BasePanel
     private void DownLoadFileSuccess(SceneLayoutConfig sceneLayoutConfig)
     {
         LoadingPanelManager.Instance.CloseAllLoadingPanel();
-        // Users go to the panel stored in userMainPanel, cast to MainPanelType. Every other role
+        // Users go to the panel stored in userMainPanel. Every other role
         // goes to CreateMapScenePanel. The panel is pushed before LoadAB starts.
         PanelManager.Instance.Push(MonoSingleton<GameManagerRebuild>.Instance.roleType ==
                                    RoleType.User
-            ? (MainPanelType)MonoSingleton<GameManagerRebuild>.Instance.userMainPanel
+            ? MonoSingleton<GameManagerRebuild>.Instance.userMainPanel
             : MainPanelType.CreateMapScenePanel);
         // 下载AB包
         MonoSingleton<ABLoad_Recognition>.Instance.LoadAB(sceneLayoutConfig);
@@ -336,8 +336,8 @@ public class SelectPanel : BasePanel
     /// <summary>
     /// 初始化下拉框
     /// </summary>
-    /// <param name="rspLoginBean"></param>
-    private void Init_AllDropdown(ReqGetBusinessList rspLoginBean)
+    /// <param name="rspGetBusinessList"></param>
+    private void Init_AllDropdown(ReqGetBusinessList rspGetBusinessList)
     {
         // businessList must hold at least one entry, and any non-null activityList or mapList at
         // least one, because element 0 is read directly.
@@ -345,15 +345,15 @@ public class SelectPanel : BasePanel
         Dropdown_Map.options.Clear();
         Dropdown_Market.options.Clear();
         // 市场列表
-        _reqGetBusiness = rspLoginBean;
+        _reqGetBusiness = rspGetBusinessList;
         // 商场下拉框 默认值
-        Dropdown_Market.captionText.text = rspLoginBean.businessList[0].businessName;
+        Dropdown_Market.captionText.text = rspGetBusinessList.businessList[0].businessName;
         // 遍历商场列表
-        for (var i = 0; i < rspLoginBean.businessList.Count; i++)
+        for (var i = 0; i < rspGetBusinessList.businessList.Count; i++)
         {
             // 创建 第一项 选项数据
             var option = new Dropdown.OptionData();
-            option.text = rspLoginBean.businessList[i].businessName;
+            option.text = rspGetBusinessList.businessList[i].businessName;
             // 添加 item
             Dropdown_Market.options.Add(option);
         }
@@ -361,17 +361,17 @@ public class SelectPanel : BasePanel
         // 定位 text
         Text_Location.text = Dropdown_Market.options[0].text;
         // 加载至活动下拉框
-        if (rspLoginBean.businessList[0].activityList != null)
+        if (rspGetBusinessList.businessList[0].activityList != null)
         {
-            Dropdown_Activity.captionText.text = rspLoginBean.businessList[0].activityList[0].activityName;
-            for (var i = 0; i < rspLoginBean.businessList[0].activityList.Count; i++)
+            Dropdown_Activity.captionText.text = rspGetBusinessList.businessList[0].activityList[0].activityName;
+            for (var i = 0; i < rspGetBusinessList.businessList[0].activityList.Count; i++)
             {
                 var option = new Dropdown.OptionData();
-                option.text = rspLoginBean.businessList[0].activityList[i].activityName;
+                option.text = rspGetBusinessList.businessList[0].activityList[i].activityName;
                 Dropdown_Activity.options.Add(option);
             }
 
-            List<MapList> mapLists = rspLoginBean.businessList[0].activityList[0].mapList;
+            List<MapList> mapLists = rspGetBusinessList.businessList[0].activityList[0].mapList;
             RefreshMapDropDown(mapLists);
         }
         else

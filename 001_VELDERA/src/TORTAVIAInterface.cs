@@ -53,19 +53,19 @@ public class TORTAVIAInterface : IZTEARCallback
             RecognitionManager.Instance.PrintRespResult(recResult);
             Debug.Log("onRecognitionCallback  設置編排節點");
             RecognitionManager.Instance.UpdateCameraTransform(pose, hitPose);
-            GameObject gameObject = RecognitionManager.Instance.Root.gameObject;
+            GameObject rootObject = RecognitionManager.Instance.Root.gameObject;
             // The old anchor is removed at once and a new one added so the anchor is taken at the
             // root's new pose, not the pose it had before.
-            ARAnchor component = gameObject.GetComponent<ARAnchor>();
-            if (component != null)
+            ARAnchor oldAnchor = rootObject.GetComponent<ARAnchor>();
+            if (oldAnchor != null)
             {
-                UnityEngine.Object.DestroyImmediate(component);
+                UnityEngine.Object.DestroyImmediate(oldAnchor);
             }
-            gameObject.AddComponent<ARAnchor>();
+            rootObject.AddComponent<ARAnchor>();
             // The camera-to-root distance is handed to MainController, which watches it drift to
             // decide when to re-enable recognition.
-            var dis = (GameManagerRebuild.Instance.ARCamera.transform.position - gameObject.transform.position).magnitude;
-            MainController.Instance.setValues(dis, gameObject.transform);
+            var dis = (GameManagerRebuild.Instance.ARCamera.transform.position - rootObject.transform.position).magnitude;
+            MainController.Instance.setValues(dis, rootObject.transform);
         }
     }
 

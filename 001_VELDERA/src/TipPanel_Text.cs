@@ -77,9 +77,8 @@ public class TipPanel_Text : MonoSingleton<TipPanel_Text>
     /// <param name="tipType_text">提示框类型</param>
     public void TipCreate_Text_auto(string textContent, TipType_text tipType_text = TipType_text.Tip_Text_Auto1)
     {
-        var name = tipType_text.ToString();
         // The prefab name is the enum member name. Tips stay 1.5 s and fade over 0.5 s.
-        TipCreate_Text_auto(name, textContent, 1.5f, 0.5f);
+        TipCreate_Text_auto(tipType_text.ToString(), textContent, 1.5f, 0.5f);
     }
 
     /// <summary>
@@ -92,8 +91,7 @@ public class TipPanel_Text : MonoSingleton<TipPanel_Text>
     public void TipCreate_Text_auto(string tipPrefabName, string textContent, float delayTime = 1f,
         float transtionTime = 0.5f)
     {
-        var name = tipPrefabName;
-        CanvasGroup tip_Text_Auto = GameObjectUIPool.Instance.CreateUIObject(name,tipPrefabName ,
+        CanvasGroup tip_Text_Auto = GameObjectUIPool.Instance.CreateUIObject(tipPrefabName,tipPrefabName ,
             new Vector2(0, 0), Canvas_Main, false, false);
         if (tip_Text_Auto == null)
         {
@@ -127,8 +125,8 @@ public class TipPanel_Text : MonoSingleton<TipPanel_Text>
         }
 
         //添加提示框到缓存自动提示框表等待调整位置
-        if (!_list_TipText_Auto.Contains(name))
-            _list_TipText_Auto.Add(name);
+        if (!_list_TipText_Auto.Contains(tipPrefabName))
+            _list_TipText_Auto.Add(tipPrefabName);
 
         //获取提示文字输出框 修改文字
         Text tip_TalkGround_Auto_Warning = tip_Text_Auto.GetComponentInChildren<Text>();
@@ -160,8 +158,7 @@ public class TipPanel_Text : MonoSingleton<TipPanel_Text>
             return;
         }
 
-        var name = prefabname;
-        CanvasGroup tip_Text_manual = GameObjectUIPool.Instance.CreateUIObject(name, prefabname,
+        CanvasGroup tip_Text_manual = GameObjectUIPool.Instance.CreateUIObject(prefabname, prefabname,
             new Vector2(0, 0), Canvas_Main, false, false);
         if (tip_Text_manual == null)
         {

@@ -21,7 +21,7 @@ using UnityEngine.UI;
             // with no close handler.
             if (text_content==null) { Debug.Log("请确保提示信息的text物体 名字为 Text_Content"); return; }
             text_content.text = textcontent;
-            UIAddListenerManager.Find_AddListener(tip.transform.transform, "Btn_Confirm",()=>{ GameObjectUIPool.Instance.CollectObject(tip); });
+            UIAddListenerManager.Find_AddListener(tip.transform, "Btn_Confirm",()=>{ GameObjectUIPool.Instance.CollectObject(tip); });
             // Making it the last sibling draws it above the other UI under the same parent.
             tip.transform.SetAsLastSibling();
         }
