@@ -31,10 +31,10 @@ public class ControlModelActive : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        Vector3 _objToCameraVec = transform.position - Camera.main.transform.position;
+        Vector3 cameraToObjVec = transform.position - Camera.main.transform.position;
         // The dot is positive when the camera-to-object vector points along this object's forward
         // axis.
-        var dot = Vector3.Dot(_objToCameraVec, transform.forward);
+        var dot = Vector3.Dot(cameraToObjVec, transform.forward);
         SetModelActive(dot);
     }
 

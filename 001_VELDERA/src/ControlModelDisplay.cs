@@ -29,15 +29,15 @@ public class ControlModelDisplay : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        bool tmp = false;
+        bool isOverUI = false;
         //判断touch
         if (Input.touchCount > 0)
         {
-            // Only touch input is checked against UI; with no touches, tmp stays false and mouse
+            // Only touch input is checked against UI; with no touches, isOverUI stays false and mouse
             // clicks reach the raycast.
-            tmp = EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId);
+            isOverUI = EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId);
         }
-        if (Input.GetMouseButtonDown(0) && !tmp)
+        if (Input.GetMouseButtonDown(0) && !isOverUI)
         {
 
             RaycastHit hit;

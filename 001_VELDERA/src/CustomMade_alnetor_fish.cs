@@ -163,13 +163,13 @@ public class CustomMade_alnetor_fish : MonoBehaviour
     }
     //parenttf：父物体；childName：你要找的子物体
     //直接获取指定名称子物体
-    public Transform FindChildByName(Transform childTF, string childName)
+    public Transform FindChildByName(Transform parentTF, string childName)
     {
-        Transform childObj = childTF.Find(childName);
+        Transform childObj = parentTF.Find(childName);
         if (childObj != null) return childObj;
-        for (int i = 0; i < childTF.childCount; i++)
+        for (int i = 0; i < parentTF.childCount; i++)
         {
-            childObj = FindChildByName(childTF.GetChild(i), childName);
+            childObj = FindChildByName(parentTF.GetChild(i), childName);
             if (childObj != null) return childObj;
         }
         return null;

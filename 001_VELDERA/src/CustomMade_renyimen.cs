@@ -179,15 +179,15 @@ public class CustomMade_renyimen : MonoBehaviour
     /// <summary>
     /// Checks direct children first, then searches depth-first; returns the first match or null.
     /// </summary>
-    public Transform FindChildByName(Transform childTF, string childName)
+    public Transform FindChildByName(Transform parentTF, string childName)
     {
-        Transform resultTF = childTF.Find(childName);
+        Transform resultTF = parentTF.Find(childName);
         if (resultTF != null) return resultTF;
         else
         {
-            for (int i = 0; i < childTF.childCount; i++)
+            for (int i = 0; i < parentTF.childCount; i++)
             {
-                resultTF = FindChildByName(childTF.GetChild(i), childName);
+                resultTF = FindChildByName(parentTF.GetChild(i), childName);
                 if (resultTF != null)
                     return resultTF;
             }

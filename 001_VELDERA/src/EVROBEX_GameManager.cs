@@ -110,20 +110,20 @@ public class EVROBEX_GameManager : MonoBehaviour
         // Changes of 0.005 or less are ignored; e.g. 0.030 to 0.034 keeps the old ranges.
         if (Mathf.Abs(_scaleLast - scaleCurrent) > 0.005f)//监听缩放，动态调整传送门范围
         {
-            activeDis_Forward = scaleCurrent / _scaleOriginal * 0.1f; ;
+            activeDis_Forward = scaleCurrent / _scaleOriginal * 0.1f;
             activeDis_Right = scaleCurrent / _scaleOriginal * 0.25f;
             _scaleLast = scaleCurrent;
         }
     }
-    public  Transform FindChildByName(Transform childTF, string childName)
+    public  Transform FindChildByName(Transform parentTF, string childName)
     {
-        Transform resultTF = childTF.Find(childName);
+        Transform resultTF = parentTF.Find(childName);
         if (resultTF != null) return resultTF;
         else
         {
-            for (int i = 0; i < childTF.childCount; i++)
+            for (int i = 0; i < parentTF.childCount; i++)
             {
-                resultTF =  FindChildByName(childTF.GetChild(i), childName);
+                resultTF =  FindChildByName(parentTF.GetChild(i), childName);
                 if (resultTF != null)
                     return resultTF;
             }

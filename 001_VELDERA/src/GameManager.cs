@@ -77,13 +77,13 @@ public class GameManager : MonoBehaviour
     /// Checks direct children first, then recurses depth-first. The first match wins, and it
     /// returns null when none exists.
     /// </summary>
-    public Transform FindChildByName(Transform childTF, string childName)
+    public Transform FindChildByName(Transform parentTF, string childName)
     {
-        Transform childObj = childTF.Find(childName);
+        Transform childObj = parentTF.Find(childName);
         if (childObj != null) return childObj;
-        for (int i = 0; i < childTF.childCount; i++)
+        for (int i = 0; i < parentTF.childCount; i++)
         {
-            childObj = FindChildByName(childTF.GetChild(i), childName);
+            childObj = FindChildByName(parentTF.GetChild(i), childName);
             if (childObj != null) return childObj;
         }
         return null;

@@ -96,9 +96,8 @@ public class HotFixClass : MonoBehaviour
 
     public void AddClass(string bindClass)
     {
-        string typeName = bindClass;
         IType t;
-        if (appdomain.LoadedTypes.TryGetValue(typeName, out t))
+        if (appdomain.LoadedTypes.TryGetValue(bindClass, out t))
         {
             Debug.Log("");
             Type realClass = t.ReflectionType;

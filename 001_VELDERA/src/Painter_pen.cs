@@ -124,8 +124,7 @@ public class Painter_pen : common.MonoSingleton<Painter_pen>
             tmpLineData.colorH = pressColorH;
             tmpLineData.width = pressWidth;
             tmpLineData.alpha = pressAlpha;
-            var tmpPos = Utils.Instance.ChangeToMVector3_list(paintPos);
-            tmpLineData.list_paintPos = tmpPos;
+            tmpLineData.list_paintPos = Utils.Instance.ChangeToMVector3_list(paintPos);
             dataAll.datas.Add(tmpLineData);
         }
     }

@@ -145,8 +145,7 @@ public class PhotoPanel : BasePanel
         {
             //初始化相框
             GameObject PhotoFramePrefab = ResourcesManager_velmera.Load<GameObject>("PhotoFrameGO");
-            GameObject photoFrame = Instantiate(PhotoFramePrefab, GameManagerRebuild.Instance.ARCamera.transform);
-            PhotoFrameGO = photoFrame;
+            PhotoFrameGO = Instantiate(PhotoFramePrefab, GameManagerRebuild.Instance.ARCamera.transform);
             PhotoFrameGO.gameObject.SetActive(false);
         }
     }
@@ -528,16 +527,16 @@ public class PhotoPanel : BasePanel
 
         var farClipPlane = GameManagerRebuild.Instance.ARCamera.farClipPlane;
         // Offset past the near plane so the frame quad is not clipped by it.
-        var nearClipPlane = GameManagerRebuild.Instance.ARCamera.nearClipPlane +0.005f;
+        var nearDistance = GameManagerRebuild.Instance.ARCamera.nearClipPlane +0.005f;
 
         // Recomputed every frame so the frame stays glued to the camera even if FOV, aspect or
         // clip planes change.
         PhotoFrameGO.transform.position = GameManagerRebuild.Instance.ARCamera.transform.position +
-                                          GameManagerRebuild.Instance.ARCamera.transform.forward * nearClipPlane;
+                                          GameManagerRebuild.Instance.ARCamera.transform.forward * nearDistance;
         // Visible frustum height at the frame's distance: 2·tan(fov/2)·d. With fov 60° and d =
         // 0.305, height ≈ 0.352 and width = height·aspect, so the quad exactly fills the view.
-        var _heigth = Mathf.Tan((GameManagerRebuild.Instance.ARCamera.fieldOfView * Mathf.Deg2Rad) * 0.5f) * nearClipPlane * 2;
-        PhotoFrameGO.transform.localScale = new Vector3(_heigth * GameManagerRebuild.Instance.ARCamera.aspect, _heigth,1);
+        var frameHeight = Mathf.Tan((GameManagerRebuild.Instance.ARCamera.fieldOfView * Mathf.Deg2Rad) * 0.5f) * nearDistance * 2;
+        PhotoFrameGO.transform.localScale = new Vector3(frameHeight * GameManagerRebuild.Instance.ARCamera.aspect, frameHeight,1);
         
     }
 

@@ -14,7 +14,7 @@ public class RALRENEX_ModelSwitch : MonoBehaviour
         for (int i = 0; i < models.Length; i++)
         {
             models[i] = transform.GetChild(i).gameObject;
-            models[i].SetActive(i == 0 ? true : false);
+            models[i].SetActive(i == 0);
         }
     }
 
@@ -54,7 +54,7 @@ public class RALRENEX_ModelSwitch : MonoBehaviour
                 // repeated.
                 for (int i = 0; i < models.Length; i++)
                 {
-                    models[i].SetActive(i == currentIndex ? true : false);
+                    models[i].SetActive(i == currentIndex);
                 }
             }
         }

@@ -144,8 +144,8 @@ public class RALRENEX_PhotoFrame : MonoSingleton<RALRENEX_PhotoFrame>
         PhotoFrameGO.transform.position = maincamera.transform.position + maincamera.transform.forward * nearDistance;
         // Visible height at distance d is 2·d·tan(fov/2), e.g. fov 60 and d 0.305 gives about
         // 0.352. Width is that times aspect, so the scale matches the view.
-        float far_height = Mathf.Tan(maincamera.fieldOfView * Mathf.Deg2Rad * 0.5f) * nearDistance * 2;
-        PhotoFrameGO.transform.localScale = new Vector3((float)far_height * maincamera.aspect, (float)far_height, 1);
+        float frameHeight = Mathf.Tan(maincamera.fieldOfView * Mathf.Deg2Rad * 0.5f) * nearDistance * 2;
+        PhotoFrameGO.transform.localScale = new Vector3(frameHeight * maincamera.aspect, frameHeight, 1);
     }
 
     void AddListener()

@@ -224,10 +224,10 @@ namespace VELDERA
             {
                 // If no GameObject is found the method still returns true, so waiting callbacks
                 // stay queued and the id stays marked as loading.
-                GameObject model2 = ab.LoadAsset<GameObject>(names[0]);
-                if (model2 != null)
+                GameObject loadedModel = ab.LoadAsset<GameObject>(names[0]);
+                if (loadedModel != null)
                 {
-                    cacheAssets.Add(config.modelId, model2);
+                    cacheAssets.Add(config.modelId, loadedModel);
 
                     List<Action<GameObject>> list;
                     if (downLoadingCache.TryGetValue(config.modelId, out list))
@@ -236,7 +236,7 @@ namespace VELDERA
                         {
                             Action<GameObject> callBack = list[i];
 
-                            GameObject model = GameObject.Instantiate(model2);
+                            GameObject model = GameObject.Instantiate(loadedModel);
 
                             callBack?.Invoke(model);
                         }
@@ -668,8 +668,7 @@ namespace VELDERA
         public SceneLayoutConfig GetTestLayout(string name)
         {
             string content = PlayerPrefs.GetString(name);
-            var config = JsonConvert.DeserializeObject<SceneLayoutConfig>(content);
-            return config;
+            return JsonConvert.DeserializeObject<SceneLayoutConfig>(content);
         }
 
         // Update is called once per frame
