@@ -501,13 +501,13 @@ public class UIInput : MonoBehaviour
             {
                 passWorld.GetComponent<InputField>().contentType = InputField.ContentType.Password;
                 int count = passWorld.GetComponent<InputField>().text.Length;
-                string maskedText = null;
+                string maskedPassword = null;
                 for (int i = 0; i < count; i++)
                 {
-                    maskedText += "*";
+                    maskedPassword += "*";
                 }
-                Debug.Log(maskedText);
-                passWordText.text = maskedText;
+                Debug.Log(maskedPassword);
+                passWordText.text = maskedPassword;
                 passWorldShow = true;
             }
 
